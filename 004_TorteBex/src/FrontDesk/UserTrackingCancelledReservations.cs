@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+
+namespace TorteBex.FrontDesk
+{
+    /// <summary>
+    /// Lists reservations cancelled in a period for the active venue, with the user who cancelled
+    /// each one. The list can be limited to a single employee.
+    /// </summary>
+    public class UserTrackingCancelledReservations
+    {
+        private BelraBex.ReportBuilder mBuilder;
+
+        public UserTrackingCancelledReservations()
+        {
+            mBuilder = new BelraBex.ReportBuilder();
+        }
+
+        /// <summary>
+        /// The thirteen columns added here must stay in the same order as the thirteen cells built
+        /// per row in UserTrackingReport. Adding, removing or reordering a column means changing
+        /// both places together.
+        /// </summary>
+        public BelraBex.Report UserTrackingCancelledReservationsReport(DateTime pStartDate, DateTime pEndDate, int pEmployeeID)
+        {
+            List<string> lSubjects = new List<string>();
+            lSubjects.Add("User Tracking Cancelled Reservations");
+            lSubjects.Add("This report generates a list of cancelled reservations that were made between the user specified time period and by which user/employee it was created.");
+            lSubjects.Add("The report is inclusive of the starting & ending date.");
+            lSubjects.Add("The aim of this report is to keep track of which user performed specific tasks.");
+            BelraBex.Report lReport = new BelraBex.Report("User Tracking Cancelled Reservations", lSubjects, pStartDate, pEndDate);
+
+            BelraBex.Report.Section lSection = mBuilder.NewSection();
+            lSection.Columns.Add(mBuilder.NewColumn("Folio", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Product", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Description", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Guest", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Arrival", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Departure", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Adults", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Children", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Rate", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Booked By", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Payment Resp", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("User", true, false));
+            lSection.Columns.Add(mBuilder.NewColumn("Cancellation Reason", true, false));
+            lSection.Rows.AddRange(UserTrackingReport(pStartDate, pEndDate, pEmployeeID));
+
+            lReport.AddSection(lSection);
+            return lReport;
+        }
+
+        //Get Rate Name
+        private string getRateName(int pRateNameID)
+        {
+            // An ID of zero or below means no rate was set. It returns the same "Unspecified" text
+            // as an ID that has no match in the cached rate names.
+            if (pRateNameID <= 0)
+            {
+                return "Unspecified";
+            }
+
+            foreach (BelraBex.SdhRateName lRateName in BelraBex.SdlCache.RateNames)
+            {
+                if (lRateName.RateNameID == pRateNameID)
+                {
+                    return lRateName.Name;
+                }
+            }
+            return "Unspecified";
+        }
+
+
+        /// <summary>
+        /// Only rows with IsActive false are selected, and the venue is the active one. The query
+        /// leaves out reservations whose status is Quote. The date range is applied to CancelDate
+        /// rather than the creation date.
+        /// </summary>
+        private List<BelraBex.Report.Row> UserTrackingReport(DateTime pStartdate, DateTime pEndDate, int pEmployeeID)
+        {
+            List<BelraBex.Report.Row> lReports = new List<BelraBex.Report.Row>();
+            // Each name lookup is a scalar subquery, so a missing contact, account or user yields
+            // NULL instead of dropping the row. The LEFT OUTER JOIN on SdlProducts is there only
+            // to supply DispSequence for ordering, and it keeps reservations that have no product
+            // row.
+            string command = "SELECT SdReservations.ReservationID,SdReservations.ProductID,(SELECT (" + BelraBex.SdlCache.GetSharedTableName("SdContacts") + ".Lastname + ' ' + " + BelraBex.SdlCache.GetSharedTableName("SdContacts") + ".Firstname) FROM " + BelraBex.SdlCache.GetSharedTableName("SdContacts") + " (NOLOCK) WHERE " + BelraBex.SdlCache.GetSharedTableName("SdContacts") + ".Contactid=SdReservations.ContactID) AS Guest ,SdReservations.DateArrival,SdReservations.DateDepart,SdReservations.Adults,SdReservations.Child1,SdReservations.Child2,SdReservations.Child3,SdReservations.RateNameID,(SELECT " + BelraBex.SdlCache.GetSharedTableName("SdAccounts") + ".Name FROM " + BelraBex.SdlCache.GetSharedTableName("SdAccounts") + " (NOLOCK) WHERE " + BelraBex.SdlCache.GetSharedTableName("SdAccounts") + ".AccountID=SdReservations.Other_AccountID) AS BookedBy ,(SELECT " + BelraBex.SdlCache.GetSharedTableName("SdAccounts") + ".Name FROM " + BelraBex.SdlCache.GetSharedTableName("SdAccounts") + " (NOLOCK) WHERE " + BelraBex.SdlCache.GetSharedTableName("SdAccounts") + ".AccountID=SdReservations.Agent_AccountID) AS PayResp ,(SELECT (SdUsers.Lastname + ' ' + SdUsers.Firstname) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.Cancel_UserID) AS UserName,SdReservations.CancelReason FROM SdReservations (NOLOCK)  LEFT OUTER JOIN SdlProducts (NOLOCK) ON SdReservations.ProductID = SdlProducts.ProductID WHERE  SdReservations.IsActive= " + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + " AND SdReservations.VenueID= " + BelraBex.SdlCache.ActiveVenue.VenueID.ToString();
+            // An employee ID of zero or less means no employee filter. A positive ID matches the
+            // user who cancelled the reservation, not the user who created it.
+            if (pEmployeeID > 0)
+            {
+                command = command + " AND SdReservations.Cancel_UserID = " + pEmployeeID.ToString();
+            }
+            // Quote is the only status left out here. Every other reservation status still
+            // appears, as long as it is inactive and cancelled in range.
+            command = command + " AND SdReservations.CancelDate >= @Date1 AND SdReservations.CancelDate <= @Date2  AND SdReservations.ReservationStatusID<>" + ((int)BelraBex.SdlGlobals.ReservationStatusTypes.Quote).ToString() + " ";
+            // Rows are sorted by arrival date first. Within the same arrival date, they follow the
+            // product display sequence.
+            command = command + " Order By SdReservations.DateArrival,SdlProducts.DispSequence";
+            try
+            {
+                List<BelraBex.Structs.DBParam> lSqlParams = new List<BelraBex.Structs.DBParam>();
+                BelraBex.Report.Row lReport;
+                BelraBex.Structs.DBParam lNewItem = new BelraBex.Structs.DBParam();
+                lNewItem.Name = "@Date1";
+                lNewItem.DBType = System.Data.DbType.DateTime;
+                // Both bounds are truncated to midnight. For example, a period of 1 to 3 March
+                // sends 00:00 on 1 March and 00:00 on 3 March.
+                lNewItem.Value = pStartdate.Date;
+                lSqlParams.Add(lNewItem);
+                lNewItem = new BelraBex.Structs.DBParam();
+                lNewItem.Name = "@Date2";
+                lNewItem.DBType = System.Data.DbType.DateTime;
+                lNewItem.Value = pEndDate.Date;
+                lSqlParams.Add(lNewItem);
+                // A null table adds no rows. Any exception stops processing and is logged, and the
+                // rows built before it are still returned.
+                System.Data.DataTable dataTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(command, lSqlParams));
+                if (dataTable != null)
+                {
+                    foreach (System.Data.DataRow row in dataTable.Rows)
+                    {
+                        lReport = mBuilder.NewRow();
+                        // Cell indexes follow the SELECT list order. ProductID at index 1 is used
+                        // twice, once for the product name and once for its description.
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetId(row[0]).ToString()));
+                        lReport.Cells.Add(mBuilder.NewCell(BelraBex.SdhProducts.GetProductName(SBase.Utils.SQLObjectGetId(row[1]))));
+                        lReport.Cells.Add(mBuilder.NewCell(BelraBex.SdhProducts.GetProductDescription(SBase.Utils.SQLObjectGetId(row[1]))));
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(row[2]).Trim()));
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetDateTime(row[3]).ToString("dd/MM/yyyy")));
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetDateTime(row[4]).ToString("dd/MM/yyyy")));
+                        lReport.Cells.Add(mBuilder.NewCell(Convert.ToInt32(row[5]).ToString()));
+                        // Children is the total of the three child columns. For example, Child1=1,
+                        // Child2=0 and Child3=2 shows as 3.
+                        lReport.Cells.Add(mBuilder.NewCell((Convert.ToInt32(row[6]) + Convert.ToInt16(row[7]) + Convert.ToInt16(row[8])).ToString()));
+                        lReport.Cells.Add(mBuilder.NewCell(getRateName(SBase.Utils.SQLObjectGetId(row[9]))));
+                        // An empty booker or payer name falls back to "Guest". That covers a NULL
+                        // from the subquery when no account is linked.
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(row[10]) == "" ? "Guest" : SBase.Utils.SQLObjectGetString(row[10]).Trim()));
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(row[11]) == "" ? "Guest" : SBase.Utils.SQLObjectGetString(row[11]).Trim()));
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(row[12]).Trim()));
+                        lReport.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(row[13]).Trim()));
+                        lReports.Add(lReport);
+                    }
+                }
+            }
+            catch (Exception expt)
+            {
+                SBase.Utils.WriteLog(expt, SBase.Utils.LogType.FatalError);
+            }
+            return lReports;
+        }
+    }
+}
