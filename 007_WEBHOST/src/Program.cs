@@ -1,7 +1,6 @@
 using System;
 using SBase;
 using DatabaseHandlers;
-using ShInterface;
 using System.Net.Http;
 using System.Web.Http.SelfHost;
 using System.Web.Http;

@@ -1,0 +1,53 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using DatabaseHandlers;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartWithoutUrlSaysSo()
+        {
+            var process = WebHostProcess.Start("");
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Equal("No startup url received !", output.Trim());
+        }
+
+        [Fact]
+        public void StartWithUrlServesUntilInputEnds()
+        {
+            var host = new WebHostProcess("http://127.0.0.1:18091");
+            Assert.Equal("Web Server running on http://127.0.0.1:18091/SemperServer/WEB/", host.FirstLine);
+            var response = WebHostProcess.Http.GetAsync(host.Url + "/SemperServer/WEB/NoSuchAction").Result;
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+            host.Dispose();
+            Assert.True(host.Process.HasExited);
+            Assert.ThrowsAny<Exception>(() => WebHostProcess.Http.GetAsync(host.Url + "/SemperServer/WEB/NoSuchAction").Result);
+        }
+
+        [Fact]
+        public void ConnectionStringComesFromConfigWithVenueCatalog()
+        {
+            int venue = DatabaseHandler.VenueID;
+            try
+            {
+                DatabaseHandler.VenueID = 0;
+                Assert.Contains("Initial Catalog=Lordalia0101b", DatabaseHandler.ConnectionString);
+                Assert.Contains("Data Source=127.0.0.1,1433", DatabaseHandler.ConnectionString);
+                DatabaseHandler.VenueID = 12;
+                string venueString = DatabaseHandler.ConnectionString;
+                Assert.Contains("Initial Catalog=Lordalia12", venueString);
+                Assert.DoesNotContain("Lordalia0101b", venueString);
+                Assert.Contains("User ID=sa", venueString);
+            }
+            finally
+            {
+                DatabaseHandler.VenueID = venue;
+            }
+        }
+    }
+}
