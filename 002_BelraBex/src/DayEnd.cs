@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Data.OleDb;
 using SBase;
-using SBaseClass;
 using System.Windows.Forms;
 using System.Drawing.Printing;
 using Newtonsoft.Json;

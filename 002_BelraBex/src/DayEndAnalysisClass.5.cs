@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using SBase;
-using Structs = SBase.AccountingStructs;
-using Enums = SBase.AccountingEnums;
+using Structs = BelraBex.Structs;
+using Enums = BelraBex.Enums;
 
 namespace BelraBex
 {

@@ -1,14 +1,4 @@
-using CDTDatabase;
-using CDTDatabase.BaseClasses;
-using CDTDatabase.DataClasses.Enums;
-using CDTDatabase.DataClasses.Structs;
-using CDTDatabase.DataEntryHelpers;
-using CDTDatabase.SettingClasses;
-using MoneyHandlers;
 using SBase;
-using SharedEventArgs;
-using SharedEventHandlers;
-using SharedResourceClasses;
 using System;
 using System.Windows.Forms;
 

@@ -25,7 +25,7 @@ namespace BelraBex
                 DayEndAnalysisClass.TagStruct TagStr = pItem.Tag;
                 List<int> ProccesedInvoices = new List<int>();      // List of invoice ids that have been processed already to ensure no duplicates are added
                 List<int> ProcessedTransactionIds = null;               // Transactions Ids that have been processed already to avoid duplication
-                GarletorVenueInfo venue = null;
+                SdlVenueInfo venue = null;
 
                 double TaxPerc = 0.00;
                 try

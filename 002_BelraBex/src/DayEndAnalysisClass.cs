@@ -1,9 +1,6 @@
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SBase;
-using SDayEndFunctions;
-using SDayEndFunctions.Functions;
-using SPMS;
 
 namespace BelraBex
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SBase;
-using Zapper;
 
 namespace BelraBex
    {

@@ -1,12 +1,11 @@
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SBase;
-using GarletorClasses;
 using System;
 
 namespace BelraBex
 {
-    public partial class GarletorVenueInfo
+    public partial class SdlVenueInfo
     {
         /// <summary>
         /// Writes this venue to SdVenues: an INSERT when isNew is true, otherwise an UPDATE keyed

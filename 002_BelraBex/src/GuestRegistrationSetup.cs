@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SBase;
-using SBaseClass;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using BelraBex;
@@ -12,7 +11,7 @@ namespace BelraBex
     public class GuestRegistrationSetup
     {
         public SPMS2CRS.GuestRegistrationSetup RegistrationSetupInfo;
-        private GarletorVenueInfo mActiveVenue;
+        private SdlVenueInfo mActiveVenue;
 
         public GuestRegistrationSetup()
         {

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using Newtonsoft.Json;
 using System.Resources;
-using Base;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
-using Shadows;
+using Shadows = BelraBex;
 
 namespace BelraBex
 {
@@ -1025,11 +1025,11 @@ namespace BelraBex
     {
       get
       {
-        return this.mSemper_eGuestText;
+        return this.mLordalia_eGuestText;
       }
       set
       {
-        mSemper_eGuestText = value;
+        mLordalia_eGuestText = value;
       }
     }
 
@@ -1542,7 +1542,7 @@ namespace BelraBex
       this.mFixCommission = true;
       this.mGOAText = string.Empty;
       this.mGOSMsgCellNo = string.Empty;
-      this.mSemper_eGuestText = string.Empty;
+      this.mLordalia_eGuestText = string.Empty;
       this.mReportServers = "";
       this.mDefaultCMSCalenderView = 1;
       this.mWordProformaTemplate = 1;

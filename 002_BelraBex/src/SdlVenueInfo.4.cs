@@ -5,15 +5,13 @@ using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
-using SdhDatabaseLayer;
 using SBase;
 using System.Drawing;
 using System.Web;
 using Newtonsoft.Json;
-using TCPClient;
 using SHDClasses;
 using Newtonsoft.Json.Serialization;
-using static Enums;
+using BelraBex.Enums;
 
 namespace BelraBex
 {
@@ -298,7 +296,7 @@ namespace BelraBex
             mFixCommission = true;
             mGOAText = string.Empty;
             mGOSMsgCellNo = string.Empty;
-            mSemper_eGuestText = string.Empty;
+            mLordalia_eGuestText = string.Empty;
             mReportServers = "";
             mDefaultCMSCalenderView = 1;
             mWordProformaTemplate = 1;

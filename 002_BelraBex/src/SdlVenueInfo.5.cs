@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using System.Net;
 using System.Net.Mail;
 using DatabaseHandlers.DatabaseInterface;
-using SdlCache;
+using static BelraBex.SdlCache;
 using BelraBex.Enums;
 using SBase;
 using Newtonsoft.Json;

@@ -7,7 +7,6 @@ using System.Text;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SBase;
-using System.Management;
 
 namespace BelraBex
 {

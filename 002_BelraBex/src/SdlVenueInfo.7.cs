@@ -4,38 +4,8 @@
 
 namespace BelraBex
 {
-    public class SdlVenueInfo
+    public partial class SdlVenueInfo
     {
-        private bool mIsTrail;
-        private bool mHasSupport1;
-        private int mVenueID;
-        private string mExpiryValue;
-		private bool mDisallowUpgrade;
-
-        public bool IsTrail
-        {
-            get { return mIsTrail; }
-            set { mIsTrail = value; }
-        }
-
-        public int VenueID
-        {
-            get { return mVenueID; }
-            set { mVenueID = value; }
-        }
-
-        public string Name { get; set; }
-
-        public string CMSTimeArrive { get; set; }
-        public string CMSTimeDepart { get; set; }
-        public string TimeArrive { get; set; }
-        public string TimeDepart { get; set; }
-
-		public bool DisallowUpgrade
-		{
-			get { return mDisallowUpgrade; }
-			set { mDisallowUpgrade = value; }
-		}
 
         /// <summary>
         /// Saves the expiry value, trial and support flags of the venue

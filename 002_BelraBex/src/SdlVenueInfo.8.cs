@@ -11,7 +11,7 @@ namespace BelraBex
 	/// Instance methods filter by the VenueID property, which stays 0 until it is set. Static
 	/// methods use SdlCache.ActiveVenue instead.
 	/// </summary>
-	public class SdlVenueInfo
+	public partial class SdlVenueInfo
 	{
 
         /// <summary>
@@ -130,16 +130,6 @@ namespace BelraBex
             public string Child3Text;
         }
 
-        public string VenueType { get; set; }
-        public string CRSAddress { get; set; }
-
-        public int VenueID { get; set; }
-        public string Name { get; set; }
-        public string Child1Text { get; set; }
-        public string Child2Text { get; set; }
-        public string Child3Text { get; set; }
-        public bool PromptReason { get; set; }
-        public int CurrencyNumber { get; set; }
 
         /// <summary>
         /// Lists free rooms for the window, one entry per run of rows sharing a ProductID, ordered
