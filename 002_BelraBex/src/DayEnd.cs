@@ -252,7 +252,7 @@ namespace BelraBex
 
         public enum AccountingSummaryDepositsReportType
         {
-            Applied, OnHand, OnHandAll
+            Applied, OnHand, OnHandAll, Historically
         }
         public struct DebtorLedgerPrintReportSubItemsModel
         {

@@ -1,5 +1,7 @@
 using SBase;
 using System;
+using BelraBex.Structs;
+using BelraBex.Enums;
 using System.Windows.Forms;
 
 namespace BelraBex

@@ -8,7 +8,7 @@ using SBase;
 
 namespace BelraBex
 {
-    public partial class GarletorAccountingExports
+    public partial class SdlAccountingExports
     {
         /// <summary>
         /// Builds the close-and-post export for one accounting export ID. It returns the

@@ -1,6 +1,5 @@
 using BaseClasses;
-using BaseClasses.Core;
-using BaseClasses.Protected;
+using Attribute = BaseClasses.Attribute;
 using SBase;
 using System;
 using System.Collections.Generic;

@@ -6,6 +6,8 @@ using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using Newtonsoft.Json.Linq;
 using SBase;
+using BelraBex.Enums;
+using ExpenseTypeEnum = BelraBex.SdlExpenseType.ExpenseTypeEnum;
 
 namespace BelraBex
 {

@@ -1,6 +1,4 @@
 using BaseClasses;
-using BaseClasses.AllStructs;
-using BaseClasses.Protected;
 using System;
 using System.Collections.Generic;
 using System.Linq;

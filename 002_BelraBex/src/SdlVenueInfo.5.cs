@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using System.Net;
 using System.Net.Mail;
 using DatabaseHandlers.DatabaseInterface;
-using static BelraBex.SdlCache;
+using DatabaseHandlers;
 using BelraBex.Enums;
 using SBase;
 using Newtonsoft.Json;
@@ -1086,7 +1086,7 @@ namespace BelraBex
                             mCheckInEmailSMSBody = dbDReader.IsDBNull(465) ? "" : db.SQLGetString(dbDReader, 465);
 
                             mCurrencyNumber = !dbDReader.IsDBNull(466) ? dbDReader.GetInt32(466) : 710;
-                            mCurrencySymbol = CurrencyCodes.GetSymbol(mCurrencyNumber);
+                            mCurrencySymbol = SdlCache.CurrencyCodes.GetSymbol(mCurrencyNumber);
 
                             mForeignCurrencyID = db.SQLGetId(dbDReader, 467);
 
@@ -1101,6 +1101,8 @@ namespace BelraBex
                         }
                     }
 
+                    if (mConfInvoiceSetup == null)
+                        mConfInvoiceSetup = new ConfInvoiceSetupClass();
                     mConfInvoiceSetup.Load();
 
                     if (ShareContactDatabase())

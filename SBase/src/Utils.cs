@@ -1,5 +1,9 @@
 using System;
+using System.Data.SqlTypes;
 using System.IO;
+using System.Net.Sockets;
+using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
 
 namespace SBase
 {
@@ -9,10 +13,45 @@ namespace SBase
     public static partial class Utils
     {
         /// <summary>
+        /// The kind of a log entry, written in front of it. The callers spell some kinds in capitals
+        /// too; those spellings are the same kinds.
+        /// </summary>
+        public enum LogType
+        {
+            General,
+            Error,
+            ERROR = Error,
+            ErrorImportant,
+            Exception,
+            EXCEPTION = Exception,
+            Fatal,
+            SystemError,
+            DBError,
+            DataAccess,
+            Comms,
+            Reservations
+        }
+
+        /// <summary>
         /// Appends the exception, with its inner exceptions, to Logs/Lordalia-MMyyyy.log beside
         /// the executable. Logging never throws back into the caller.
         /// </summary>
         public static void WriteLog(Exception pException)
+        {
+            WriteLog(pException, LogType.Error);
+        }
+
+        public static void WriteLog(Exception pException, LogType pLogType)
+        {
+            string lText = "";
+            for (Exception ex = pException; ex != null; ex = ex.InnerException)
+            {
+                lText += ex.Message + Environment.NewLine + ex.StackTrace + Environment.NewLine;
+            }
+            WriteLog(lText.TrimEnd(), pLogType);
+        }
+
+        public static void WriteLog(string pMessage, LogType pLogType)
         {
             try
             {
@@ -20,16 +59,131 @@ namespace SBase
                 Directory.CreateDirectory(lLogDir);
                 using (StreamWriter writer = File.AppendText(Path.Combine(lLogDir, "Lordalia-" + DateTime.Now.ToString("MMyyyy") + ".log")))
                 {
-                    writer.WriteLine(DateTime.Now.ToString());
-                    for (Exception ex = pException; ex != null; ex = ex.InnerException)
-                    {
-                        writer.WriteLine(ex.Message);
-                        writer.WriteLine(ex.StackTrace);
-                    }
+                    writer.WriteLine(DateTime.Now.ToString() + " " + pLogType.ToString());
+                    writer.WriteLine(pMessage);
                 }
             }
             catch
             {
+            }
+        }
+
+        /// <summary>
+        /// An id as SQL text: the number, or NULL for an id below 1 (the "no id" value, -1, that
+        /// SQLGetId reads back from NULL).
+        /// </summary>
+        public static string SQLSetIdStr(int pID)
+        {
+            return pID <= 0 ? "NULL" : pID.ToString();
+        }
+
+        public static string SQLSetIDLongStr(long pID)
+        {
+            return pID <= 0 ? "NULL" : pID.ToString();
+        }
+
+        /// <summary>
+        /// A T-SQL Unicode literal N'...' with quotes doubled. With pAllowNull an empty or null
+        /// text gives NULL; without it, ''.
+        /// </summary>
+        public static string SQLString(string pValue, bool pAllowNull)
+        {
+            if (string.IsNullOrEmpty(pValue))
+            {
+                return pAllowNull ? "NULL" : "''";
+            }
+            return "N'" + pValue.Replace("'", "''") + "'";
+        }
+
+        /// <summary>
+        /// A parameter value for text: DBNull for an empty or null text when pAllowNull is set,
+        /// otherwise the text ("" for null).
+        /// </summary>
+        public static object SQLStringPar(string pValue, bool pAllowNull)
+        {
+            if (string.IsNullOrEmpty(pValue))
+            {
+                return pAllowNull ? (object)DBNull.Value : "";
+            }
+            return pValue;
+        }
+
+        /// <summary>
+        /// A parameter value for a date: DBNull for an unset date (at or before the SQL Server
+        /// minimum, which is what SQLGetDateTime reads back from NULL), otherwise the date.
+        /// </summary>
+        public static object SQLSetDateTimeParm(DateTime pValue)
+        {
+            if (pValue <= SqlDateTime.MinValue.Value)
+            {
+                return DBNull.Value;
+            }
+            return pValue;
+        }
+
+        /// <summary>
+        /// The number of rows of pTable that pWhere (a WHERE clause, or empty) selects.
+        /// </summary>
+        public static int CountRows(string pTable, string pWhere)
+        {
+            try
+            {
+                using (IDatabase db = DatabaseHandler.GetDatabaseHandler(""))
+                {
+                    db.CreateCommand("SELECT COUNT(*) FROM " + pTable + " " + pWhere);
+                    return Convert.ToInt32(db.ExecuteScalar());
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteLog(ex, LogType.DataAccess);
+                throw new Exception("Could not count the rows of " + pTable, ex);
+            }
+        }
+
+        /// <summary>
+        /// The name of the database this program is connected to.
+        /// </summary>
+        public static string DatabaseName()
+        {
+            using (IDatabase db = DatabaseHandler.GetDatabaseHandler(""))
+            {
+                return db.Database();
+            }
+        }
+
+        /// <summary>
+        /// True when a TCP connection to the host of pUrl (an address such as
+        /// "http://host:port/path", or "host:port") opens within three seconds. The port is the
+        /// address's own, or the scheme's default.
+        /// </summary>
+        public static bool CanConnectToHost(string pUrl)
+        {
+            if (string.IsNullOrEmpty(pUrl))
+            {
+                return false;
+            }
+            try
+            {
+                Uri lUri;
+                if (!Uri.TryCreate(pUrl, UriKind.Absolute, out lUri) || string.IsNullOrEmpty(lUri.Host))
+                {
+                    lUri = new Uri("tcp://" + pUrl);
+                }
+                using (TcpClient lClient = new TcpClient())
+                {
+                    IAsyncResult lResult = lClient.BeginConnect(lUri.Host, lUri.Port > 0 ? lUri.Port : 80, null, null);
+                    if (!lResult.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(3)))
+                    {
+                        return false;
+                    }
+                    lClient.EndConnect(lResult);
+                    return lClient.Connected;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
     }
