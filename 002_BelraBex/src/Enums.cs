@@ -62,11 +62,14 @@ namespace BelraBex.Enums
     }
 
     /// <summary>
-    /// SdlProductTypes.ProductTypeType; rooms (accommodation) are 0.
+    /// SdlProductTypes.ProductTypeType; rooms (accommodation) are 0, other sales (extras) 1,
+    /// conference rooms 2.
     /// </summary>
     public enum ProductTypeType
     {
-        Room = 0
+        Room = 0,
+        Extras = 1,
+        Conference = 2
     }
 
     /// <summary>
@@ -89,12 +92,18 @@ namespace BelraBex.Enums
     }
 
     /// <summary>
-    /// SdReservations.ReservationStatusID values.
+    /// SdReservations.ReservationStatusID values. The reports leave out Cancelled (5), which is
+    /// also where quotes sit.
     /// </summary>
     public enum ResStatus
     {
+        Provisional = 0,
+        Confirmed = 1,
         InHouse = 2,
-        Occupied = 4
+        CheckedOut = 3,
+        Occupied = 4,
+        ActiveOut = Occupied,
+        Cancelled = 5
     }
 
     public enum ActivityCategory

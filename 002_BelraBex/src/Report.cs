@@ -137,7 +137,10 @@ namespace BelraBex
             None = -1,
             Reservation = 0,
             Account = 1,
-            Contact = 2
+            Contact = 2,
+            // The other spellings of "no entity" that the reports use.
+            none = None, NONE = None, Unknown = None, unknown = None, NotAssigned = None, NotApplicable = None,
+            AuditLog = None, Other = None, Text = None, EntityTypeEnum_None = None, Default = None
         }
 
         public struct Row
@@ -169,7 +172,16 @@ namespace BelraBex
         {
             left = 0,
             center = 1,
-            right = 2
+            right = 2,
+            // The other spellings that the reports use; a column or cell stores "left", "center" or "right".
+            Left = left, LeftAlign = left, taLeft = left, Default = left,
+            Center = center, CENTER = center,
+            Right = right, RIGHT = right, HorizontalAlignment_Right = right
+        }
+
+        private static string alignmentText(HorizontalAlignment pAlignment)
+        {
+            return pAlignment == HorizontalAlignment.right ? "right" : pAlignment == HorizontalAlignment.center ? "center" : "left";
         }
 
         public Report.Section NewSection()
@@ -190,7 +202,7 @@ namespace BelraBex
                 {
                     Bold = pBold,
                     Underline = pUnderline,
-                    Alignment = pAlignment.ToString(),
+                    Alignment = alignmentText(pAlignment),
                     FontColor = pFontColor ?? "",
                     BackColor = pBackColor ?? "",
                     FontSize = pFontSize,
@@ -198,6 +210,24 @@ namespace BelraBex
                     Width = pWidth
                 }
             };
+        }
+
+        public Report.Column NewColumn(string pText, HorizontalAlignment pAlignment)
+        {
+            return NewColumn(pText, true, false, "", "", 0, 0, 0, pAlignment);
+        }
+
+        public Report.Column NewColumn(string pText, bool pBold, bool pUnderline, HorizontalAlignment pAlignment)
+        {
+            return NewColumn(pText, pBold, pUnderline, "", "", 0, 0, 0, pAlignment);
+        }
+
+        /// <summary>
+        /// A row without an entity; a subtotal row is bold.
+        /// </summary>
+        public Report.Row NewRow(bool isSubTotal)
+        {
+            return NewRow(-1, Report.EntityTypeEnum.None, isSubTotal);
         }
 
         public Report.Row NewRow(int pTag = -1, Report.EntityTypeEnum pEntityEnum = Report.EntityTypeEnum.None, bool pBold = false, bool pUnderline = false, string pFontColor = "", string pBackColor = "", int pFontSize = 0, int pHeight = 0)
@@ -220,6 +250,16 @@ namespace BelraBex
             };
         }
 
+        public Report.Cell NewCell()
+        {
+            return NewCell("");
+        }
+
+        public Report.Cell NewCell(string pText, HorizontalAlignment pAlignment)
+        {
+            return NewCell(pText, -1, Report.EntityTypeEnum.None, false, false, "", "", 0, pAlignment);
+        }
+
         public Report.Cell NewCell(string pText, int pTag = -1, Report.EntityTypeEnum pEntityEnum = Report.EntityTypeEnum.None, bool pBold = false, bool pUnderline = false, string pFontColor = "", string pBackColor = "", int pFontSize = 0, HorizontalAlignment pAlignment = HorizontalAlignment.left)
         {
             return new Report.Cell 
@@ -231,7 +271,7 @@ namespace BelraBex
                 {
                     Bold = pBold,
                     Underline = pUnderline,
-                    Alignment = pAlignment.ToString(),
+                    Alignment = alignmentText(pAlignment),
                     FontColor = pFontColor ?? "",
                     BackColor = pBackColor ?? "",
                     FontSize = pFontSize

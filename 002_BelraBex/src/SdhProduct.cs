@@ -16,6 +16,7 @@ namespace BelraBex
         public int ProductID { get; set; }
         public int ProductTypeID { get; set; }
         public string Name { get; set; }
+        public string Description { get; set; }
         public bool IsActive { get; set; }
         public bool StockItem { get; set; }
         public bool CanBePurchased { get; set; }
@@ -27,7 +28,7 @@ namespace BelraBex
         {
             return SdlCache.LoadList("SELECT P.ProductID,P.ProductTypeID,P.Name,P.IsActive,P.StockItem,P.CanBePurchased,P.NeverSold," +
                 "CASE WHEN EXISTS (SELECT 1 FROM SdTransactions T WHERE T.ProductID=P.ProductID) THEN 1 ELSE 0 END," +
-                "CASE WHEN EXISTS (SELECT 1 FROM SdGoodsReceivedDetails G WHERE G.ProductID=P.ProductID) THEN 1 ELSE 0 END " +
+                "CASE WHEN EXISTS (SELECT 1 FROM SdGoodsReceivedDetails G WHERE G.ProductID=P.ProductID) THEN 1 ELSE 0 END,P.Description " +
                 "FROM SdlProducts P ORDER BY P.DispSequence,P.Name",
                 (db, r) => new SdhProduct
                 {
@@ -39,7 +40,8 @@ namespace BelraBex
                     CanBePurchased = db.SQLGetBoolean(r, 5),
                     NeverSold = db.SQLGetBoolean(r, 6),
                     TransExist = Convert.ToInt32(r.GetValue(7)) == 1,
-                    Purchased = Convert.ToInt32(r.GetValue(8)) == 1
+                    Purchased = Convert.ToInt32(r.GetValue(8)) == 1,
+                    Description = db.SQLGetString(r, 9)
                 });
         }
 
@@ -71,6 +73,21 @@ namespace BelraBex
     /// </summary>
     public class SdhProducts
     {
+        /// <summary>
+        /// The product's name, or "" for a product not in SdlCache.Products.
+        /// </summary>
+        public static string GetProductName(int pProductID)
+        {
+            SdhProduct lProduct = SdlCache.Products.Find(p => p.ProductID == pProductID);
+            return lProduct == null ? "" : lProduct.Name;
+        }
+
+        public static string GetProductDescription(int pProductID)
+        {
+            SdhProduct lProduct = SdlCache.Products.Find(p => p.ProductID == pProductID);
+            return lProduct == null ? "" : lProduct.Description;
+        }
+
         public static string GetProductTypeName(int pProductID)
         {
             SdhProductType lType = getProductType(pProductID);

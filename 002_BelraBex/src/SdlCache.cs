@@ -16,7 +16,7 @@ namespace BelraBex
     /// The venue served and the lookup lists that the business classes share. Each is read from
     /// the database on first use and kept until ResetAll; access is serialised by one lock.
     /// </summary>
-    public class SdlCache
+    public partial class SdlCache
     {
         /// <summary>
         /// SdVenues.AccountingSystemType values.
@@ -134,6 +134,9 @@ namespace BelraBex
                 mExpenseTypes = null;
                 mUsers = null;
                 mDefaultTaxName = null;
+                mMealCategories = null;
+                mReservationReasons = null;
+                mReservationStatuses = null;
             }
         }
 

@@ -10,7 +10,10 @@ namespace BelraBex
     public class SdlExpenseType
     {
         /// <summary>
-        /// The expense types the program books itself; their rows are seeded with these IDs.
+        /// The expense types the program books itself or that the reservation reports treat
+        /// apart; their rows are seeded with these IDs. The reservation reports keep Levy (1) and
+        /// the four types 2 to 5 out of their expenses: they sum Levy alone (shown as commission)
+        /// and the four together (shown as refunds); Discount (7) has a column of its own.
         /// </summary>
         public enum ExpenseTypeEnum
         {
@@ -18,8 +21,22 @@ namespace BelraBex
             BankCharges = 17,
             ExchangeLoss = 18,
             ExchangeGain = 19,
-            InvRounding = 6
+            InvRounding = 6,
+            Levy = 1,
+            Deposit = 2,
+            PaymentAdjustment = 3,
+            DepositAdjustment = 4,
+            OutstandingAllocationAdjustment = 5,
+            Discount = 7
         }
+
+        // The names ReservationByRate gives these types.
+        public const ExpenseTypeEnum ExTypeRefund = ExpenseTypeEnum.Levy;
+        public const ExpenseTypeEnum ExTypeCommission = ExpenseTypeEnum.Deposit;
+        public const ExpenseTypeEnum ExTypeTaxable = ExpenseTypeEnum.PaymentAdjustment;
+        public const ExpenseTypeEnum ExTypeGratuityTaxable = ExpenseTypeEnum.DepositAdjustment;
+        public const ExpenseTypeEnum ExTypeGratuityNonTaxable = ExpenseTypeEnum.OutstandingAllocationAdjustment;
+        public const ExpenseTypeEnum ExTypeDiscount = ExpenseTypeEnum.Discount;
 
         public int ExpenseTypeID { get; set; }
         public string Name { get; set; }

@@ -273,6 +273,35 @@ namespace BelraBex.Structs
 
     #endregion
 
+    #region Queries
+
+    /// <summary>
+    /// One parameter of a query: its name as the SQL text writes it ("@StartDate"), type and value.
+    /// </summary>
+    public struct DBParam
+    {
+        public string Name;
+        public System.Data.DbType DBType;
+        public object Value;
+    }
+
+    /// <summary>
+    /// A reservation with its guest and company balances (SdhReservation.GetOutstandingBalanceReportData).
+    /// </summary>
+    public struct OutstandingBalanceReportData
+    {
+        public int ReservationID;
+        public string ProductName;
+        public DateTime DateArrival;
+        public DateTime DateDepart;
+        public string GuestName;
+        public string Company;
+        public decimal BalanceGuest;
+        public decimal BalanceCompany;
+    }
+
+    #endregion
+
     #region Venue and POS
 
     public struct VenueDepositDetails

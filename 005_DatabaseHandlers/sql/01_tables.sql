@@ -133,7 +133,8 @@ CREATE TABLE dbo.SdlProducts (
 	SubCategoryID int,
 	CanBePurchased bit,
 	NeverSold bit,
-	ProductStatusID int
+	ProductStatusID int,
+	Price decimal(18,4)
 )
 GO
 CREATE TABLE dbo.SdAccounts (
@@ -669,7 +670,8 @@ CREATE TABLE dbo.SdlMarketCategories (
 GO
 CREATE TABLE dbo.SdlReservationStatuses (
 	ReservationStatusID int NOT NULL PRIMARY KEY,
-	Description nvarchar(255)
+	Description nvarchar(255),
+	IsActive bit
 )
 GO
 CREATE TABLE dbo.SsOpenReservations (
@@ -1047,5 +1049,33 @@ GO
 CREATE TABLE dbo.SdSuppliers (
 	SupplierID int NOT NULL PRIMARY KEY,
 	Name nvarchar(255)
+)
+GO
+CREATE TABLE dbo.SdPosTerminalCategories (
+	POSTerminalID int NOT NULL,
+	CategoryID int NOT NULL,
+	PRIMARY KEY (POSTerminalID, CategoryID)
+)
+GO
+CREATE TABLE dbo.SdlSubCategories (
+	SubCategoryID int NOT NULL PRIMARY KEY,
+	CategoryID int,
+	Name nvarchar(255),
+	IsActive bit,
+	DispSequence int
+)
+GO
+CREATE TABLE dbo.SdlProductModifiers (
+	ModifierID int NOT NULL PRIMARY KEY,
+	ProductID int,
+	Name nvarchar(255),
+	Price decimal(18,4),
+	IsActive bit
+)
+GO
+CREATE TABLE dbo.SdlMealCategories (
+	MealCategoryID int NOT NULL PRIMARY KEY,
+	Description nvarchar(255),
+	IsActive bit
 )
 GO

@@ -15,7 +15,7 @@ using Newtonsoft.Json;
 namespace WEBHOST
 {
   [Attributes.ReloadCacheActionFilter]
-  public class WEBController : ApiController
+  public partial class WEBController : ApiController
   {
 
     #region Reports
@@ -334,6 +334,384 @@ namespace WEBHOST
         throw new Exception(_err.Message, _err.InnerException);
       }
     }
+
+    [HttpGet]
+    public object GenerateBookingsAndCancellationsReport(DateTime pStartDate, DateTime pEndDate, Boolean pFilter)
+    {
+      try
+      {
+        BookingsAndCancellations mBookingsAndCancellations = new BookingsAndCancellations();
+        return mBookingsAndCancellations.BookingsAndCancellationsReport(pStartDate, pEndDate, pFilter);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateActiveCompanyInvoicesReport(DateTime pStartDate, DateTime pEndDate, Boolean pByEffective)
+    {
+      try
+      {
+        TorteBex.Companies.ActiveCompanyInvoices mActiveCompanyInvoices = new TorteBex.Companies.ActiveCompanyInvoices();
+        return mActiveCompanyInvoices.Generate(pStartDate, pEndDate, pByEffective);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateArrivalsDeparturesCustomReport(DateTime pStartDate, DateTime pEndDate, Boolean pResStatus, Boolean pArrivals, Boolean pDepartures)
+    {
+      try
+      {
+        ArrivalsDeparturesCustom mArrivalsDeparturesCustom = new ArrivalsDeparturesCustom();
+        return mArrivalsDeparturesCustom.ArrivalsDeparturesCustomReport(pStartDate, pEndDate, pResStatus, pArrivals, pDepartures);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateCateringForecastReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        CateringForecast mCateringForecast = new CateringForecast();
+        return mCateringForecast.CateringForecastReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateGroupPaxListReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        GroupPaxList mGroupPaxList = new GroupPaxList();
+        return mGroupPaxList.GroupPaxListReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateGuestOnlineCommentsReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        GuestOnlineComments mGuestOnlineComments = new GuestOnlineComments();
+        return mGuestOnlineComments.GuestOnlineCommentsReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateMealPlanReport(DateTime pStartDate, DateTime pEndDate, Boolean pDetailed)
+    {
+      try
+      {
+        MealPlan mMealPlan = new MealPlan();
+        return mMealPlan.MealPlanReport(pStartDate, pEndDate, pDetailed);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateQuoteEmailsReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        QuoteEmails mQuoteEmails = new QuoteEmails();
+        return mQuoteEmails.QuoteEmailsReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateQuotesReport(DateTime pStartDate, DateTime pEndDate, Boolean pInactive)
+    {
+      try
+      {
+        Quotes mQuotes = new Quotes();
+        return mQuotes.QuotesReport(pStartDate, pEndDate, pInactive);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateSMSReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        SMS mSMS = new SMS();
+        return mSMS.QuotesReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateUserTrackingNewReservationsReport(DateTime pStartDate, DateTime pEndDate, int pEmployeeID)
+    {
+      try
+      {
+        UserTrackingNewReservations mUserTracking = new UserTrackingNewReservations();
+        return mUserTracking.UserTrackingNewReservationsReport(pStartDate, pEndDate, pEmployeeID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateUserTrackingCancelledReservationsReport(DateTime pStartDate, DateTime pEndDate, int pEmployeeID)
+    {
+      try
+      {
+        UserTrackingCancelledReservations mUserTracking = new UserTrackingCancelledReservations();
+        return mUserTracking.UserTrackingCancelledReservationsReport(pStartDate, pEndDate, pEmployeeID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateUserTrackingNewTransactionsReport(DateTime pStartDate, DateTime pEndDate, int pEmployeeID)
+    {
+      try
+      {
+        UserTrackingNewTransactions mUserTracking = new UserTrackingNewTransactions();
+        return mUserTracking.UserTrackingNewTransactionsReport(pStartDate, pEndDate, pEmployeeID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateUserTrackingReversedTransactionsReport(DateTime pStartDate, DateTime pEndDate, int pEmployeeID)
+    {
+      try
+      {
+        UserTrackingReversedTransactions mUserTracking = new UserTrackingReversedTransactions();
+        return mUserTracking.UserTrackingReversedTransactionsReport(pStartDate, pEndDate, pEmployeeID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateActiveReservationsReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        ActiveReservations mActiveReservations = new ActiveReservations();
+        return mActiveReservations.ActiveReservationsReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateAllOutstandingBalancesReport(int pReservationStatus)
+    {
+      try
+      {
+        AllOutstandingBalances mAllOutstandingBalances = new AllOutstandingBalances();
+        return mAllOutstandingBalances.AllOutstandingBalancesReport(pReservationStatus);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateCancelledPercentageReservationsReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        CancelledPercentageReservations mCancelledPercentage = new CancelledPercentageReservations();
+        return mCancelledPercentage.CancelledPercentageReservationsReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateCancelledReservationsReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        CancelledReservations mCancelledReservations = new CancelledReservations();
+        return mCancelledReservations.CancelledReservationsReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateCRSTransactionsReport(DateTime pStartDate, DateTime pEndDate, Boolean mPayments, Boolean mExtras)
+    {
+      try
+      {
+        CRSTransactions mCRSTransactions = new CRSTransactions();
+        return mCRSTransactions.CRSTransactionsReport(pStartDate, pEndDate, mPayments, mExtras);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateHistoryAndForecastReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        HistoryAndForecast mHistoryAndForecast = new HistoryAndForecast();
+        return mHistoryAndForecast.HistoryAndForecastReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateInHouseGuestBalanceReport()
+    {
+      try
+      {
+        InHouseGuestBalance mInHouseGuestBalance = new InHouseGuestBalance();
+        return mInHouseGuestBalance.InHouseGuestBalanceReport();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateNewlyCreatedReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        NewlyCreated mNewlyCreated = new NewlyCreated();
+        return mNewlyCreated.NewlyCreatedReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateNoShowsReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        NoShows mNoShows = new NoShows();
+        return mNoShows.NoShowsReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateOutstandingBalancesReport(DateTime pStartDate, DateTime pEndDate, int pReservationStatus)
+    {
+      try
+      {
+        OutstandingBalances mOutstandingBalances = new OutstandingBalances();
+        return mOutstandingBalances.OutstandingBalancesReport(pStartDate, pEndDate, pReservationStatus);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateReservationContactReport(DateTime pStartDate, DateTime pEndDate)
+    {
+      try
+      {
+        ReservationContact mReservationContact = new ReservationContact();
+        return mReservationContact.ReservationContactReport(pStartDate, pEndDate);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public object GenerateReservationByStatusReport(DateTime pStartDate, DateTime pEndDate, int pReservationStatus, ResStatusStruct pResStatusStruct)
+    {
+      try
+      {
+        ReservationByStatus mResByStatus = new ReservationByStatus();
+        return mResByStatus.ReservationByStatusReport(pStartDate, pEndDate, pReservationStatus, pResStatusStruct);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public object GenerateReservationsRevenueReport(DateTime pStartDate, DateTime pEndDate, int pProductTypeID)
+    {
+      try
+      {
+        ReservationsRevenue mReservationsRevenue = new ReservationsRevenue();
+        return mReservationsRevenue.ReservationsRevenueReport(pStartDate, pEndDate, pProductTypeID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
     #endregion
 
 
@@ -437,6 +815,318 @@ namespace WEBHOST
     {
       pJSon = pJSon.Replace(@"[null]", @"[]");
       return new System.Web.Script.Serialization.JavaScriptSerializer() { MaxJsonLength = 50000000 }.Deserialize<T>(pJSon);
+    }
+    #endregion
+
+    #region Reservation soft-locks, documents, bookmarks, guest registration, online ordering areas, ESD
+    [HttpPost]
+    public bool ReservationExist(SdhReservation pRes, int pUserID, bool pResetToActive, int pActiveUserID)
+    {
+      try
+      {
+        return GarletorOpenReservations.ReservationExist(pRes, pUserID, pResetToActive, pActiveUserID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public int GetUserID(int pResID, int pGroupResID, int pActiveUserID)
+    {
+      try
+      {
+        return GarletorOpenReservations.GetUserID(pResID, pGroupResID, pActiveUserID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public bool MayRightClickOnOpenRes(int pResID, int pGroupResID)
+    {
+      try
+      {
+        return GarletorOpenReservations.MayRightClickOnOpenRes(pResID, pGroupResID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool RemoveReservation(int pResID, int pUserID)
+    {
+      try
+      {
+        GarletorOpenReservations.RemoveReservation(pResID, pUserID);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool RemoveUserReservations(int pActiveUserID)
+    {
+      try
+      {
+        GarletorOpenReservations.RemoveUserReservations(pActiveUserID);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool RemoveAllReservations()
+    {
+      try
+      {
+        GarletorOpenReservations.RemoveAllReservations();
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool AddChangedRoom(int pReservationID, int pOldProductID, int pNewProductID)
+    {
+      try
+      {
+        return GarletorChangedRooms.AddChangedRoom(pReservationID, pOldProductID, pNewProductID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public ReservationDocuments LoadReservationDocuments(int pReservationID)
+    {
+      try
+      {
+        return new ReservationDocuments(pReservationID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SaveReservationDocuments(ReservationDocuments pReservationDocuments)
+    {
+      try
+      {
+        return pReservationDocuments.Save();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SetEGuestSent(int pReservationID)
+    {
+      try
+      {
+        ReservationDocuments.SetEGuestSent(pReservationID);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SetEGuestRecieved(int pReservationID)
+    {
+      try
+      {
+        ReservationDocuments.SetEGuestRecieved(pReservationID);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SetAutoCancelSent(int pReservationID)
+    {
+      try
+      {
+        ReservationDocuments.SetAutoCancelSent(pReservationID);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SetDepositInvoiceSent(int pReservationID)
+    {
+      try
+      {
+        ReservationDocuments.SetDepositInvoiceSent(pReservationID);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SetConfirmationSent(int pReservationID, Boolean pSent = true)
+    {
+      try
+      {
+        ReservationDocuments.SetConfirmationSent(pReservationID, pSent);
+        return true;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    // pObject: the HTML text, Enums.HTMLDocType, the SdhReservation, the SdhTransaction.sTransDispInfo lines, pAccID, pCntID, pInvoiceID
+    [HttpPost]
+    public string LoadHTMLDocWithVariables(object[] pObject)
+    {
+      try
+      {
+        return new BookmarkClass().DoBookmarks(pObject[0].ToString(), (BelraBex.Enums.HTMLDocType)Convert.ToInt32(pObject[1]),
+                                               JsonConvert.DeserializeObject<SdhReservation>(pObject[2].ToString()),
+                                               JsonConvert.DeserializeObject<List<SdhTransaction.sTransDispInfo>>(pObject[3].ToString()),
+                                               Convert.ToInt32(pObject[4]), Convert.ToInt32(pObject[5]), Convert.ToInt32(pObject[6]));
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    // pObject: the HTML text, Enums.HTMLDocType, the SdhReservation, the SdhTransaction.sTransDispInfo lines, pBalance, pUnAllocated, the SdhDebtor, pStartDate, pEndDate, SdhHTMLDoc.StatementType
+    [HttpPost]
+    public string DoStatementBookmarks(object[] pObject)
+    {
+      try
+      {
+        return new BookmarkClass().DoStatementBookmarks(pObject[0].ToString(), (BelraBex.Enums.HTMLDocType)Convert.ToInt32(pObject[1]),
+                                                        JsonConvert.DeserializeObject<SdhReservation>(pObject[2].ToString()),
+                                                        JsonConvert.DeserializeObject<List<SdhTransaction.sTransDispInfo>>(pObject[3].ToString()),
+                                                        Convert.ToDecimal(pObject[4]), Convert.ToDecimal(pObject[5]),
+                                                        JsonConvert.DeserializeObject<SdhDebtor>(pObject[6].ToString()),
+                                                        Convert.ToDateTime(pObject[7]), Convert.ToDateTime(pObject[8]), (SdhHTMLDoc.StatementType)Convert.ToInt32(pObject[9]));
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public SPMS2CRS.GuestRegistrationSetup LoadGuestRegistrationSetup()
+    {
+      try
+      {
+        return new GuestRegistrationSetup().RegistrationSetupInfo;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SaveSetupInfo(SPMS2CRS.GuestRegistrationSetup pRegistrationSetupInfo)
+    {
+      try
+      {
+        return GuestRegistrationSetup.SaveSetupInfo(pRegistrationSetupInfo);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public OnlineOrderingSupportedAreas LoadOnlineOrderingSupportedAreas()
+    {
+      try
+      {
+        OnlineOrderingSupportedAreas mAreas = new OnlineOrderingSupportedAreas();
+        mAreas.Load();
+        return mAreas;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SaveOnlineOrderingSupportedAreas(OnlineOrderingSupportedAreas pAreas)
+    {
+      try
+      {
+        return pAreas.Save();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    // Signs the invoice on the venue's ESD device (pExpTransID above 0: as a credit note) and returns it as stored afterwards.
+    [HttpPost]
+    public SdhInvoice SignInvoice(int pInvoiceID, int pExpTransID)
+    {
+      try
+      {
+        InspurESDInterface.SignInvoice(new SdhInvoice(pInvoiceID), pExpTransID, null, SdlCache.ActiveVenue);
+        return new SdhInvoice(pInvoiceID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public BelraBex.Structs.ResponseStruct CheckESDStatus()
+    {
+      try
+      {
+        string mMessage;
+        Boolean mResult = InspurESDInterface.CheckESDStatus(SdlCache.ActiveVenue, out mMessage);
+        return new BelraBex.Structs.ResponseStruct() { Result = mResult, MessageText = mMessage };
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
     }
     #endregion
   }

@@ -29,7 +29,12 @@ namespace SBase
             DBError,
             DataAccess,
             Comms,
-            Reservations
+            Reservations,
+            LordaliaWEB,
+            Debug,
+            // The other spellings that the reports use.
+            taError = Error, LogType_Error = Error, SHErrorLog = Error, FatalError = Fatal,
+            exception = Exception, Exceptions = Exception, Normal = General, Notify = General
         }
 
         /// <summary>
@@ -149,6 +154,28 @@ namespace SBase
             using (IDatabase db = DatabaseHandler.GetDatabaseHandler(""))
             {
                 return db.Database();
+            }
+        }
+
+        /// <summary>
+        /// True when this server serves several venues' databases (Lordalia&lt;VenueID&gt;, chosen per
+        /// request): Lordalia.config beside the executable says so with &lt;SharedServer&gt;true&lt;/SharedServer&gt;
+        /// in its AppSettings. Without that setting, or without the file, false.
+        /// </summary>
+        public static bool IsSharedServer()
+        {
+            try
+            {
+                System.Xml.XmlDocument lDoc = new System.Xml.XmlDocument();
+                lDoc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Lordalia.config"));
+                System.Xml.XmlNode lNode = lDoc.SelectSingleNode("/Config/AppSettings/SharedServer");
+                bool lShared;
+                return lNode != null && bool.TryParse(lNode.InnerText.Trim(), out lShared) && lShared;
+            }
+            catch (Exception ex)
+            {
+                WriteLog(ex, LogType.Error);
+                return false;
             }
         }
 

@@ -116,17 +116,17 @@ namespace TorteBex.FrontDesk
             string tmpSql;
             // isActive is fixed to true, so only active reservations are read.
             bool isActive = true;
-            //Arrivals
-            if (pArrival)
+            //Arrivals, or departures when only pDeparture is set (see loadDepartures)
+            if (pArrival || pDeparture)
             {
                 // Status 5 is also excluded in the base WHERE clause, so this repeat doesn't
                 // change the result set.
-                tmpQuery = " AND SdReservations.DateArrival>=@Date1 AND SdReservations.DateArrival<=@Date2 AND SdReservations.ReservationStatusID<>" + 5;
+                tmpQuery = " AND SdReservations." + (pArrival ? "DateArrival" : "DateDepart") + ">=@Date1 AND SdReservations." + (pArrival ? "DateArrival" : "DateDepart") + "<=@Date2 AND SdReservations.ReservationStatusID<>" + 5;
                 if (pCheckResStatus)
                 {
-                    // With the status check ticked, only statuses below 2 are kept. This is the
-                    // in-house restriction described in the report header.
-                    tmpQuery = tmpQuery + " AND SdReservations.ReservationStatusID<" + 2;
+                    // With the status check ticked, arrivals keep only statuses below 2 (not yet
+                    // in house) and departures only status 2 (in house).
+                    tmpQuery = tmpQuery + " AND SdReservations.ReservationStatusID" + (pArrival ? "<" : "=") + 2;
                 };
                 // The adult and child counters are reset for each arrivals load. They live on the
                 // instance rather than in this method.
@@ -303,9 +303,10 @@ namespace TorteBex.FrontDesk
 
         private List<Report.Row> loadDepartures(DateTime pStartDate, DateTime pEndDate, bool pArrival, bool pDeparture, bool pCheckResStatus, ArrivalDepartStruct pArrivalDepartStruct)
         {
-            var rows = new List<Report.Row>();
-
-            return rows;
+            // The same rows as arrivals, by departure date and without the Folio cell, which the
+            // departures section has no column for.
+            pArrivalDepartStruct.Folio = false;
+            return loadArrivals(pStartDate, pEndDate, false, true, pCheckResStatus, pArrivalDepartStruct);
         }
         #endregion
     }

@@ -1,6 +1,5 @@
 using SBase;
 using BelraBex;
-using DatabaseHandlers.Tables;
 using System.Windows.Forms;
 using DatabaseHandlers;
 using ShMSOffice;

@@ -2,7 +2,6 @@ using System;
 using SBase;
 using BelraBex;
 using System.Collections.Generic;
-using DatabaseHandlers.Tables;
 using System.Data;
 using DatabaseHandlers;
 
@@ -101,9 +100,12 @@ namespace TorteBex.FrontDesk
 					Value = pEndDate.Date
 				});
 				DataSet groupDP = HelperClass.GetDataSet2(commandTxt, paramList);
-				// Only the table returned here is read, yet the loop returns one table per day.
-				// How many days reach the rows depends on what GetDataSetTable returns.
+				// The loop returns one table per day; the later days are merged into the first.
 				DataTable tempSpcGroupPL = HelperClass.GetDataSetTable(groupDP);
+				for (int iDay = 1; iDay < groupDP.Tables.Count; iDay++)
+				{
+					tempSpcGroupPL.Merge(groupDP.Tables[iDay]);
+				}
 
 				int tempGroupPax, tempGroupRN;
 				int totalPax = 0,
@@ -132,6 +134,7 @@ namespace TorteBex.FrontDesk
 				row.Cells.Add(mBuilder.NewCell("Totals", -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.taLeft));
 				row.Cells.Add(mBuilder.NewCell(totalPax.ToString(), -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.taLeft));
 				row.Cells.Add(mBuilder.NewCell(totalRN.ToString(), -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.taLeft));
+				rowList.Add(row);
 			}
 			catch (Exception ex)
 			{

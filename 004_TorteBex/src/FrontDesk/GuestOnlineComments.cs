@@ -2,7 +2,6 @@ using System;
 using SBase;
 using BelraBex;
 using System.Collections.Generic;
-using DatabaseHandlers.Tables;
 using System.Windows.Forms;
 using System.Data;
 using DatabaseHandlers;

@@ -95,8 +95,7 @@ namespace TorteBex.Reservations
         }
 
         /// <summary>
-        /// Returns an empty list whenever no code adds to myRows. The rows built below are not
-        /// returned.
+        /// Returns one row per day from today on; earlier days are skipped.
         /// </summary>
         private List<Report.Row> loadHistory(DateTime pStartdate, DateTime pEndDate)
         {
@@ -219,6 +218,7 @@ namespace TorteBex.Reservations
                     report.Cells.Add(mBuilder.NewCell(singlecount.ToString()));
                     report.Cells.Add(mBuilder.NewCell(groupcount.ToString()));
                     report.Cells.Add(mBuilder.NewCell(arrival.ToString()));
+                    myRows.Add(report);
                 }
             }
             return myRows;

@@ -357,7 +357,7 @@ namespace TorteBex.Reservations
                 "AND SdTransactions.VenueID = " + pVenueID;
             lSQLStr = lSQLStr + " AND SdlProductTypes.ProductTypeType=" + (int)SdhValues.ProductType.ConferenceRoom + ")";
             //Get Extras
-            lSQLStr = lSQLStr + ",((SELECT SUM(SdTransactions.Amount)  FROM SdTransactions AS SdTransactions (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON SdTransactions.ProductID=SdlProducts.ProductID " +
+            lSQLStr = lSQLStr + ",(SELECT SUM(SdTransactions.Amount)  FROM SdTransactions AS SdTransactions (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON SdTransactions.ProductID=SdlProducts.ProductID " +
                 "INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdTransactions.VenueID = " + pVenueID
                 + " AND SdTransactions.Package_RateNameID IS NULL AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.ProductID IS NOT NULL AND ((SdTransactions.Conf_ReservationID IS NULL AND SdTransactions.ReservationID = " +
                 "SdReservations.ReservationID) OR (SdTransactions.Conf_ReservationID IS NOT NULL AND SdTransactions.Conf_ReservationID = SdReservations.ReservationID)) " +

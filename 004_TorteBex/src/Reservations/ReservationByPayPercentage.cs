@@ -161,7 +161,7 @@ namespace TorteBex.Reservations
                     // Cells are added in column order. Each index must match the select order
                     // above.
                     lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetId(lRowHass[0]).ToString()));
-                    lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetId(lRowHass[1]).ToString()));
+                    lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lRowHass[1])));
                     lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lRowHass[2])));
                     lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lRowHass[3])));
                     lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lRowHass[4])));

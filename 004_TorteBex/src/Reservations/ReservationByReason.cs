@@ -500,7 +500,7 @@ namespace TorteBex.Reservations
                         "OR (" + HC.T_SdTransactions + "." + HC.A_Conf_ReservationID + " IS NOT NULL AND " + HC.T_SdTransactions + "." + HC.A_Conf_ReservationID + " = " + HC.T_SdReservations + "." + HC.A_ReservationID + ")) " +
                         "AND (" + HC.T_SdlProductTypes + "." + HC.A_ProductTypeType + "<>" + (int)ProductType.Accommodation + " " +
                         "AND " + HC.T_SdlProductTypes + "." + HC.A_ProductTypeType + "<>" + (int)ProductType.Miscellaneous + ") " +
-                        "AND " + HC.T_SdTransactions + "." + HC.A_VenueID + " = " + pVenueID + "))";
+                        "AND " + HC.T_SdTransactions + "." + HC.A_VenueID + " = " + pVenueID + ")";
             pSQL += ",(SELECT Username FROM SdUsers (NOLOCK) WHERE SdUsers.UserID = " + HC.T_SdReservations + ".UserID)";
             // Voucher is selected only to hold its position. The reader skips it.
             pSQL += ",(SELECT " + HC.T_SdReservations + ".Voucher)";

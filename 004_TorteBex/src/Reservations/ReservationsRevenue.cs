@@ -208,12 +208,13 @@ namespace TorteBex.Reservations
                 List<Payment> Payments = new List<Payment>();
                 List<ReportRowStruct> RowList = new List<ReportRowStruct>();
                 decimal Adrate = 0;
-                foreach (DataRow dr in dtList.Rows)
+                foreach (DataRow dr in dtList.Rows.Cast<DataRow>().Concat(new DataRow[] { null }))
                 {
-                    // A row is flushed when the reservation id changes. This relies on the query
+                    // A row is flushed when the reservation id changes, and at the null that
+                    // follows the last row. This relies on the query
                     // ordering by R.ReservationID, so each master booking's rows arrive together.
                     // ResID starts at -1, so nothing is flushed before the first row is read.
-                    if (ResID > 0 && ResID != Utils.SQLObjectGetId(dr[15]))
+                    if (ResID > 0 && (dr == null || ResID != Utils.SQLObjectGetId(dr[15])))
                     {
                         ReportRowStruct RowStruct;
                         RowStruct = new ReportRowStruct();
@@ -256,6 +257,8 @@ namespace TorteBex.Reservations
                         PaymentDates = string.Empty;
                         Outstanding = 0;
                     }
+                    if (dr == null)
+                        break;
                     // Column positions below follow the order of the SELECT list. Adding or moving
                     // a subquery shifts every index after it.
                     ResID = Utils.SQLObjectGetId(dr[15]);
