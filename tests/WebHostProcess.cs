@@ -38,7 +38,20 @@ namespace Tests
 
         public string Get(string action)
         {
-            return Http.GetStringAsync(Url + "/SemperServer/WEB/" + action).Result;
+            var response = Http.GetAsync(Url + "/SemperServer/WEB/" + action).Result;
+            string body = response.Content.ReadAsStringAsync().Result;
+            if (!response.IsSuccessStatusCode)
+                throw new HttpRequestException((int)response.StatusCode + " " + body);
+            return body;
+        }
+
+        public string Post(string action, string json)
+        {
+            var response = Http.PostAsync(Url + "/SemperServer/WEB/" + action, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result;
+            string body = response.Content.ReadAsStringAsync().Result;
+            if (!response.IsSuccessStatusCode)
+                throw new HttpRequestException((int)response.StatusCode + " " + body);
+            return body;
         }
 
         public void Dispose()
@@ -48,6 +61,65 @@ namespace Tests
                 Process.StandardInput.Close();
                 if (!Process.WaitForExit(10000))
                     Process.Kill();
+            }
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>
+    /// One web host for the HTTP tests, started against the venue database with venue 1 in it.
+    /// </summary>
+    public sealed class WebHostFixture : IDisposable
+    {
+        public readonly WebHostProcess Host;
+
+        public WebHostFixture()
+        {
+            if (!Seed.Exists("SELECT COUNT(*) FROM SdVenues WHERE VenueID = 1"))
+            {
+                BelraBex.SdlVenueInfo venue = new BelraBex.SdlVenueInfo(0);
+                venue.Name = "Test Venue";
+                venue.Create(1);
+            }
+            Host = new WebHostProcess("http://127.0.0.1:18092");
+        }
+
+        public void Dispose()
+        {
+            Host.Dispose();
+        }
+    }
+
+    [Xunit.CollectionDefinition("WebHost")]
+    public class WebHostCollection : Xunit.ICollectionFixture<WebHostFixture>
+    {
+    }
+
+    /// <summary>
+    /// Rows put in through the program's own data layer.
+    /// </summary>
+    public static class Seed
+    {
+        public static int Sql(string pSql, params object[] pValues)
+        {
+            using (var db = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                db.CreateCommand(pSql);
+                for (int i = 0; i < pValues.Length; i++)
+                    db.AddParameter("@p" + i, pValues[i] is DateTime ? System.Data.DbType.DateTime : System.Data.DbType.Object, pValues[i] ?? DBNull.Value);
+                return db.ExecuteNonQuery();
+            }
+        }
+
+        public static bool Exists(string pSql)
+        {
+            using (var db = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
+            {
+                db.CreateCommand(pSql);
+                using (var reader = db.ExecuteReader())
+                    return reader.Read() && Convert.ToInt32(reader[0]) > 0;
             }
         }
     }
