@@ -47,6 +47,8 @@ namespace Tests
             finally
             {
                 DatabaseHandler.VenueID = venue;
+                // The built string is kept while VenueID is 0; clear it so later tests use the venue database again.
+                typeof(DatabaseHandler).GetField("mConnectionStr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
             }
         }
     }

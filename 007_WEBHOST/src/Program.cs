@@ -18,6 +18,9 @@ namespace WEBHOST {
 					// that can match, so responses are negotiated to JSON.
 					config.Formatters.XmlFormatter.SupportedMediaTypes.Clear ();
 					config.MaxReceivedMessageSize = int.MaxValue;
+					// Mono holds a pool thread for each pending receive; the default of 100 per core
+					// starves the pool and stalls the host.
+					config.MaxConcurrentRequests = 8;
 					config.Routes.MapHttpRoute (
 					                           name: "DefaultApiRoute",
 					                           routeTemplate: "SemperServer/{controller}/{action}/{id}",

@@ -820,7 +820,7 @@ namespace WEBHOST
 
     #region Reservation soft-locks, documents, bookmarks, guest registration, online ordering areas, ESD
     [HttpPost]
-    public bool ReservationExist(SdhReservation pRes, int pUserID, bool pResetToActive, int pActiveUserID)
+    public bool ReservationExist(SdhReservation pRes, int pUserID, Boolean pResetToActive, int pActiveUserID)
     {
       try
       {

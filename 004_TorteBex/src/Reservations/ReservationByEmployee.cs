@@ -349,13 +349,6 @@ namespace TorteBex.Reservations
                 "AND SdTransactions.VenueID = " + pVenueID;
             // The conference total keeps only product types marked ConferenceRoom.
             lSQLStr = lSQLStr + " AND SdlProductTypes.ProductTypeType=" + (int)SdhValues.ProductType.ConferenceRoom + ")";
-            //Get other charges
-            lSQLStr = lSQLStr + ",(SELECT SUM(SdTransactions.Amount)  FROM SdTransactions AS SdTransactions (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON SdTransactions.ProductID=SdlProducts.ProductID " +
-                "INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdTransactions.VenueID = " + pVenueID
-                + " AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.ProductID IS NOT NULL AND ((SdTransactions.Conf_ReservationID IS NULL AND SdTransactions.ReservationID = " +
-                "SdReservations.ReservationID) OR (SdTransactions.Conf_ReservationID IS NOT NULL AND SdTransactions.Conf_ReservationID = SdReservations.ReservationID)) " +
-                "AND SdTransactions.VenueID = " + pVenueID;
-            lSQLStr = lSQLStr + " AND SdlProductTypes.ProductTypeType=" + (int)SdhValues.ProductType.ConferenceRoom + ")";
             //Get Extras
             lSQLStr = lSQLStr + ",(SELECT SUM(SdTransactions.Amount)  FROM SdTransactions AS SdTransactions (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON SdTransactions.ProductID=SdlProducts.ProductID " +
                 "INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdTransactions.VenueID = " + pVenueID

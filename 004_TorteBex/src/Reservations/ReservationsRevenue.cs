@@ -336,6 +336,7 @@ namespace TorteBex.Reservations
                     r1.Cells.Add(mBuilder.NewCell(Row.Extras.ToString("0.00")));
                     r1.Cells.Add(mBuilder.NewCell(Row.Total.ToString("0.00")));
                     r1.Cells.Add(mBuilder.NewCell(Row.PaymentDate));
+                    r1.Cells.Add(mBuilder.NewCell(Row.TotalOutstanding.ToString("0.00")));
                     // Payment cells are added in the order of pPaymentTypes, matching the header.
                     foreach (int Payment in pPaymentTypes)
                     {
