@@ -158,8 +158,11 @@ namespace Tests
 
             JObject lReport = Report("GenerateArrivalsAndDeparturesReport?" + March + "&pArrival=true&pDeparture=true&pCheckResStatus=false", "{\"Folio\":true}");
             Assert.Equal(new[] { "5000", "5002" }, Column(lReport, "Folio"));
-            // Its cells do not follow its headers (folio, product ID, created, arrival, departure, nights, pax, reason), so the row is checked by content.
-            Assert.Superset(new HashSet<string> { "10/03/2031", "13/03/2031", "Leisure5000" }, new HashSet<string>(Rows(lReport).Single(r => r[0] == "5000")));
+            Assert.Equal("Ann Archer", Cell(lReport, "Folio", "5000", "Guest"));
+            Assert.Equal("0825550000", Cell(lReport, "Folio", "5000", "Mobile"));
+            Assert.Equal("10/03/2031", Cell(lReport, "Folio", "5000", "Arrival"));
+            Assert.Equal("3", Cell(lReport, "Folio", "5000", "Nights"));
+            Assert.Equal("Leisure5000", Cell(lReport, "Folio", "5000", "Reason"));
             Assert.Equal(2, Rows(lReport, 1).Count);
             lReport = Report("GenerateReservationByPayPercentageReport?" + March + "&mInclConfRes=false");
             Assert.Equal(new[] { "5000", "5002" }, Column(lReport, "Folio"));

@@ -63,6 +63,7 @@ CREATE TABLE dbo.SdContacts (
 	EmailAddress nvarchar(255),
 	TelNumberCell nvarchar(255),
 	TelNumberWork nvarchar(255),
+	TelNumberHome nvarchar(255),
 	AddressPostalProv nvarchar(255),
 	AddressPostalCity nvarchar(255),
 	AddressHomeCity nvarchar(255),

@@ -175,6 +175,8 @@ namespace TorteBex.FrontDesk
                         + " (SELECT " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".TelNumberCell FROM " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + " WHERE " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + ".ContactID = SdReservations.ContactID), "
                         + " (Select Name FROM GarletorProducts (NOLOCK) WHERE GarletorProducts.ProductID = SdReservations.ProductID), "
                         + "(Select MC.Name FROM GarletorMarketCategories MC WHERE SdReservations.MarketCategoryID = MC.MarketCategoryID) "
+                        + ", (SELECT C.TelNumberHome FROM " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + " C WHERE C.ContactID = SdReservations.ContactID)"
+                        + ", (SELECT C.CarRegistration1 FROM " + BelraBex.GarletorCache.GetSharedTableName("SdContacts") + " C WHERE C.ContactID = SdReservations.ContactID) "
                         + "FROM SdReservations (NOLOCK) "
                         + " LEFT OUTER JOIN GarletorProducts (NOLOCK) ON SdReservations.ProductID = GarletorProducts.ProductID "
                         + "WHERE "
@@ -216,9 +218,13 @@ namespace TorteBex.FrontDesk
                         {
                             section.Cells.Add(mBuilder.NewCell(tmpLdId.ToString()));
                         }
-                        // Column 1 holds the product ID, read here as a string for the Description
-                        // cell.
-                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[1])));
+                        // Column 32 holds the product name for the Description cell, then the
+                        // guest's name, mobile, home phone and car registration follow the headers.
+                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[32])));
+                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[30])));
+                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[31])));
+                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[34])));
+                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[35])));
                         // Cells are read by position in the SELECT list, not by name. Index 29 is
                         // DateCreated and 26 is ResReason, so adding or reordering a selected
                         // column shifts every index used below.
@@ -242,6 +248,7 @@ namespace TorteBex.FrontDesk
                         // whole load through the catch below.
                         section.Cells.Add(mBuilder.NewCell((Convert.ToInt16(dataRow[6]) + Convert.ToInt16(dataRow[7]) + Convert.ToInt16(dataRow[8])).ToString()));
                         section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(dataRow[26])));
+                        section.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetId(dataRow[28]).ToString()));
 
                         // The ETA and ETD values come from the CASE expressions. A 24-hour stay
                         // uses ETA/ETD, and other stays use StartTime/EndTime.
