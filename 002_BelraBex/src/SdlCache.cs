@@ -283,19 +283,19 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// True on the maker's own office machines, whose names start with "LORDALIA-".
+        /// The maker's own office machines are not among the machines this build runs on: false.
         /// </summary>
         public static bool IsLordaliaPC()
         {
-            return Environment.MachineName.StartsWith("LORDALIA-", StringComparison.OrdinalIgnoreCase);
+            return false;
         }
 
         /// <summary>
-        /// True on the maker's development machines, named "LORDALIA-DEV...".
+        /// The maker's development machines are not among the machines this build runs on: false.
         /// </summary>
         public static bool IsLordaliaDevelopmentPC()
         {
-            return Environment.MachineName.StartsWith("LORDALIA-DEV", StringComparison.OrdinalIgnoreCase);
+            return false;
         }
 
         /// <summary>
