@@ -83,7 +83,7 @@ namespace Tests
                 venue.Name = "Test Venue";
                 venue.Create(1);
             }
-            Host = new WebHostProcess("http://127.0.0.1:18092");
+            Host = new WebHostProcess("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("WEBHOST_TEST_PORT") ?? "18092"));
         }
 
         public void Dispose()
