@@ -154,6 +154,33 @@ namespace Tests
             Assert.Contains("&resid=6000&accid=0&cntid=6000&amount=250.50&download=false&venueid=1'", lHtml);
         }
 
+        // J45: an account statement shows each invoice net of its allocations, which are negative.
+        [Fact]
+        public void AccountStatementShowsInvoicesNetOfAllocations()
+        {
+            JObject lDebtor = new JObject
+            {
+                ["AccountID"] = 6000,
+                ["DebtorInvoices"] = new JArray(new JObject { ["mInvoiceID"] = 6000, ["mDate"] = "2031-03-02", ["mDescription"] = "Stay 6000", ["mTotal"] = 1173m, ["balance"] = 1000m }),
+                ["PaymentAllocations"] = new JArray(new JObject { ["mTransactionID"] = 6001, ["mInvoiceID"] = 6000, ["mDate"] = "2031-03-03", ["mDescription"] = "EFT 6001", ["mAmount"] = -173m })
+            };
+            string lHtml = (string)JToken.Parse(Post("DoStatementBookmarks", new JArray("<div>[Transactions]</div>", (int)BelraBex.Enums.HTMLDocType.TaxInvoice, new JObject(),
+                new JArray(), 0, 0, lDebtor, "2031-03-01", "2031-03-31", (int)BelraBex.SdhHTMLDoc.StatementType.Custom).ToString()));
+            Assert.Contains(">1000.00<", lHtml);
+            Assert.DoesNotContain(">1346.00<", lHtml);
+        }
+
+        // J45: the HTML parser reads each tag's name and its quoted, unquoted and bare attributes, and rebuilds the tag.
+        [Fact]
+        public void HtmlTagsAreParsedAndRebuilt()
+        {
+            JArray lTags = JArray.Parse(Post("ParseHTMLTags", new JArray("<p>Hi <a href=\"x y\" class=b checked>there</a></p>").ToString()));
+            Assert.Equal(new[] { "<p>", "<a href=\"x y\" class=b checked>", "</a>", "</p>" }, lTags.Select(t => (string)t["Value"]));
+            JToken lA = lTags[1]["Key"];
+            Assert.Equal("a", (string)lA["Name"]);
+            Assert.Equal(new[] { "href=x y", "class=b", "checked=" }, lA["List"].Select(a => (string)a["Name"] + "=" + (string)a["Value"]));
+        }
+
         // J46: the guest registration setup is stored on the guest web API and read back from it.
         [Fact]
         public void GuestRegistrationSetupRoundTrips()

@@ -316,11 +316,6 @@ namespace Tests
             Assert.Equal("Ann", Cell(Report("GenerateReservationContactReport?" + March), "Folio", "5000", "Guest Name"));
             lReport = Report("GenerateReservationsRevenueReport?" + March + "&pProductTypeID=5000");
             Assert.Equal(new[] { "1500.00", "750.00", "-750.00" }, new[] { "Total", "Total Outstanding", "Card5000" }.Select(c => Cell(lReport, "Guest Name", "Ann Archer", c)));
-            // HistoryAndForecast writes, after the date: available, sold, sold of the available, single, group and arrival rooms.
-            lReport = Report("GenerateHistoryAndForecastReport?pStartDate=2031-03-10&pEndDate=2031-03-13");
-            Assert.Equal(new[] { "10/03/2031 Mon", "1", "1", "0", "1" }, Rows(lReport)[0].Where((c, i) => new[] { 0, 2, 4, 5, 6 }.Contains(i)));
-            Assert.Equal(new[] { "0", "0" }, Rows(lReport)[3].Where((c, i) => i == 2 || i == 6));
-            Assert.Equal(4, Rows(lReport).Count);
         }
 
         // J41: the active company invoices sheet runs over the invoices of company accounts.
@@ -333,7 +328,39 @@ namespace Tests
             Insert("SdInvoices", "InvoiceID, AccountID, ReservationID, DateCreated, IssueDate, IsCancelled, IsProforma, UserID", V(5000, 5000, 5000, Mar(13), Mar(13), false, false, 5000));
             Insert("SxInvoiceTransaction", "InvoiceID, TransactionID, Amount, IsCancelled, IsAllocated, DateCreated", V(5000, 5000, 1500m, false, false, Mar(13)));
 
+            string lPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DetailedActiveAccountInvoices.xlsx");
+            System.IO.File.Delete(lPath);
             Assert.Equal("true", mHost.Get("GenerateActiveCompanyInvoicesReport?" + March + "&pByEffective=true"));
+            using (var lBook = new ClosedXML.Excel.XLWorkbook(lPath))
+            {
+                List<string> lRows = lBook.Worksheet(1).RowsUsed().Select(r => r.Cell(1).GetString() + "|" + r.Cell(2).GetString()).ToList();
+                Assert.Equal(new[] { "Invoice No. 5000|", "|1500", "Total|1500" }, lRows.SkipWhile(r => !r.StartsWith("Invoice No.")).Where(r => !r.Contains(" - Generated on : ")));
+            }
+        }
+
+        // J40: history lists the range's days before today and the forecast its days from today, each count under its heading.
+        [Fact]
+        public void HistoryAndForecastSplitsTheRangeAtToday()
+        {
+            DateTime lToday = DateTime.Today;
+            Res(5000, 5000, lToday.AddDays(-2), 3);
+            Trans(5000, 5000, 5000, 1500, lToday.AddDays(-2));
+            JObject lReport = Report("GenerateHistoryAndForecastReport?pStartDate=" + lToday.AddDays(-2).ToString("yyyy-MM-dd") + "&pEndDate=" + lToday.AddDays(1).ToString("yyyy-MM-dd"));
+            Assert.Equal(new[] { -2, -1 }.Select(d => lToday.AddDays(d).ToString("dd/MM/yyyy")), Rows(lReport).Select(r => r[0].Substring(0, 10)));
+            Assert.Equal(new[] { 0, 1 }.Select(d => lToday.AddDays(d).ToString("dd/MM/yyyy")), Rows(lReport, 1).Select(r => r[0].Substring(0, 10)));
+            string[] lHeadings = { "Sold Rooms", "Out Of Service Rooms", "Arrival Rooms", "Room Revenue", "Departure Rooms", "Adults" };
+            Assert.Equal(new[] { "1", "0", "1", "1500", "0", "" }, lHeadings.Select(c => Rows(lReport)[0][Index(lReport, c, 0)]));
+            Assert.Equal(new[] { "0", "0", "0", "0", "1", "" }, lHeadings.Select(c => Rows(lReport, 1)[1][Index(lReport, c, 0)]));
+        }
+
+        // J38: the SMS report lists the active venue's messages sent in the range, and no other.
+        [Fact]
+        public void SmsReportListsTheVenuesMessagesInTheRange()
+        {
+            Seed.Sql("DELETE FROM SdSMS WHERE ClientID IN (@p0, @p1)", 1, 2);
+            Insert("SdSMS", "ClientID, GuestName, TelNumber, Message, DateSend", V(1, "Ann Archer", "0825550000", "Welcome", Mar(10).AddHours(9)),
+                V(1, "Ben Baker", "0825550001", "Too late", Mar(10).AddMonths(1)), V(2, "Cal Cooper", "0825550002", "Other venue", Mar(11)));
+            Assert.Equal(new[] { new[] { "10/03/2031 09:00", "Ann Archer", "0825550000", "Welcome" } }, Rows(Report("GenerateSMSReport?" + March)));
         }
     }
 }

@@ -276,7 +276,7 @@ namespace BelraBex {
                             // statements the full total is shown, and the allocations follow as
                             // separate rows.
                             if (pDebtor.AccountID > 0 && pDebtor.ReservationID <= 0) {
-                                amount = amount - paymentAmnt;
+                                amount = amount + paymentAmnt;
                             }
 
                             // The running balance takes the invoice amount as shown, net or gross.

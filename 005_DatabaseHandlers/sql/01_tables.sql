@@ -1080,3 +1080,12 @@ CREATE TABLE dbo.SdlMealCategories (
 	IsActive bit
 )
 GO
+CREATE TABLE dbo.SdSMS (
+	SMSID int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+	ClientID int NOT NULL,
+	GuestName nvarchar(255),
+	TelNumber nvarchar(50),
+	Message nvarchar(max),
+	DateSend datetime NOT NULL
+)
+GO

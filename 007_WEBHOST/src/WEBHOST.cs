@@ -1045,6 +1045,30 @@ namespace WEBHOST
       }
     }
 
+    // pObject: the HTML text. Answers each tag parsed: its name with its attributes, and the tag rebuilt.
+    [HttpPost]
+    public List<KeyValuePair<BaseClasses.AttributeList, string>> ParseHTMLTags(object[] pObject)
+    {
+      try
+      {
+        List<KeyValuePair<BaseClasses.AttributeList, string>> lTags = new List<KeyValuePair<BaseClasses.AttributeList, string>>();
+        ParseHTML lParse = new ParseHTML();
+        lParse.Source = pObject[0].ToString();
+        while (!lParse.Eof())
+        {
+          if (lParse.Parse() == '\0')
+          {
+            lTags.Add(new KeyValuePair<BaseClasses.AttributeList, string>(lParse.GetTag(), lParse.BuildTag()));
+          }
+        }
+        return lTags;
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
     [HttpGet]
     public SPMS2CRS.GuestRegistrationSetup LoadGuestRegistrationSetup()
     {

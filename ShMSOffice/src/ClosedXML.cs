@@ -1,4 +1,6 @@
+using System;
 using System.Globalization;
+using System.IO;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 
@@ -66,6 +68,20 @@ namespace ShMSOffice
 		public void setCellValue(int pRow, int pCol, decimal pValue)
 		{
 			mSheet.Cell(pRow, pCol).SetValue(pValue);
+		}
+
+		/// <summary>
+		/// Shows the workbook: there is no Excel here, so it is saved as the sheet's name .xlsx in the
+		/// folder that the SHMSOFFICE_FOLDER setting names (the temporary folder without it), and the
+		/// path is logged. Returns the path.
+		/// </summary>
+		public string showExcel()
+		{
+			string lFolder = Environment.GetEnvironmentVariable("SHMSOFFICE_FOLDER");
+			string lPath = Path.Combine(string.IsNullOrEmpty(lFolder) ? Path.GetTempPath() : lFolder, mSheet.Name + ".xlsx");
+			mWorkbook.SaveAs(lPath);
+			Console.WriteLine("Excel workbook saved to " + lPath);
+			return lPath;
 		}
 	}
 }

@@ -93,7 +93,9 @@ namespace TorteBex.Companies
             " AND " + GarletorCache.GetSharedTableName("SdAccounts") + ".AccountTypeID <> " + 7 +
             "";
 
-            return getInvTransactions(pStartDate, pEndDate, WhereStr, JoinStr, false, pByEffective);
+            bool lResult = getInvTransactions(pStartDate, pEndDate, WhereStr, JoinStr, false, pByEffective);
+            mExcelView.showExcel();
+            return lResult;
         }
         #endregion
 

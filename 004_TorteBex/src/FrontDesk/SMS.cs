@@ -45,7 +45,7 @@ namespace TorteBex.FrontDesk
         private List<BelraBex.Report.Row> GetSMSReport(DateTime pStartdate, DateTime pEndDate)
         {
             List<BelraBex.Report.Row> lReports = new List<BelraBex.Report.Row>();
-            string lFilter = " WHERE DateSend>=? AND DateSend<=? AND ClientID=" + BelraBex.SdlCache.ActiveVenue.VenueID.ToString();
+            string lFilter = " WHERE DateSend>=@StartDate AND DateSend<=@EndDate AND ClientID=" + BelraBex.SdlCache.ActiveVenue.VenueID.ToString();
             try
             {
                 List<BelraBex.Structs.DBParam> lSqlParams = new List<BelraBex.Structs.DBParam>
@@ -63,6 +63,17 @@ namespace TorteBex.FrontDesk
                         Value = pEndDate.Date
                     }
                 };
+                System.Data.DataTable lSMSs = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(
+                    "SELECT DateSend, GuestName, TelNumber, Message FROM SdSMS (NOLOCK)" + lFilter + " ORDER BY DateSend", lSqlParams));
+                foreach (System.Data.DataRow lSMS in lSMSs.Rows)
+                {
+                    BelraBex.Report.Row lRow = mBuilder.NewRow();
+                    lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetDateTime(lSMS[0]).ToString("dd/MM/yyyy HH:mm")));
+                    lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lSMS[1])));
+                    lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lSMS[2])));
+                    lRow.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lSMS[3])));
+                    lReports.Add(lRow);
+                }
             }
             catch (Exception expt)
             {

@@ -44,8 +44,8 @@ namespace TorteBex.Reservations
             ReportBuilder.HorizontalAlignment ha;
             ha = ReportBuilder.HorizontalAlignment.Right;
             Section sect = mBuilder.NewSection();
-            // The sixteen header columns are added in this order. Cells added in loadHistory do
-            // not follow this order, so changing either side means checking the other.
+            // The sixteen header columns are added in this order, the order of the cells that
+            // loadHistory adds.
             sect.Columns.Add(mBuilder.NewColumn("Date", true, false, "", "", 0, 0, 0, ha));
             sect.Columns.Add(mBuilder.NewColumn("Sold Rooms", true, false, "", "", 0, 0, 0, ha));
             sect.Columns.Add(mBuilder.NewColumn("Out Of Service Rooms", true, false, "", "", 0, 0, 0, ha));
@@ -95,9 +95,9 @@ namespace TorteBex.Reservations
         }
 
         /// <summary>
-        /// Returns one row per day from today on; earlier days are skipped.
+        /// Returns one row per day before today, or with pForecast one row per day from today on.
         /// </summary>
-        private List<Report.Row> loadHistory(DateTime pStartdate, DateTime pEndDate)
+        private List<Report.Row> loadHistory(DateTime pStartdate, DateTime pEndDate, bool pForecast = false)
         {
             List<Report.Row> myRows = new List<Row>();
             DataSet ds;
@@ -180,9 +180,9 @@ namespace TorteBex.Reservations
 
                 Report.Row report;
                 report = mBuilder.NewRow();
-                // Dates before today are skipped for the table. The comparison uses the local
-                // machine clock.
-                if (date.Date >= DateTime.Now.Date)
+                // History takes the days before today, the forecast the days from today. The
+                // comparison uses the local machine clock.
+                if ((date.Date >= DateTime.Now.Date) == pForecast)
                 {
                     int rm_soldcount = Utils.SQLObjectGetId(currentRow[(int)Utils.HistoryReport.Sold]);
 
@@ -209,30 +209,33 @@ namespace TorteBex.Reservations
                     // The day name is cut to three letters, for example "05/03/2024 Tue". It uses
                     // the current culture, so non-English cultures give other abbreviations.
                     report.Cells.Add(mBuilder.NewCell(date.ToString("dd/MM/yyyy") + " " + date.DayOfWeek.ToString().Substring(0, 3)));
-                    // Seven cells are added while the section has sixteen columns. Their order
-                    // differs from the headings: avail falls under Sold Rooms and the sold count
-                    // under Out Of Service.
-                    report.Cells.Add(mBuilder.NewCell(avail.ToString()));
+                    // One cell under each of the sixteen headings; a heading for which no value is read stays empty.
                     report.Cells.Add(mBuilder.NewCell(rm_soldcount.ToString()));
+                    report.Cells.Add(mBuilder.NewCell(outOfOrder.ToString()));
                     report.Cells.Add(mBuilder.NewCell(sold_avail.ToString()));
+                    report.Cells.Add(mBuilder.NewCell(arrival.ToString()));
+                    report.Cells.Add(mBuilder.NewCell(complimentaryCount.ToString()));
                     report.Cells.Add(mBuilder.NewCell(singlecount.ToString()));
                     report.Cells.Add(mBuilder.NewCell(groupcount.ToString()));
-                    report.Cells.Add(mBuilder.NewCell(arrival.ToString()));
+                    report.Cells.Add(mBuilder.NewCell(""));
+                    report.Cells.Add(mBuilder.NewCell(revenue.ToString()));
+                    report.Cells.Add(mBuilder.NewCell(""));
+                    report.Cells.Add(mBuilder.NewCell(""));
+                    report.Cells.Add(mBuilder.NewCell(dept.ToString()));
+                    report.Cells.Add(mBuilder.NewCell(""));
+                    report.Cells.Add(mBuilder.NewCell(""));
+                    report.Cells.Add(mBuilder.NewCell(""));
                     myRows.Add(report);
                 }
             }
             return myRows;
         }
         /// <summary>
-        /// Returns an empty list, so the forecast section shows only its header.
+        /// The days of the range from today on, from the same procedure as the history.
         /// </summary>
         private List<Report.Row> loadForecast(DateTime pStartdate, DateTime pEndDate)
         {
-            List<Report.Row> lst = new List<Row>();
-
-
-            return lst;
-
+            return loadHistory(pStartdate, pEndDate, true);
         }
     }
 }
