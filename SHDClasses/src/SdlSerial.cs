@@ -8,5 +8,13 @@ namespace SHDClasses
     public static class SdlSerial
     {
         public const int defaultApps = 0;
+
+        /// <summary>
+        /// The products a venue may be licensed for (Client.VenueAuthorisedForProduct).
+        /// </summary>
+        public enum ShAppTypes
+        {
+            SRAE_CRS
+        }
     }
 }
