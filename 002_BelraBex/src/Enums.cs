@@ -9,7 +9,8 @@ namespace BelraBex.Enums
     {
         DayEnd = 1,
         MonthEnd = 2,
-        CloseAndPost = 3
+        CloseAndPost = 3,
+        ExportHistory = 4
     }
 
     public enum HTMLDocType
@@ -108,7 +109,8 @@ namespace BelraBex.Enums
 
     public enum ActivityCategory
     {
-        Housekeeping
+        Housekeeping,
+        DayEnd
     }
 
     public enum TransactionTypes

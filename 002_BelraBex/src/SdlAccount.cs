@@ -9,7 +9,7 @@ namespace BelraBex
     /// <summary>
     /// A company account of SdAccounts (in the shared contacts database when the venue shares one).
     /// </summary>
-    public class SdlAccount
+    public partial class SdlAccount
     {
         /// <summary>
         /// The account's name; "" for an unknown account or no account (-1).

@@ -13,7 +13,7 @@ namespace BelraBex
     /// SdTransactions.SalesReconID and MonthEndID, and to the closings that moved it into the
     /// debtors or in-house ledger through DebtorsDayEnd and InHouseDayEnd.
     /// </summary>
-    public class SdlMonthEnds
+    public partial class SdlMonthEnds
     {
         /// <summary>
         /// The transactions and balances of one day-end or month-end for the accounting summary

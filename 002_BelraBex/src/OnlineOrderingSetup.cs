@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using DatabaseHandlers;
+
+namespace BelraBex
+{
+    /// <summary>
+    /// A POS terminal of SdPosTerminals.
+    /// </summary>
+    public class SdhTerminal
+    {
+        public int TerminalID { get; set; }
+        public string TerminalNo { get; set; }
+        public string TerminalName { get; set; }
+    }
+
+    /// <summary>
+    /// The opening and closing times ("HH:mm", empty when closed) of the online store for each
+    /// day of the week: the one row of OnlineOrderingOperatingHours.
+    /// </summary>
+    public class OnlineOrderingOperatingHours
+    {
+        public string MondayOpen { get; set; }
+        public string MondayClose { get; set; }
+        public string TuesdayOpen { get; set; }
+        public string TuesdayClose { get; set; }
+        public string WednesdayOpen { get; set; }
+        public string WednesdayClose { get; set; }
+        public string ThursdayOpen { get; set; }
+        public string ThursdayClose { get; set; }
+        public string FridayOpen { get; set; }
+        public string FridayClose { get; set; }
+        public string SaturdayOpen { get; set; }
+        public string SaturdayClose { get; set; }
+        public string SundayOpen { get; set; }
+        public string SundayClose { get; set; }
+    }
+
+    /// <summary>
+    /// The online ordering store settings: the one row of OnlineOrderingSetup, with the POS
+    /// terminal that takes the orders and the employee told of them.
+    /// </summary>
+    public class OnlineOrderingSetup
+    {
+        public struct DisplayEmployeesDropDownModel
+        {
+            public int UserID { get; set; }
+            public string Name { get; set; }
+        }
+
+        public int OnlineOrderingSetupID { get; set; }
+        public bool IsActive { get; set; }
+        public string StoreName { get; set; }
+        public string EmailAddress { get; set; }
+        public string TelNumber { get; set; }
+        public string Address { get; set; }
+        public int POSTerminalID { get; set; }
+        public int NotifyUserID { get; set; }
+
+        const string mColumns = "OnlineOrderingSetupID,IsActive,StoreName,EmailAddress,TelNumber,Address,POSTerminalID,Notify_UserID";
+
+        /// <summary>
+        /// The saved settings; with none saved, empty settings (OnlineOrderingSetupID -1, not active).
+        /// </summary>
+        public static OnlineOrderingSetup LoadOnlineOrderingExistingSettings()
+        {
+            List<OnlineOrderingSetup> lList = SdlCache.LoadList("SELECT TOP 1 " + mColumns + " FROM OnlineOrderingSetup WHERE OnlineOrderingSetupID > 0 ORDER BY OnlineOrderingSetupID",
+                (db, r) => new OnlineOrderingSetup
+                {
+                    OnlineOrderingSetupID = db.SQLGetId(r, 0),
+                    IsActive = db.SQLGetBoolean(r, 1),
+                    StoreName = db.SQLGetString(r, 2),
+                    EmailAddress = db.SQLGetString(r, 3),
+                    TelNumber = db.SQLGetString(r, 4),
+                    Address = db.SQLGetString(r, 5),
+                    POSTerminalID = db.SQLGetId(r, 6),
+                    NotifyUserID = db.SQLGetId(r, 7)
+                });
+            return lList.Count > 0 ? lList[0] : new OnlineOrderingSetup { OnlineOrderingSetupID = -1, POSTerminalID = -1, NotifyUserID = -1 };
+        }
+
+        /// <summary>
+        /// Whether the online ordering website takes orders: settings are saved and set active.
+        /// </summary>
+        public static Structs.ResponseStruct IsActiveOnline()
+        {
+            OnlineOrderingSetup lSetup = LoadOnlineOrderingExistingSettings();
+            Structs.ResponseStruct lResponse = new Structs.ResponseStruct();
+            lResponse.ID = lSetup.OnlineOrderingSetupID;
+            lResponse.Result = lSetup.OnlineOrderingSetupID > 0 && lSetup.IsActive;
+            lResponse.CaptionText = "Online Ordering";
+            lResponse.MessageText = lSetup.OnlineOrderingSetupID <= 0 ? "Online ordering has not been set up."
+                : lSetup.IsActive ? "The online ordering website is active." : "The online ordering website is not active.";
+            return lResponse;
+        }
+
+        /// <summary>
+        /// The POS terminals an online order can go to, by name.
+        /// </summary>
+        public static List<SdhTerminal> OnlineOrderingSetupTerminalLoad()
+        {
+            return SdlCache.LoadList("SELECT POSTerminalID, TerminalNo, TerminalName FROM SdPosTerminals ORDER BY TerminalName",
+                (db, r) => new SdhTerminal { TerminalID = db.SQLGetId(r, 0), TerminalNo = db.SQLGetString(r, 1), TerminalName = db.SQLGetString(r, 2) });
+        }
+
+        /// <summary>
+        /// The active (or the inactive) employees by name, to pick the one told of new orders.
+        /// </summary>
+        public static List<DisplayEmployeesDropDownModel> LoadEmployeesDropDown(bool pIsActive)
+        {
+            return SdlCache.LoadList("SELECT UserID, Firstname, Lastname, Username FROM SdUsers WHERE ISNULL(IsActive," + DatabaseHandler.SQLBoolean(false) + ")=@Active ORDER BY Firstname, Lastname",
+                (db, r) =>
+                {
+                    string lName = (db.SQLGetString(r, 1) + " " + db.SQLGetString(r, 2)).Trim();
+                    return new DisplayEmployeesDropDownModel { UserID = db.SQLGetId(r, 0), Name = lName.Length > 0 ? lName : db.SQLGetString(r, 3) };
+                }, "@Active", pIsActive);
+        }
+
+        /// <summary>
+        /// The saved operating hours; with none saved, every day empty (closed).
+        /// </summary>
+        public static OnlineOrderingOperatingHours LoadExistingOperatingHours()
+        {
+            List<OnlineOrderingOperatingHours> lList = SdlCache.LoadList("SELECT TOP 1 MondayOpen,MondayClose,TuesdayOpen,TuesdayClose,WednesdayOpen,WednesdayClose,ThursdayOpen,ThursdayClose," +
+                "FridayOpen,FridayClose,SaturdayOpen,SaturdayClose,SundayOpen,SundayClose FROM OnlineOrderingOperatingHours ORDER BY OnlineOrderingOperatingHoursID",
+                (db, r) => new OnlineOrderingOperatingHours
+                {
+                    MondayOpen = db.SQLGetString(r, 0), MondayClose = db.SQLGetString(r, 1),
+                    TuesdayOpen = db.SQLGetString(r, 2), TuesdayClose = db.SQLGetString(r, 3),
+                    WednesdayOpen = db.SQLGetString(r, 4), WednesdayClose = db.SQLGetString(r, 5),
+                    ThursdayOpen = db.SQLGetString(r, 6), ThursdayClose = db.SQLGetString(r, 7),
+                    FridayOpen = db.SQLGetString(r, 8), FridayClose = db.SQLGetString(r, 9),
+                    SaturdayOpen = db.SQLGetString(r, 10), SaturdayClose = db.SQLGetString(r, 11),
+                    SundayOpen = db.SQLGetString(r, 12), SundayClose = db.SQLGetString(r, 13)
+                });
+            return lList.Count > 0 ? lList[0] : new OnlineOrderingOperatingHours();
+        }
+    }
+}
