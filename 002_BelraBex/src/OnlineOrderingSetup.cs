@@ -108,12 +108,12 @@ namespace BelraBex
         /// </summary>
         public static List<DisplayEmployeesDropDownModel> LoadEmployeesDropDown(bool pIsActive)
         {
-            return SdlCache.LoadList("SELECT UserID, Firstname, Lastname, Username FROM SdUsers WHERE ISNULL(IsActive," + DatabaseHandler.SQLBoolean(false) + ")=@Active ORDER BY Firstname, Lastname",
+            return SdlCache.LoadList("SELECT UserID, Firstname, Lastname, Username FROM SdUsers WHERE " + (pIsActive ? "" : "IsActive IS NULL OR ") + "IsActive=" + DatabaseHandler.SQLBoolean(pIsActive) + " ORDER BY Firstname, Lastname",
                 (db, r) =>
                 {
                     string lName = (db.SQLGetString(r, 1) + " " + db.SQLGetString(r, 2)).Trim();
                     return new DisplayEmployeesDropDownModel { UserID = db.SQLGetId(r, 0), Name = lName.Length > 0 ? lName : db.SQLGetString(r, 3) };
-                }, "@Active", pIsActive);
+                });
         }
 
         /// <summary>

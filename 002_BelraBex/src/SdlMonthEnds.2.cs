@@ -48,8 +48,8 @@ namespace BelraBex
         {
             List<int> lAccounts = SdlCache.LoadList("SELECT DISTINCT T.AccountID FROM SdTransactions T WHERE T.AccountID IS NOT NULL AND (T.PaymentTypeID IS NOT NULL OR T.ExpenseTypeID IS NOT NULL)" +
                 " AND T.Cancel_TransactionID IS NULL AND T.DateEffective<=@Date AND NOT EXISTS (SELECT X.TransactionID FROM SxInvoiceTransaction X WHERE X.TransactionID=T.TransactionID" +
-                " AND X.IsAllocated=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true) + " AND ISNULL(X.IsCancelled," + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + ")=" +
-                DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + ") ORDER BY T.AccountID",
+                " AND X.IsAllocated=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true) + " AND (X.IsCancelled IS NULL OR X.IsCancelled=" +
+                DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + ")) ORDER BY T.AccountID",
                 (db, r) => db.SQLGetId(r, 0), "@Date", pMonthEndDate);
             pAccID = string.Join(",", lAccounts.ConvertAll(a => a.ToString()));
             return lAccounts.Count > 0;
