@@ -21,9 +21,10 @@ namespace Tests
             Rows.Insert("SdlPaymentTypes", "PaymentTypeID, Name, IsActive", Rows.V(11100, "Cash11100", true), Rows.V(11101, "Card11101", true));
         }
 
+        // A payment of pAmount (stored negative) that user 11100 took now.
         static void Payment(int pID, int pType, decimal pAmount)
         {
-            Rows.Insert("SdTransactions", "TransactionID, PaymentTypeID, Amount, DateEffective, DateCreated, UserID", Rows.V(pID, pType, pAmount, DateTime.Now, DateTime.Now, 11100));
+            Rows.Insert("SdTransactions", "TransactionID, PaymentTypeID, Amount, DateEffective, DateCreated, UserID", Rows.V(pID, pType, -pAmount, DateTime.Now, DateTime.Now, 11100));
         }
 
         int CashUp(decimal pOnHand)

@@ -6,7 +6,8 @@ namespace BelraBex
     /// <summary>
     /// A user's cash-up: the payments (SdTransactions with a PaymentTypeID) the user took since
     /// the last cash-up are marked with the new CashupID and totalled per payment type into
-    /// SdCashups and SdCashupPayments, with the cash the user counted on hand. Cash-ups are
+    /// SdCashups and SdCashupPayments, with the cash the user counted on hand. A payment's
+    /// Amount is negative, so what a user took is the amounts' sum negated. Cash-ups are
     /// later consolidated: the ones handed in together get one consolidation number.
     /// </summary>
     public class Cashup
@@ -73,7 +74,7 @@ namespace BelraBex
             {
                 return false;
             }
-            SdlCache.Execute("INSERT INTO SdCashupPayments (CashupID, PaymentTypeID, Amount) SELECT @ID, PaymentTypeID, SUM(Amount) FROM SdTransactions WHERE CashupID=@ID GROUP BY PaymentTypeID", "@ID", lID);
+            SdlCache.Execute("INSERT INTO SdCashupPayments (CashupID, PaymentTypeID, Amount) SELECT @ID, PaymentTypeID, -SUM(Amount) FROM SdTransactions WHERE CashupID=@ID GROUP BY PaymentTypeID", "@ID", lID);
             SdlCache.Execute("INSERT INTO SdCashups (CashupID, UserID, DateCreated, CashOnHand, TotalAmount) VALUES (@ID, @UserID, @Date, @CashOnHand, (SELECT ISNULL(SUM(Amount), 0) FROM SdCashupPayments WHERE CashupID=@ID))",
                 "@ID", lID, "@UserID", pUserID, "@Date", DateTime.Now, "@CashOnHand", pTotalCashOnHand);
             pCashUpID = lID;
@@ -120,7 +121,7 @@ namespace BelraBex
         /// </summary>
         public static List<CashOnHandModel> PopulateCashOnHand()
         {
-            return SdlCache.LoadList("SELECT P.PaymentTypeID, P.Name, (SELECT ISNULL(SUM(T.Amount), 0)" + OutstandingPayments + " AND T.PaymentTypeID=P.PaymentTypeID)" +
+            return SdlCache.LoadList("SELECT P.PaymentTypeID, P.Name, (SELECT -ISNULL(SUM(T.Amount), 0)" + OutstandingPayments + " AND T.PaymentTypeID=P.PaymentTypeID)" +
                 " FROM SdlPaymentTypes P WHERE P.IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true) + " ORDER BY P.Name",
                 (db, r) => new CashOnHandModel { PaymentTypeID = db.SQLGetId(r, 0), PaymentType = db.SQLGetString(r, 1), Amount = db.SQLGetDecimal(r, 2) });
         }
@@ -130,7 +131,7 @@ namespace BelraBex
         /// </summary>
         public static List<UsersModel> LoadCashUpUsers()
         {
-            return SdlCache.LoadList("SELECT T.UserID, SUM(T.Amount)" + OutstandingPayments + " AND T.UserID IS NOT NULL GROUP BY T.UserID ORDER BY T.UserID",
+            return SdlCache.LoadList("SELECT T.UserID, -SUM(T.Amount)" + OutstandingPayments + " AND T.UserID IS NOT NULL GROUP BY T.UserID ORDER BY T.UserID",
                 (db, r) => new UsersModel { UserID = db.SQLGetId(r, 0), Name = SdlCache.GetUserFirstLastName(db.SQLGetId(r, 0)), Amount = db.SQLGetDecimal(r, 1) });
         }
 

@@ -8,15 +8,15 @@ namespace BelraBex
         // An accommodation charge is a product of a ProductTypeType 0 type.
         internal const string IsAccommodation = "ProductID IN (SELECT P.ProductID FROM SdlProducts P INNER JOIN SdlProductTypes PT ON PT.ProductTypeID=P.ProductTypeID WHERE PT.ProductTypeType=0)";
 
-        // What the transactions T add to the guests' balance: sales and levies and expenses less payments.
-        internal const string NetAmount = "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN -T.Amount ELSE T.Amount END)";
+        // What the transactions T add to the balance: charges are positive and payments negative.
+        internal const string NetAmount = "SUM(T.Amount)";
 
         /// <summary>
         /// Records day-end pReconID on pReconDate: it takes in every transaction no day-end has
         /// taken, up to the end of pReconDate, accommodation up to the end of pReconDate only when
         /// pIncludeAccomm (else up to the day before), and stores its totals; the opening balance
-        /// is the previous day-end's closing, the closing that plus sales and expenses less
-        /// payments. With pDoClosingStock the day-end also closes the stock (SdClosingStock).
+        /// is the previous day-end's closing, the closing that plus every amount taken in
+        /// (payments are negative). With pDoClosingStock the day-end also closes the stock (SdClosingStock).
         /// </summary>
         public static void UpdateDayEndID(int pReconID, bool pIncludeAccomm, DateTime pReconDate, int pCreatedUserID, bool pDoClosingStock)
         {
@@ -37,6 +37,31 @@ namespace BelraBex
             {
                 SdlCache.Execute("INSERT INTO SdClosingStock (DayEndID) VALUES (@ID)", "@ID", pReconID);
             }
+            // Once the ledgers have opening balances, each day-end carries them on: the debtors
+            // ledger opens at the previous closing, and every ledger closes at what its report
+            // for this day-end comes to.
+            List<decimal> lDebtorOpening = SdlCache.LoadList("SELECT TOP 1 ISNULL(DebtorLedger_Closing, DebtorLedger_Opening) FROM SdSalesRecon WHERE SalesReconID<@ID AND DebtorLedger_Opening IS NOT NULL" +
+                " AND SalesReconID=(SELECT MAX(P.SalesReconID) FROM SdSalesRecon P WHERE P.SalesReconID<@ID)", (db, r) => db.SQLGetDecimal(r, 0), "@ID", pReconID);
+            if (lDebtorOpening.Count > 0)
+            {
+                SdlCache.Execute("UPDATE SdSalesRecon SET DebtorLedger_Opening=@Opening WHERE SalesReconID=@ID", "@Opening", lDebtorOpening[0], "@ID", pReconID);
+                SdlCache.Execute("UPDATE SdSalesRecon SET DepositLedger_Closing=@Deposit, InHouseLedger_Closing=@InHouse, DebtorLedger_Closing=@Debtor WHERE SalesReconID=@ID",
+                    "@Deposit", closingBalance(DayEndAnalysisClass.DepositLedgerPrintReport(GetDepositLedgerReportData(pReconID), pReconID).Rows.ConvertAll(r => new[] { r.OBHeader, r.CR, r.DR })),
+                    "@InHouse", closingBalance(DayEndAnalysisClass.GuestLedgerPrintReport(GetGuestLedgerReportData(pReconID), pReconID).Rows.ConvertAll(r => new[] { r.Header, r.CR, r.DR })),
+                    "@Debtor", closingBalance(DayEndAnalysisClass.DebtorprintReport(GetDebtorLedgerReportData(pReconID), pReconID).Rows.ConvertAll(r => new[] { r.Header, r.CR, r.DR })),
+                    "@ID", pReconID);
+            }
+        }
+
+        /// <summary>
+        /// The "Closing Balance" of a ledger report's rows (header, CR, DR), CR when not below
+        /// zero and DR when it is; null without one.
+        /// </summary>
+        static object closingBalance(List<string[]> pRows)
+        {
+            string[] lRow = pRows == null ? null : pRows.Find(r => r[0] == "Closing Balance");
+            string lAmount = lRow == null ? null : !string.IsNullOrEmpty(lRow[1]) ? lRow[1] : lRow[2];
+            return string.IsNullOrEmpty(lAmount) ? null : (object)decimal.Parse(lAmount, System.Globalization.NumberStyles.Number, new System.Globalization.CultureInfo("en-US"));
         }
 
         /// <summary>
