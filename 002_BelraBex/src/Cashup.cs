@@ -63,7 +63,7 @@ namespace BelraBex
         /// </summary>
         public static bool doCashUp(int pUserID, decimal pTotalCashOnHand, ref int pCashUpID)
         {
-            if (!AnyOutstandingCashups(pUserID) || pUserID <= 0)
+            if (pUserID <= 0 || !AnyOutstandingCashups(pUserID))
             {
                 return false;
             }

@@ -14,7 +14,7 @@ namespace BelraBex
 {
     /// <summary>
     /// The month-ends (SdlMonthEnds): a month-end takes in the transactions of the day-ends up
-    /// to its date (SdTransactions.MonthEndID) and the goods received by then, and keeps its
+    /// to its date (SdTransactions.MonthEndID, SdGoodsReceived.MonthEndID), and keeps its
     /// opening and closing balances; GLDateCreated is when its balances were generated.
     /// </summary>
     public class MonthEndAnalysisClass
@@ -72,8 +72,8 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Runs month-end pMonthEndID at pMonthEndDate: it takes in the transactions of the
-        /// day-ends up to that date and the goods received by then that no month-end has, and
+        /// Runs month-end pMonthEndID at pMonthEndDate: it takes in the transactions and goods
+        /// received of the day-ends up to that date that no month-end has, and
         /// generates its balances. The report options say what the desktop prints with it.
         /// </summary>
         public static bool doMonthEnd(int pMonthEndID, DateTime pMonthEndDate, bool pDetailedRadioButton, Enums.MonthEndFilter pMonthEndFilter, bool pAccountSummaryButton, int pActiveUserID)
@@ -85,7 +85,8 @@ namespace BelraBex
             SdlCache.Execute("INSERT INTO SdlMonthEnds (MonthEndID, MonthEndDate) VALUES (@ID, @Date)", "@ID", pMonthEndID, "@Date", pMonthEndDate);
             SdlCache.Execute("UPDATE SdTransactions SET MonthEndID=@ID WHERE MonthEndID IS NULL AND SalesReconID IN (SELECT SalesReconID FROM SdSalesRecon WHERE SalesReconDate<=@Date)",
                 "@ID", pMonthEndID, "@Date", pMonthEndDate);
-            SdlCache.Execute("UPDATE SdGoodsReceived SET MonthEndID=@ID WHERE MonthEndID IS NULL AND DateReceived<=@Date", "@ID", pMonthEndID, "@Date", pMonthEndDate);
+            SdlCache.Execute("UPDATE SdGoodsReceived SET MonthEndID=@ID WHERE MonthEndID IS NULL AND SalesReconID IN (SELECT SalesReconID FROM SdSalesRecon WHERE SalesReconDate<=@Date)",
+                "@ID", pMonthEndID, "@Date", pMonthEndDate);
             GenerateBalances(pMonthEndID, 0, 0);
             SdlActivityLog.AddActivity("User performed month end #" + pMonthEndID + " for " + pMonthEndDate.ToString("MMMM yyyy") + ".", Enums.ActivityCategory.DayEnd, pMonthEndID, pActiveUserID);
             return true;

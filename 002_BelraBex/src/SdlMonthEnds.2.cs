@@ -12,8 +12,8 @@ namespace BelraBex
         internal const string NetAmount = "SUM(T.Amount)";
 
         /// <summary>
-        /// Records day-end pReconID on pReconDate: it takes in every transaction no day-end has
-        /// taken, up to the end of pReconDate, accommodation up to the end of pReconDate only when
+        /// Records day-end pReconID on pReconDate: it takes in every transaction and goods
+        /// received no day-end has taken, up to the end of pReconDate, accommodation up to the end of pReconDate only when
         /// pIncludeAccomm (else up to the day before), and stores its totals; the opening balance
         /// is the previous day-end's closing, the closing that plus every amount taken in
         /// (payments are negative). With pDoClosingStock the day-end also closes the stock (SdClosingStock).
@@ -27,6 +27,7 @@ namespace BelraBex
             DateTime lEnd = pReconDate.Date.AddDays(1);
             SdlCache.Execute("UPDATE SdTransactions SET SalesReconID=@ID WHERE SalesReconID IS NULL AND DateEffective<(CASE WHEN " + IsAccommodation + " THEN @AccomEnd ELSE @End END)",
                 "@ID", pReconID, "@AccomEnd", pIncludeAccomm ? lEnd : lEnd.AddDays(-1), "@End", lEnd);
+            SdlCache.Execute("UPDATE SdGoodsReceived SET SalesReconID=@ID WHERE SalesReconID IS NULL AND DateReceived<@End", "@ID", pReconID, "@End", lEnd);
             object lOpening = SdlCache.Scalar("SELECT TOP 1 ClosingBalance FROM SdSalesRecon WHERE SalesReconID<@ID ORDER BY SalesReconID DESC", "@ID", pReconID);
             SdlCache.Execute("INSERT INTO SdSalesRecon (SalesReconID, SalesReconDate, OpeningBalance, TotalSales, TotalExpenses, TotalPayments, DayEndTotal, ClosingBalance, CreatedUserID, CreatedDate)" +
                 " SELECT @ID, @Date, @Opening, ISNULL(SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN T.Amount END), 0)," +
