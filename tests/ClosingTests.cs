@@ -140,6 +140,7 @@ namespace Tests
         {
             Rows.Insert("GarletorAccountingExports", "AccountingExportID, OpenBalance, CloseBalance, DateClosed", Rows.V(11300, 10m, 20m, Jan(31)));
             Seed.Sql("UPDATE SdTransactions SET Pastel_ExportID = 11300 WHERE TransactionID = 11202");
+            bool lExcluded = Seed.Exists("SELECT COUNT(*) FROM SdVenues WHERE VenueID = 1 AND PastelExcludePayments = 1");
             Seed.Sql("UPDATE SdVenues SET PastelExcludePayments = @p0 WHERE VenueID = 1", false);
             try
             {
@@ -149,7 +150,7 @@ namespace Tests
             }
             finally
             {
-                Seed.Sql("UPDATE SdVenues SET PastelExcludePayments = @p0 WHERE VenueID = 1", true);
+                Seed.Sql("UPDATE SdVenues SET PastelExcludePayments = @p0 WHERE VenueID = 1", lExcluded);
             }
             Rows.Insert("SdAccounts", "AccountID, Name, AccountNumber", Rows.V(11200, "Acme", "ACC11200"), Rows.V(11201, "Acme Ltd", "ACC11200"), Rows.V(11202, "Beta", "ACC11202"));
             JArray lDuplicates = JArray.Parse(mHost.Get("GetDuplicateAccNumbers"));
