@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelraBex
 {
@@ -191,13 +192,18 @@ namespace BelraBex
         public static List<ManagementUsersData> loadPerUserCashUp(int pUserID, string pUserDesc, DateTime pDate, List<int> pUsers)
         {
             string lUsers = "";
+            List<object> lParams = new List<object> { "@From", pDate.Date, "@To", pDate.Date.AddDays(1), "@UserID", pUserID };
             if (pUserID > 0)
             {
                 lUsers = " AND UserID=@UserID";
             }
             else if (pUsers != null && pUsers.Count > 0)
             {
-                lUsers = " AND UserID IN (" + string.Join(",", pUsers.ConvertAll(u => u.ToString())) + ")";
+                for (int i = 0; i < pUsers.Count; i++)
+                {
+                    lParams.AddRange(new object[] { "@User" + i, pUsers[i] });
+                }
+                lUsers = " AND UserID IN (" + string.Join(",", Enumerable.Range(0, pUsers.Count).Select(i => "@User" + i)) + ")";
             }
             return SdlCache.LoadList("SELECT CashupID, UserID, DateCreated, CashOnHand, TotalAmount, Consolidated_CashupID FROM SdCashups WHERE DateCreated>=@From AND DateCreated<@To" + lUsers + " ORDER BY CashupID",
                 (db, r) => new ManagementUsersData
@@ -209,7 +215,7 @@ namespace BelraBex
                     CashOnHand = db.SQLGetDecimal(r, 3),
                     TotalAmount = db.SQLGetDecimal(r, 4),
                     ConsolidatedID = db.SQLGetId(r, 5)
-                }, "@From", pDate.Date, "@To", pDate.Date.AddDays(1), "@UserID", pUserID);
+                }, lParams.ToArray());
         }
 
         /// <summary>
