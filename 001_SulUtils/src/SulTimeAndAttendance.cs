@@ -9,7 +9,7 @@ using System.Data.SqlTypes;
 using System.Runtime.Serialization;
 using System.IO;
 using SdlBase;
-using SdlBase.SemperWCF;
+using SdlBase.LordaliaWCF;
 using ShMSOffice;
 
 namespace SulUtils
@@ -32,12 +32,14 @@ namespace SulUtils
             dataGridView.Controls.Add(dtp);
             dtp.Visible = false;
             dtp.Format = DateTimePickerFormat.Time;
-            dtp.TextChanged += new EventHandler(dtp_TextChange);
+            // An edit is taken when the picker's value changes: .NET raises TextChanged with
+            // ValueChanged, Mono raises ValueChanged alone.
+            dtp.ValueChanged += new EventHandler(dtp_TextChange);
 
             dataGridView.Controls.Add(dtp1);
             dtp1.Visible = false;
             dtp1.Format = DateTimePickerFormat.Time;
-            dtp1.TextChanged += new EventHandler(dtp1_TextChange);
+            dtp1.ValueChanged += new EventHandler(dtp1_TextChange);
 
             ClockOutButton.Enabled = false;
             ExcelRadioButton.Checked = true;
@@ -256,6 +258,15 @@ namespace SulUtils
             T result = (T)serializer.ReadObject(memoryStream);
             memoryStream.Close();
             return result;
+        }
+
+        /// <summary>
+        /// Puts the cell's date and time into the picker, as .NET's DateTimePicker.Text takes the
+        /// cell's text (Mono's takes only the time the picker shows); an empty cell gives now.
+        /// </summary>
+        private static void setPickerValue(DateTimePicker pPicker, object pCellValue)
+        {
+            pPicker.Value = pCellValue.ToString() == "" ? DateTime.Now : Convert.ToDateTime(pCellValue);
         }
         #endregion --End of private stuff>>
 
@@ -480,9 +491,9 @@ namespace SulUtils
                         dtp1.Enabled = false;
                         // The handler is detached while the cell text is copied into the picker,
                         // so that loading the picker is not taken as an edit.
-                        dtp1.TextChanged -= new System.EventHandler(this.dtp1_TextChange);
-                        dtp1.Text = dataGridView.Rows[e.RowIndex].Cells[5].Value.ToString();
-                        dtp1.TextChanged += new System.EventHandler(this.dtp1_TextChange);
+                        dtp1.ValueChanged -= new System.EventHandler(this.dtp1_TextChange);
+                        setPickerValue(dtp1, dataGridView.Rows[e.RowIndex].Cells[5].Value);
+                        dtp1.ValueChanged += new System.EventHandler(this.dtp1_TextChange);
                     }
                 }
                 if (dataGridView.Columns[e.ColumnIndex].Name == "clockIn")
@@ -494,9 +505,9 @@ namespace SulUtils
                         dtp.Location = new Point(rectangle.X, rectangle.Y);
                         dtp.Visible = true;
                         dtp.Enabled = false;
-                        dtp.TextChanged -= new System.EventHandler(this.dtp_TextChange);
-                        dtp.Text = dataGridView.Rows[e.RowIndex].Cells[4].Value.ToString();
-                        dtp.TextChanged += new System.EventHandler(this.dtp_TextChange);
+                        dtp.ValueChanged -= new System.EventHandler(this.dtp_TextChange);
+                        setPickerValue(dtp, dataGridView.Rows[e.RowIndex].Cells[4].Value);
+                        dtp.ValueChanged += new System.EventHandler(this.dtp_TextChange);
                     }
                 }
             }
@@ -508,9 +519,9 @@ namespace SulUtils
                     dtp1.Size = new Size(rectangle.Width, rectangle.Height);
                     dtp1.Location = new Point(rectangle.X, rectangle.Y);
                     dtp1.Visible = true;
-                    dtp1.TextChanged -= new System.EventHandler(this.dtp1_TextChange);
-                    dtp1.Text = dataGridView.Rows[e.RowIndex].Cells[5].Value.ToString();
-                    dtp1.TextChanged += new System.EventHandler(this.dtp1_TextChange);
+                    dtp1.ValueChanged -= new System.EventHandler(this.dtp1_TextChange);
+                    setPickerValue(dtp1, dataGridView.Rows[e.RowIndex].Cells[5].Value);
+                    dtp1.ValueChanged += new System.EventHandler(this.dtp1_TextChange);
                 }
                 if (dataGridView.Columns[e.ColumnIndex].Name == "clockIn")
                 {
@@ -518,9 +529,9 @@ namespace SulUtils
                     dtp.Size = new Size(rectangle.Width, rectangle.Height);
                     dtp.Location = new Point(rectangle.X, rectangle.Y);
                     dtp.Visible = true;
-                    dtp.TextChanged -= new System.EventHandler(this.dtp_TextChange);
-                    dtp.Text = dataGridView.Rows[e.RowIndex].Cells[4].Value.ToString();
-                    dtp.TextChanged += new System.EventHandler(this.dtp_TextChange);
+                    dtp.ValueChanged -= new System.EventHandler(this.dtp_TextChange);
+                    setPickerValue(dtp, dataGridView.Rows[e.RowIndex].Cells[4].Value);
+                    dtp.ValueChanged += new System.EventHandler(this.dtp_TextChange);
                 }
 
             }

@@ -152,7 +152,9 @@ CREATE TABLE dbo.SdUsers (
 	Lastname nvarchar(255),
 	Firstname nvarchar(255),
 	IsActive bit,
-	IsSuperUser bit
+	IsSuperUser bit,
+	TimeAndAttendance bit,
+	PerHourRate decimal(18,2)
 )
 GO
 CREATE TABLE dbo.SdlProductTypes (

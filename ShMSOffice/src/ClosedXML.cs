@@ -1,4 +1,6 @@
+using System;
 using System.Globalization;
+using System.IO;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 
@@ -66,6 +68,17 @@ namespace ShMSOffice
 		public void setCellValue(int pRow, int pCol, decimal pValue)
 		{
 			mSheet.Cell(pRow, pCol).SetValue(pValue);
+		}
+	
+		/// <summary>
+		/// Excel can't be opened here: the workbook is saved in the temp folder, named after its
+		/// sheet and the time, and its path is written to the console.
+		/// </summary>
+		public void showExcel()
+		{
+			string lFile = Path.Combine(Path.GetTempPath(), mSheet.Name + DateTime.Now.ToString(" yyyyMMdd-HHmmss-fff") + ".xlsx");
+			mWorkbook.SaveAs(lFile);
+			Console.WriteLine("Workbook saved to " + lFile);
 		}
 	}
 }
