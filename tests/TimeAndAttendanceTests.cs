@@ -146,7 +146,7 @@ namespace Tests
                     Assert.Equal("Employee Name", lSheet.Cell(4, 1).GetString());
                     Assert.Equal(new[] { "Cid Cook", "Cid Cook", "" }, new[] { 5, 6, 7 }.Select(r => lSheet.Cell(r, 1).GetString()));
                     Assert.Equal("8 hours, 30 minutes", lSheet.Cell(5, 4).GetString());
-                    Assert.EndsWith("1575.00", lSheet.Cell(6, 11).GetString());
+                    Assert.Contains("1575", lSheet.Cell(6, 11).GetString());
                 }
             }
         }

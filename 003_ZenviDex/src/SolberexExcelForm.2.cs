@@ -4,25 +4,10 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
-using Newtonsoft.Json;
-
 using SdlBase;
-using SdlBase.LordaliaWCF;
 using SdlBase.LordaliaWCF.Structs;
 
-using SharedUtils.SHDaysAPIs;
-
 using ShMSOffice;
-
-using SHDClasses;
-using SHDClasses.Reservations.BLL;
-using SHDClasses.Reservations.DAL;
-using ZenviDex.ServiceReference1;
-
-using SharedUtils;
-using SharedUtils.BackOffice.Reservations.ReservationsExtended;
-using SPMS2CRS.ClassLibrary.Models.Extra;
-
 
 namespace ZenviDex
 {

@@ -4,11 +4,8 @@ using System.Data;
 using System.Windows.Forms;
 using ShMSOffice;
 using SdlBase;
-using SdlBase.SemperWCF.Structs;
-using SHDClasses;
-using SdlBase.SemperWCF;
+using SdlBase.LordaliaWCF.Structs;
 using System.Runtime.InteropServices;
-using SharedUtils;
 
 namespace ZenviDex
 {

@@ -5,8 +5,6 @@ using System.Text;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using SdlBase;
 using ShMSOffice;
 

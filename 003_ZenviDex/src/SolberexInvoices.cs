@@ -2,11 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using SdlBase;
-using ShellDisplayBase;
-using SharedUtils;
-using ProjOffice;
-using ProjSHD;
-using SPMS2CRS;
 
 namespace ZenviDex {
 	/// <summary>

@@ -34,7 +34,7 @@ namespace SBase
             Debug,
             // The other spellings that the reports use.
             taError = Error, LogType_Error = Error, SHErrorLog = Error, FatalError = Fatal,
-            exception = Exception, Exceptions = Exception, Normal = General, Notify = General
+            exception = Exception, Exceptions = Exception, Normal = General, Notify = General, Critical = Fatal
         }
 
         /// <summary>

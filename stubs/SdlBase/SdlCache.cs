@@ -1,8 +1,11 @@
 // Stands in for the desktop back office's session cache (SdlBase.SdlCache): the logged-in user, the
-// users and that user's permissions, read through the data service on first use.
+// users and that user's permissions, read through the data service on first use, and the active
+// venue's settings, which the web host's BelraBex.SdlCache holds.
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
@@ -16,8 +19,8 @@ namespace SdlBase
         private static List<int> mPermissions;
 
         /// <summary>
-        /// The logged-in user, set by the host at log-in; setting it drops the cached users and
-        /// permissions, so the new session reads them afresh.
+        /// The logged-in user, set by the host at log-in; setting it drops the cached users,
+        /// permissions and venue lists, so the new session reads them afresh.
         /// </summary>
         public static int ActiveUserID
         {
@@ -27,6 +30,7 @@ namespace SdlBase
                 mActiveUserID = value;
                 mUsers = null;
                 mPermissions = null;
+                BelraBex.SdlCache.ResetAll();
             }
         }
 
@@ -36,6 +40,38 @@ namespace SdlBase
         public static List<SdlUser> Users
         {
             get { return mUsers ?? (mUsers = SdlDB.DBServer.LoadUsers(-1)); }
+        }
+
+        /// <summary>
+        /// SdlProductTypes.ProductTypeType values.
+        /// </summary>
+        public enum ProductType
+        {
+            Levy = 1
+        }
+
+        /// <summary>
+        /// The active venue (SdVenues): its id (-1 for none), name, and the captions of the
+        /// reservation text fields 2 and 3.
+        /// </summary>
+        public static int ActiveVenueID
+        {
+            get { return BelraBex.SdlCache.ActiveVenue?.VenueID ?? -1; }
+        }
+
+        public static string ActiveVenueName
+        {
+            get { return BelraBex.SdlCache.ActiveVenue?.Name ?? ""; }
+        }
+
+        public static string ActiveVenueReservationText2
+        {
+            get { return BelraBex.SdlCache.ActiveVenue?.ReservationText2 ?? ""; }
+        }
+
+        public static string ActiveVenueReservationText3
+        {
+            get { return BelraBex.SdlCache.ActiveVenue?.ReservationText3 ?? ""; }
         }
 
         /// <summary>
@@ -93,6 +129,30 @@ namespace SdlBase
         {
             SdlUser lUser = GetUserFromUserID(pUserID);
             return lUser == null ? "" : ((lUser.Firstname ?? "") + " " + (lUser.Lastname ?? "")).Trim();
+        }
+
+        public static string GetPaymentTypeName(int pPaymentTypeID)
+        {
+            return BelraBex.SdlCache.GetPaymentTypeName(pPaymentTypeID);
+        }
+
+        public static bool ListIsNullOrEmpty<T>(List<T> pList)
+        {
+            return pList == null || pList.Count == 0;
+        }
+
+        /// <summary>
+        /// A copy of pItem (of a [Serializable] type) that shares nothing with it.
+        /// </summary>
+        public static T DeepCopy<T>(T pItem)
+        {
+            using (MemoryStream lStream = new MemoryStream())
+            {
+                BinaryFormatter lFormatter = new BinaryFormatter();
+                lFormatter.Serialize(lStream, pItem);
+                lStream.Position = 0;
+                return (T)lFormatter.Deserialize(lStream);
+            }
         }
     }
 }

@@ -11,6 +11,7 @@ using System.Data.SqlTypes;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SdlBase.LordaliaWCF;
+using SdlBase.LordaliaWCF.Structs;
 
 namespace SdlBase.LordaliaWCF.Enums
 {
@@ -33,7 +34,9 @@ namespace SdlBase
         /// </summary>
         public enum LogType
         {
-            LordaliaWEB
+            LordaliaWEB,
+            Error,
+            Critical
         }
 
         /// <summary>
@@ -57,6 +60,46 @@ namespace SdlBase
         public static void WriteLog(string pMessage, LogType pLogType)
         {
             SBase.Utils.WriteLog(pMessage, (SBase.Utils.LogType)Enum.Parse(typeof(SBase.Utils.LogType), pLogType.ToString()));
+        }
+
+        public static void WriteLog(Exception pException, LogType pLogType)
+        {
+            SBase.Utils.WriteLog(pException, (SBase.Utils.LogType)Enum.Parse(typeof(SBase.Utils.LogType), pLogType.ToString()));
+        }
+
+        /// <summary>
+        /// The first table of the data set, or null when there is none.
+        /// </summary>
+        public static DataTable GetDataSetTable(DataSet pDataSet)
+        {
+            return pDataSet != null && pDataSet.Tables.Count > 0 ? pDataSet.Tables[0] : null;
+        }
+
+        // Readers of a data set's values; like DatabaseHandler's readers, a NULL gives -1, 0, "" or
+        // the SqlDateTime minimum.
+        public static int SQLGetId(object pValue)
+        {
+            return pValue == null || pValue is DBNull ? -1 : Convert.ToInt32(pValue);
+        }
+
+        public static int SQLGetZeroId(object pValue)
+        {
+            return pValue == null || pValue is DBNull ? 0 : Convert.ToInt32(pValue);
+        }
+
+        public static string SQLGetString(object pValue)
+        {
+            return pValue == null || pValue is DBNull ? "" : pValue.ToString();
+        }
+
+        public static decimal SQLGetDecimal(object pValue)
+        {
+            return pValue == null || pValue is DBNull ? 0 : Convert.ToDecimal(pValue);
+        }
+
+        public static DateTime SQLGetDateTime(object pValue)
+        {
+            return pValue == null || pValue is DBNull ? SqlDateTime.MinValue.Value : Convert.ToDateTime(pValue);
         }
 
         /// <summary>
@@ -91,6 +134,22 @@ namespace SdlBase
             BelraBex.SdlCache.ResetAll();
         }
     
+        /// <summary>
+        /// The result of the query pSql, run with the parameters pParams.
+        /// </summary>
+        public DataSet GetDataSet2(string pSql, List<DBParam> pParams)
+        {
+            using (IDatabase db = DatabaseHandler.GetDatabaseHandler())
+            {
+                db.CreateCommand(pSql);
+                foreach (DBParam lParam in pParams)
+                    db.AddParameter(lParam.Name, lParam.DBType, lParam.Value ?? DBNull.Value);
+                DataSet lSet = new DataSet();
+                db.CreateAdapter().Fill(lSet);
+                return lSet;
+            }
+        }
+
         /// <summary>
         /// The shifts clocked in from pStartDate's day to pEndDate's day, in TimeAndAttendanceID order.
         /// </summary>
