@@ -31,6 +31,14 @@ namespace Tests
         /// </summary>
         public static void Click(Button pButton, params DialogResult[] pAnswers)
         {
+            Do(pButton.PerformClick, pAnswers);
+        }
+
+        /// <summary>
+        /// Runs pAction; each message box it opens meanwhile is answered by its button pAnswers[i].
+        /// </summary>
+        public static void Do(Action pAction, params DialogResult[] pAnswers)
+        {
             int lAnswered = 0;
             using (Timer lTimer = new Timer { Interval = 100 })
             {
@@ -41,7 +49,7 @@ namespace Tests
                         lBox.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == pAnswers[lAnswered++].ToString()).PerformClick();
                 };
                 lTimer.Start();
-                pButton.PerformClick();
+                pAction();
                 Application.DoEvents();
             }
             if (lAnswered != pAnswers.Length)

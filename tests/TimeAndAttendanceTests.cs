@@ -100,6 +100,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AUserWithoutAccessIsToldAndTheFormCloses()
+        {
+            Seed.Sql("DELETE FROM SxUserPermissions WHERE UserID = 15000 AND PermissionID = 1");
+            TimeAndAttendanceExample.Program.LogIn("boss15000");
+            using (SulTimeAndAttendance lForm = new SulTimeAndAttendance())
+            {
+                Do(lForm.Show, DialogResult.OK);
+                Application.DoEvents();
+                Assert.False(lForm.Visible);
+            }
+        }
+
+        [Fact]
         public void SaveStoresTheEditedClockOutAndWhoChangedIt()
         {
             using (SulTimeAndAttendance lForm = Open(15001))
