@@ -108,7 +108,8 @@ namespace BelraBex.Enums
 
     public enum ActivityCategory
     {
-        Housekeeping
+        Housekeeping,
+        UI, ChannelOptions, Input, Internet
     }
 
     public enum TransactionTypes

@@ -11,9 +11,9 @@ namespace BelraBex
     /// The rate values of one rate name for one month: a row per product type (accommodation) or
     /// per product (extras of a package), from SdlMonthRates.
     /// </summary>
-    public class SdhMonthRates
+    public partial class SdhMonthRates
     {
-        public class kRateVals
+        public partial class kRateVals
         {
             public int mRateNameID;
             public int mProductTypeID;
@@ -58,7 +58,8 @@ namespace BelraBex
                                 mRateNameID = lDB.SQLGetId(lReader, 0),
                                 mProductTypeID = lDB.SQLGetId(lReader, 1),
                                 mProductID = lDB.SQLGetId(lReader, 2),
-                                mInvoiceDescription = lDB.SQLGetString(lReader, 3)
+                                mInvoiceDescription = lDB.SQLGetString(lReader, 3),
+                                mMonth = pMonth, mYear = pYear
                             });
                         }
                     }

@@ -11,7 +11,7 @@ namespace BelraBex
     /// A product of SdlProducts (a room, a conference room or an item for sale), with whether
     /// transactions or goods received already refer to it.
     /// </summary>
-    public class SdhProduct
+    public partial class SdhProduct
     {
         public int ProductID { get; set; }
         public int ProductTypeID { get; set; }
@@ -71,7 +71,7 @@ namespace BelraBex
     /// <summary>
     /// Questions about a product answered from its product type in SdlCache.
     /// </summary>
-    public class SdhProducts
+    public partial class SdhProducts
     {
         /// <summary>
         /// The product's name, or "" for a product not in SdlCache.Products.

@@ -6,7 +6,7 @@ namespace BelraBex
     /// A product type of SdlProductTypes. ProductTypeType tells its kind: 0 rooms
     /// (accommodation), 1 other sales (food, beverages, extras), 2 conference rooms.
     /// </summary>
-    public class SdhProductType
+    public partial class SdhProductType
     {
         public int ProductTypeID { get; set; }
         public string Name { get; set; }

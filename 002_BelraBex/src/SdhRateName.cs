@@ -6,7 +6,7 @@ namespace BelraBex
     /// A rate name of SdlRateNames: a plain rate, a package (with its details text for documents)
     /// or a month rate.
     /// </summary>
-    public class SdhRateName
+    public partial class SdhRateName
     {
         public int RateNameID { get; set; }
         public string Name { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ChannelManagement.Classes;
+using SPMS2CRS;
 
 namespace ChannelManagement
 {
@@ -33,7 +34,7 @@ namespace ChannelManagement
             public BelraBex.SdlImage WebsiteLogo;
             public List<BelraBex.Structs.RoomTypeImageStruct> RoomTypeImages;
             public List<Classes.BDCOpportunity> Opportunities;
-            public ChannelProperty ChannelProperty;
+            public Classes.ChannelProperty ChannelProperty;
             public List<Classes.WebRoomType> OnlineRoomTypes;
 			public string HotelCode;
 			#endregion

@@ -6,7 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using SBase;
 using BelraBex;
 using BelraBex.Enums;
-using SPMS2CRS.SdlDB;
+using static SPMS2CRS.SdlDB;
 
 namespace ChannelManagement
 {

@@ -14,7 +14,7 @@ namespace ChannelManagement
 {
     public class Rates
     {
-        VenueChannelInfo mVenueChannelInfo;
+        ChannelManagementStructs.VenueChannelInfo mVenueChannelInfo;
         int mVenueID;
         int mChannelID;
         int mChannelPropertyID;
@@ -87,7 +87,7 @@ namespace ChannelManagement
                 }
                 else
                 {
-                    if (mVenueChannelInfo.mChannel != null && mVenueChannelInfo.mVenueChannel != null && !SdlCache.ListIsNullOrEmpty(mVenueChannelInfo.mVenueChannel.Rates) && mVenueChannelInfo.mChannel.ChannelID != (int)ChannelID.OwnWebsite) //84 == OwnWebsite
+                    if (mVenueChannelInfo.mChannel != null && mVenueChannelInfo.mVenueChannel != null && !SdlCache.ListIsNullOrEmpty(mVenueChannelInfo.mVenueChannel.Rates) && mVenueChannelInfo.mChannel.ChannelID != (int)ChannelID.OwnWebsite)
                     {
                         foreach (VenueChannelRatesStruct lVenueChannelRate in mVenueChannelInfo.mVenueChannel.Rates)
                         {

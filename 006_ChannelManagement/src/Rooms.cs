@@ -14,7 +14,7 @@ namespace ChannelManagement
     {
         #region Variables
 
-        private SPMS2CRS.VenueChannelInfo mVenueChannelInfo;
+        private VenueChannelInfo mVenueChannelInfo;
         private int mVenueID;
         private int mChannelID;
         private List<SPMS2CRS.SdlRoom> mWebRooms;
@@ -597,7 +597,7 @@ namespace ChannelManagement
 
                 if (Result)
                 {
-                    SdlActivityLog.AddActivity("User successfully uploaded Venue Room details (Internet)", Enums.ActivityCategory.Internet, -1, pActiveUserID);
+                    SdlActivityLog.AddActivity("User successfully uploaded Venue Room details (Internet)", BelraBex.Enums.ActivityCategory.Internet, -1, pActiveUserID);
                     if (!mVenueChannelInfo.mChannel.OwnWebsiteChannel && mVenueChannelInfo.mChannel.ChannelID != 84)
                         Response = new ResponseStruct { Result = true, MessageText = "Details uploaded successfully !" };
                 }

@@ -35,6 +35,7 @@ namespace SBase
             // The other spellings that the reports use.
             taError = Error, LogType_Error = Error, SHErrorLog = Error, FatalError = Fatal,
             exception = Exception, Exceptions = Exception, Normal = General, Notify = General
+            , Both = General, FullLog = General, SQL = DataAccess
         }
 
         /// <summary>

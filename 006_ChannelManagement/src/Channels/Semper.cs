@@ -6,16 +6,17 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using SBase;
 using BelraBex;
-using BelraBex.Database;
 using BelraBex.Enums;
 using BelraBex.Structs;
 using BelraBex.Views;
 using SPMS2CRS;
-using ImageStruct = ChannelManagementStructs.ImageStruct;
+using ImageStruct = ChannelManagement.ChannelManagementStructs.ImageStruct;
+using SdlImage = BelraBex.SdlImage;
+using ProductTypeTypes = BelraBex.Enums.ProductTypeTypes;
 
 namespace ChannelManagement.Channels
 {
-  public class Semper
+  public class Lordalia
   {
     public struct RoomTypeDetails
     {
@@ -59,13 +60,13 @@ namespace ChannelManagement.Channels
       public string Image4;
     }
 
-    public struct SemperChannelImages // Semper
+    public struct LordaliaChannelImages // Semper
     {
       public ImageStruct LogoImage;
       public List<ImageStruct> GalleryImages;
     }
 
-    public struct SemperGuestFieldSettings
+    public struct LordaliaGuestFieldSettings
     {
       public bool EnforceModeOfTravel;
       public bool ShowModeOfTravel;
@@ -83,7 +84,7 @@ namespace ChannelManagement.Channels
       public bool ShowIDPassport;
     }
 
-    public struct SemperActiveSpecial
+    public struct LordaliaActiveSpecial
     {
       public int SpecialID;
       public string Description;
@@ -95,7 +96,7 @@ namespace ChannelManagement.Channels
       public int RateNameID;
     }
 
-    private VenueChannelInfo mVenueChannelInfo = null;
+    private ChannelManagementStructs.VenueChannelInfo mVenueChannelInfo;
     private int mVenueID = 0;
     private int mChannelID = 0;
 
@@ -104,7 +105,7 @@ namespace ChannelManagement.Channels
     /// </summary>
     /// <param name="pVenueID"></param>
     /// <param name="pChannelID"></param>
-    public Semper(int pVenueID, int pChannelID)
+    public Lordalia(int pVenueID, int pChannelID)
     {
       mVenueChannelInfo = VenueChannels.GetVenueChannels(pVenueID).FirstOrDefault(C => C.mChannel.ChannelID == pChannelID);
       mVenueID = pVenueID;
@@ -140,7 +141,7 @@ namespace ChannelManagement.Channels
     /// <param name="pVenueID"></param>
     /// <param name="pChannelID"></param>
     /// <returns></returns>
-    public static ResponseStruct UploadSpecials(List<SemperActiveSpecial> pSpecials, int pVenueID, int pChannelID, int pActiveUserID)
+    public static ResponseStruct UploadSpecials(List<LordaliaActiveSpecial> pSpecials, int pVenueID, int pChannelID, int pActiveUserID)
     {
       ResponseStruct Response = new ResponseStruct { Result = true, MessageText = "Specials uploaded successfully !" };
       try
@@ -149,7 +150,7 @@ namespace ChannelManagement.Channels
         string RateValidation = string.Empty;
         List <SdlChannelVenueSpecial> SpecialsToUpload = new List<SdlChannelVenueSpecial>();
         Rates R = new Rates(pVenueID, pChannelID, -1);
-        foreach (SemperActiveSpecial Special in pSpecials)
+        foreach (LordaliaActiveSpecial Special in pSpecials)
         {
           SdlChannelVenueSpecial SpecialToAdd = new SdlChannelVenueSpecial()
           {
@@ -228,7 +229,7 @@ namespace ChannelManagement.Channels
         // Log user activity
         if (Response.Result)
         {
-          SdlActivityLog.AddActivity("User successfully uploaded specials", ActivityCategory.Input, pActiveUserID: pActiveUserID);
+          SdlActivityLog.AddActivity("User successfully uploaded specials", ActivityCategory.Input, -1, pActiveUserID);
         }
       }
       catch (System.Exception Exc)
@@ -418,7 +419,7 @@ namespace ChannelManagement.Channels
         // Log user activity
         if (Response.Result)
         {
-          SdlActivityLog.AddActivity("User successfully uploaded extra products details (Internet)", ActivityCategory.Input, pActiveUserID: pActiveUserID);
+          SdlActivityLog.AddActivity("User successfully uploaded extra products details (Internet)", ActivityCategory.Input, -1, pActiveUserID);
         }
       }
       catch (System.Exception Exc)
@@ -656,7 +657,7 @@ namespace ChannelManagement.Channels
     /// <param name="pImages"></param>
     /// <param name="pVenueID"></param>
     /// <returns></returns>
-    public static ResponseStruct UploadImages(SemperChannelImages pImages, int pVenueID) // Semper
+    public static ResponseStruct UploadImages(LordaliaChannelImages pImages, int pVenueID) // Semper
     {
       ResponseStruct Response = new ResponseStruct { Result = true, MessageText = "Images Uploaded Successfully !" };
       try
@@ -748,7 +749,7 @@ namespace ChannelManagement.Channels
     /// <param name="pData"></param>
     /// <param name="pVenueID"></param>
     /// <returns></returns>
-    public static ResponseStruct UploadEnforcedFieldSettings(SemperGuestFieldSettings pData, int pVenueID)
+    public static ResponseStruct UploadEnforcedFieldSettings(LordaliaGuestFieldSettings pData, int pVenueID)
     {
       ResponseStruct Response = new ResponseStruct() { Result = false, MessageText = "Could upload Enforced field settings, please try again !" };
       try
@@ -774,7 +775,7 @@ namespace ChannelManagement.Channels
 
         // Get current web venue
         byte[] CurrentWebVenueDetails = null;
-        SdlVenue NewWebVenue = new SdlVenue();
+        SdlVenue NewWebVenue = new SdlVenue() { VenueID = pVenueID };
         if (SdlCache.PMS2WEB.DownloadVenue(pVenueID, out CurrentWebVenueDetails))
         {
           using (var ms = new MemoryStream(CurrentWebVenueDetails))
@@ -1058,9 +1059,9 @@ namespace ChannelManagement.Channels
     /// </summary>
     /// <param name="pVenueID"></param>
     /// <returns></returns>
-    public static SemperChannelImages GetImages(int pVenueID)
+    public static LordaliaChannelImages GetImages(int pVenueID)
     {
-      SemperChannelImages Images = new SemperChannelImages();
+      LordaliaChannelImages Images = new LordaliaChannelImages();
       Images.GalleryImages = new List<ImageStruct>();
       try
       {
@@ -1208,9 +1209,9 @@ namespace ChannelManagement.Channels
     /// </summary>
     /// <param name="pVenueID"></param>
     /// <returns></returns>
-    public static List<SemperActiveSpecial> GetActiveSpecials(int pVenueID) // Semper
+    public static List<LordaliaActiveSpecial> GetActiveSpecials(int pVenueID) // Semper
     {
-      List<SemperActiveSpecial> ActiveSpecials = new List<SemperActiveSpecial>();
+      List<LordaliaActiveSpecial> ActiveSpecials = new List<LordaliaActiveSpecial>();
       try
       {
         // Get all active specials for the selected venue
@@ -1219,7 +1220,7 @@ namespace ChannelManagement.Channels
         {
           foreach (SdlChannelVenueSpecial Special in Specials)
           {
-            SemperActiveSpecial ActiveSpecial = new SemperActiveSpecial()
+            LordaliaActiveSpecial ActiveSpecial = new LordaliaActiveSpecial()
             {
               SpecialID = Special.SpecialID,
               Description = Special.Description,
