@@ -12,20 +12,23 @@ namespace BelraBex
     /// A picture of SdImages: a room type's or product's image, the venue's logo or one of its
     /// gallery images, with the tag a channel gave it (BDCTagID).
     /// </summary>
+    [DataContract]
     public class SdlImage
     {
+        [DataMember]
         public int ImageID { get; set; } = -1;
+        [DataMember]
         public int BDCTagID { get; set; }
+        [DataMember]
         public bool IsMain { get; set; }
+        [DataMember]
         public bool IsGalleryImage { get; set; }
 
-        [IgnoreDataMember]
         public Image Image { get; set; }
 
         /// <summary>
         /// The image at most 150 pixels wide.
         /// </summary>
-        [IgnoreDataMember]
         public Image ImageThumb
         {
             get
@@ -37,8 +40,9 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// The image as base-64 PNG, as the web API carries it.
+        /// The image as base-64 PNG, as the web API carries it (the only form of it in JSON).
         /// </summary>
+        [DataMember]
         public string Base64Image
         {
             get { return Image.ToBase64String(); }

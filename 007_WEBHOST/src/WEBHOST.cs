@@ -1129,6 +1129,427 @@ namespace WEBHOST
       }
     }
     #endregion
+
+    #region Channel management: channel property, channel rates, rooms and the own channel (006)
+    [HttpGet]
+    public ChannelManagement.ChannelManagementStructs.ChannelsStruct PullBookingComHotel(int pVenueID, int pChannelPropertyID, string pHotelCode)
+    {
+      try
+      {
+        string mMessage;
+        return ChannelManagement.ChannelProperty.PullBookingComHotel(pVenueID, pChannelPropertyID, pHotelCode, out mMessage);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    // Answers with the property as kept: its id in ID.
+    [HttpPost]
+    public BelraBex.Structs.ResponseStruct UploadBookingComVenueInfo(ChannelManagement.Classes.ChannelProperty pChannelProperty, string pGeneralFirstname, string pGeneralLastname, [FromUri] List<string> pPaymentTypes, int pActiveUserID)
+    {
+      try
+      {
+        string mMessage;
+        Boolean mResult = ChannelManagement.ChannelProperty.UploadBookingComVenueInfo(ref pChannelProperty, pGeneralFirstname, pGeneralLastname, pPaymentTypes, pActiveUserID, out mMessage);
+        return new BelraBex.Structs.ResponseStruct() { Result = mResult, MessageText = mMessage, ID = pChannelProperty.ChannelPropertyID };
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool UploadGalleryImages(List<SdlImage> pImages, int pVenueID, int pChannelPropertyID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.UploadGalleryImages(pImages, pVenueID, pChannelPropertyID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool DeleteGalleryImages(int pVenueID, int pChannelPropertyID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.DeleteGalleryImages(pVenueID, pChannelPropertyID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool UploadGalleryImage(SdlImage pImage, int pVenueID, int pChannelPropertyID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.UploadGalleryImage(pImage, pVenueID, pChannelPropertyID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool UploadRoomTypeImage(SdlImage pImage, int pVenueID, int pProductTypeID, string pImageFieldName)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.UploadRoomTypeImage(pImage, pVenueID, pProductTypeID, pImageFieldName);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<SdlImage> LoadGalleryImages(int pVenueID, int pChannelPropertyID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.LoadGalleryImages(pVenueID, pChannelPropertyID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    // Answers with the id of the property kept in ID.
+    [HttpPost]
+    public BelraBex.Structs.ResponseStruct SaveChannelPropertyInfo(ChannelManagement.Classes.ChannelProperty pChannelProperty)
+    {
+      try
+      {
+        string mMessage;
+        int mChannelPropertyID;
+        Boolean mResult = ChannelManagement.ChannelProperty.SaveChannelPropertyInfo(pChannelProperty, out mMessage, out mChannelPropertyID);
+        return new BelraBex.Structs.ResponseStruct() { Result = mResult, MessageText = mMessage, ID = mChannelPropertyID };
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SaveVenueAttractions(List<SdlAttractions> pAttractions)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.SaveVenueAttractions(pAttractions);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool SaveVenueRestaurant(SdlRestaurant pRestaurant, int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.SaveVenueRestaurant(pRestaurant, pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public BelraBex.Structs.ResponseStruct RemoveRoomTypeFromProperty(int pChannelPropertyID, int pProductTypeID)
+    {
+      try
+      {
+        string mMessage;
+        Boolean mResult = ChannelManagement.ChannelProperty.RemoveRoomTypeFromProperty(pChannelPropertyID, pProductTypeID, out mMessage);
+        return new BelraBex.Structs.ResponseStruct() { Result = mResult, MessageText = mMessage };
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    // pObject: the ChannelManagement.Classes.WebRoomType, its BelraBex.Structs.RoomTypeImageStruct
+    [HttpPost]
+    public BelraBex.Structs.ResponseStruct UploadRoomTypeInfo(object[] pObject)
+    {
+      try
+      {
+        string mMessage;
+        Boolean mResult = ChannelManagement.ChannelProperty.UploadRoomTypeInfo(JsonConvert.DeserializeObject<ChannelManagement.Classes.WebRoomType>(pObject[0].ToString()),
+                                                                  JsonConvert.DeserializeObject<BelraBex.Structs.RoomTypeImageStruct>(pObject[1].ToString()), out mMessage);
+        return new BelraBex.Structs.ResponseStruct() { Result = mResult, MessageText = mMessage };
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool RemoveChannelProperty(int pChannelPropertyID, int pVenueID, string pPropertyName, int pActiveUserID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.RemoveChannelProperty(pChannelPropertyID, pVenueID, pPropertyName, pActiveUserID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool UpdatePropertyHotelcode(int pChannelPropertyID, int pVenueID, string pPropertyName, string pOldHotelCode, string pHotelCode, int pActiveUserID)
+    {
+      try
+      {
+        return ChannelManagement.ChannelProperty.UpdatePropertyHotelcode(pChannelPropertyID, pVenueID, pPropertyName, pOldHotelCode, pHotelCode, pActiveUserID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<BelraBex.Structs.ComboStruct> GetChannelRateSelection(int pVenueID, int pChannelID)
+    {
+      try
+      {
+        return new ChannelManagement.Rates(pVenueID, pChannelID, -1).GetChannelRateSelection();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<BelraBex.Structs.RatesSetup> GetVenueChannelRates(int pVenueID, int pChannelID)
+    {
+      try
+      {
+        return new ChannelManagement.Rates(pVenueID, pChannelID, -1).GetVenueChannelRates();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public bool UploadRateInfo(int pVenueID, int pChannelID, int pRateNameID, Boolean pOwnWebsiteChannel, int pActiveUserID)
+    {
+      try
+      {
+        return new ChannelManagement.Rates(pVenueID, pChannelID, -1).UploadRateInfo(pRateNameID, pOwnWebsiteChannel, pActiveUserID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Rates.UploadedRateRule> GetUploadedRateRules(int pProductTypeID, int pPublicRateID, int pVenueID, int pChannelID)
+    {
+      try
+      {
+        return ChannelManagement.Rates.GetUploadedRateRules(pProductTypeID, pPublicRateID, pVenueID, pChannelID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpPost]
+    public BelraBex.Structs.ResponseStruct UploadPolicySetups(List<ChannelManagement.Classes.WebRoomType.PolicySetup> pPolicies, Boolean pToBookingCom, int pVenueID, int pChannelPropertyID)
+    {
+      try
+      {
+        string mMessage;
+        Boolean mResult = ChannelManagement.Rooms.UploadPolicySetups(pPolicies, pToBookingCom, pVenueID, pChannelPropertyID, out mMessage);
+        return new BelraBex.Structs.ResponseStruct() { Result = mResult, MessageText = mMessage };
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<SPMS2CRS.SdlRoomType.RoomTypeFacility> GetAllRoomTypeFacilities()
+    {
+      try
+      {
+        return ChannelManagement.Rooms.GetAllRoomTypeFacilities();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public ChannelManagement.ChannelManagementStructs.InternetRoomTypeDetails GetInternetRoomTypeDetails(int pVenueID, int pProductTypeID)
+    {
+      try
+      {
+        return ChannelManagement.Rooms.GetInternetRoomTypeDetails(pVenueID, pProductTypeID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.ChannelManagementStructs.RoomsSetup> GetVenueChannelRooms(int pVenueID, int pChannelID)
+    {
+      try
+      {
+        return new ChannelManagement.Rooms(pVenueID, pChannelID).GetVenueChannelRooms();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<SdlAgent> GetLordaliaChannelAgents(int pVenueID, int pChannelID)
+    {
+      try
+      {
+        return new ChannelManagement.Channels.Lordalia(pVenueID, pChannelID).GetAgents();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Channels.Lordalia.RoomTypeDetails> GetLordaliaChannelRoomTypes(int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetRoomTypes(pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Channels.Lordalia.ExtraProductDetails> GetLordaliaChannelExtraProducts(int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetExtraProducts(pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public ChannelManagement.Channels.Lordalia.LordaliaChannelImages GetLordaliaChannelImages(int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetImages(pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<BelraBex.Structs.SemperSpecial> GetLordaliaChannelAllSpecials(int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetAllSpecials(pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Classes.SdlChannelVenueSpecial> GetLordaliaChannelWebSpecials(int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetWebSpecials(pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Classes.WebRoomType.RoomTypeFacility> GetLordaliaChannelRoomTypeFacilities()
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetAllRoomTypeFacilities();
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Channels.Lordalia.LordaliaActiveSpecial> GetLordaliaChannelActiveSpecials(int pVenueID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetActiveSpecials(pVenueID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+
+    [HttpGet]
+    public List<ChannelManagement.Classes.WebRoomType.PolicySetup> GetLordaliaChannelPolicySetups(int pVenueID, int pChannelPropertyID)
+    {
+      try
+      {
+        return ChannelManagement.Channels.Lordalia.GetPolicySetups(pVenueID, pChannelPropertyID);
+      }
+      catch (ApplicationException _err)
+      {
+        throw new Exception(_err.Message, _err.InnerException);
+      }
+    }
+    #endregion
   }
 }
 
