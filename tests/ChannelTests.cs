@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using ChannelManagement;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The channel management actions of 006 (J49) over HTTP, on venue 1 with rows seeded in the
+    /// 7100-7199 range: its room types Deluxe 7101 and Standard 7102 with a room each, rates 7101-7104
+    /// and its channels, the own website (1) and Booking.com (84). What is sent goes to the channel
+    /// service's stand-in in the web host and is read back from it.
+    /// </summary>
+    [Collection("WebHost")]
+    public class ChannelTests
+    {
+        readonly WebHostProcess mHost;
+
+        public ChannelTests(WebHostFixture pFixture)
+        {
+            mHost = pFixture.Host;
+            foreach (string lTable in new[] { "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlRateNames.RateNameID" })
+                Seed.Sql("DELETE FROM " + lTable.Split('.')[0] + " WHERE " + lTable.Split('.')[1] + " BETWEEN 7100 AND 7199");
+            Seed.Sql("DELETE FROM SdVenueChannels WHERE VenueID = 1");
+            Seed.Sql("DELETE FROM SdActivityLog WHERE UserID = 7100");
+            Seed.Sql("DELETE FROM SdVenueChannelRates WHERE VenueID = 1");
+            Seed.Sql("INSERT INTO SdlProductTypes (ProductTypeID, ProductTypeType, IsActive, Is24Hours, Name, VenueID) VALUES (7101, 0, 1, 1, 'Deluxe', 1), (7102, 0, 1, 1, 'Standard', 1)");
+            Seed.Sql("INSERT INTO SdlProducts (ProductID, ProductTypeID, IsActive, IsHidden, Name, Description, VenueID, DispSequence) VALUES (7101, 7101, 1, 0, 'D1', 'Deluxe 1', 1, 1), (7102, 7102, 1, 0, 'S1', 'Standard 1', 1, 2)");
+            Seed.Sql("INSERT INTO SdlRateNames (RateNameID, Name, IsActive, IsPackage, IsMonthRate, ConfOnlyRate, PackageInclusive) VALUES " +
+                "(7101, 'Rack 7101', 1, 0, 1, 0, 0), (7102, 'Half board 7102', 1, 1, 1, 0, 0), (7103, 'All in 7103', 1, 1, 1, 0, 1), (7104, 'Conference 7104', 1, 0, 1, 1, 0)");
+            Seed.Sql("INSERT INTO SdVenueChannels (VenueID, ChannelID, CurrencyNumber, RateNameID, RateNameID2, RateNameID3, RateNameID4, IncludedPriceText) VALUES " +
+                "(1, 1, 710, 7101, 7102, -1, -1, 'Breakfast'), (1, 84, 978, NULL, NULL, NULL, NULL, NULL)");
+            Seed.Sql("INSERT INTO SdVenueChannelRates (VenueID, ChannelID, RateNameID, DisplaySequence) VALUES (1, 84, 7103, 1), (1, 84, 7101, 2)");
+        }
+
+        string Post(string pAction, string pJson = "")
+        {
+            return mHost.Post(pAction, pJson);
+        }
+
+        static string Png()
+        {
+            using (Bitmap lBitmap = new Bitmap(4, 3))
+            using (MemoryStream lStream = new MemoryStream())
+            {
+                lBitmap.SetPixel(1, 1, Color.Red);
+                lBitmap.Save(lStream, ImageFormat.Png);
+                return Convert.ToBase64String(lStream.ToArray());
+            }
+        }
+
+        static JObject RoomType(int pProductTypeID, string pDescription, string pHotelCode)
+        {
+            return new JObject { ["VenueID"] = 1, ["ProductTypeID"] = pProductTypeID, ["Name"] = "Web " + pProductTypeID, ["Description"] = pDescription, ["BookingComHotelCode"] = pHotelCode,
+                ["Facilities"] = new JArray(new JObject { ["FacilityID"] = 3, ["Description"] = "Balcony " + pProductTypeID }) };
+        }
+
+        JObject Pull(string pHotelCode)
+        {
+            return JObject.Parse(mHost.Get("PullBookingComHotel?pVenueID=1&pChannelPropertyID=-1&pHotelCode=" + pHotelCode));
+        }
+
+        // A property saved is pulled by its hotel code with its room types and policies, follows a
+        // new hotel code and is gone once removed.
+        [Fact]
+        public void ChannelPropertySavedIsPulledByItsHotelCode()
+        {
+            JObject lSaved = JObject.Parse(Post("SaveChannelPropertyInfo", "{\"VenueID\":1,\"Name\":\"Hotel 7100\",\"HotelCode\":\"H7100\"}"));
+            Assert.True((bool)lSaved["Result"]);
+            int lID = (int)lSaved["ID"];
+            Assert.False((bool)JObject.Parse(Post("SaveChannelPropertyInfo", "{\"VenueID\":1,\"Name\":\"Other\",\"HotelCode\":\"H7100\"}"))["Result"]);
+            Assert.True((bool)JObject.Parse(Post("UploadRoomTypeInfo", new JArray(RoomType(7101, "Sea view", "H7100"), new JObject { ["ProductTypeID"] = 7101 }).ToString()))["Result"]);
+            Assert.True((bool)JObject.Parse(Post("UploadPolicySetups?pToBookingCom=true&pVenueID=1&pChannelPropertyID=" + lID, "[{\"ProductTypeID\":7101,\"PolicyCode\":\"NR7100\",\"IsCancelPolicy\":true}]"))["Result"]);
+
+            JObject lPulled = Pull("H7100");
+            Assert.Equal("Hotel 7100", (string)lPulled["ChannelProperty"]["Name"]);
+            Assert.Equal("Sea view", (string)lPulled["OnlineRoomTypes"].Single()["Description"]);
+            Assert.Equal("NR7100", (string)lPulled["CancelPolicies"].Single()["PolicyCode"]);
+
+            Assert.Equal("true", Post("UpdatePropertyHotelcode?pChannelPropertyID=" + lID + "&pVenueID=1&pPropertyName=Hotel%207100&pOldHotelCode=H7100&pHotelCode=H7101&pActiveUserID=7100"));
+            Assert.Null(Pull("H7100")["ChannelProperty"]);
+            Assert.Equal(7101, (int)Pull("H7101")["OnlineRoomTypes"].Single()["ProductTypeID"]);
+            Assert.True((bool)JObject.Parse(Post("RemoveRoomTypeFromProperty?pChannelPropertyID=" + lID + "&pProductTypeID=7101"))["Result"]);
+            Assert.Empty(Pull("H7101")["OnlineRoomTypes"]);
+
+            Assert.Equal("true", Post("RemoveChannelProperty?pChannelPropertyID=" + lID + "&pVenueID=1&pPropertyName=Hotel%207100&pActiveUserID=7100"));
+            Assert.Null(Pull("H7101")["ChannelProperty"]);
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdActivityLog WHERE UserID = 7100 AND Description = 'User removed channel property: ''Hotel 7100'''"));
+        }
+
+        // A room type sent with an image is read back from the channel service, and the own
+        // channel shows it with the image kept in the back office.
+        [Fact]
+        public void RoomTypeUploadedIsReadBackWithItsImage()
+        {
+            string lPng = Png();
+            Assert.True((bool)JObject.Parse(Post("UploadRoomTypeInfo", new JArray(RoomType(7102, "Garden view", null),
+                new JObject { ["ProductTypeID"] = 7102, ["Image1"] = new JObject { ["Base64Image"] = lPng, ["BDCTagID"] = 7 } }).ToString()))["Result"]);
+
+            JObject lDetails = JObject.Parse(mHost.Get("GetInternetRoomTypeDetails?pVenueID=1&pProductTypeID=7102"));
+            Assert.Equal("Garden view", (string)lDetails["Description"]);
+            Assert.Equal("Balcony 7102", (string)lDetails["Facilities"].Single()["Description"]);
+            Assert.Contains("Balcony 7102", mHost.Get("GetAllRoomTypeFacilities"));
+
+            JToken lOwn = JArray.Parse(mHost.Get("GetLordaliaChannelRoomTypes?pVenueID=1")).Single(t => (int)t["ProductTypeID"] == 7102);
+            Assert.Equal("Garden view", (string)lOwn["Description"]);
+            Assert.False(string.IsNullOrEmpty((string)lOwn["Image1"]));
+            Assert.Null(JArray.Parse(mHost.Get("GetLordaliaChannelRoomTypes?pVenueID=1")).Single(t => (int)t["ProductTypeID"] == 7101)["Image1"]);
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdlProductTypes T INNER JOIN SdImages I ON I.ImageID = T.Image1ID WHERE T.ProductTypeID = 7102 AND I.BDCTagID = 7"));
+        }
+
+        // Gallery images sent for a property are loaded back for it, not for another, until deleted.
+        [Fact]
+        public void GalleryImagesAreKeptPerProperty()
+        {
+            string lPng = Png();
+            Assert.Equal("true", Post("UploadGalleryImages?pVenueID=1&pChannelPropertyID=7150",
+                new JArray(new JObject { ["ImageID"] = 7150, ["BDCTagID"] = 1, ["IsMain"] = true, ["Base64Image"] = lPng }, new JObject { ["ImageID"] = 7151, ["BDCTagID"] = 2, ["Base64Image"] = lPng }).ToString()));
+            JArray lImages = JArray.Parse(mHost.Get("LoadGalleryImages?pVenueID=1&pChannelPropertyID=7150"));
+            Assert.Equal(new[] { 7150, 7151 }, lImages.Select(i => (int)i["ImageID"]));
+            Assert.True((bool)lImages[0]["IsMain"]);
+            Assert.False(string.IsNullOrEmpty((string)lImages[1]["Base64Image"]));
+            Assert.Equal("[]", mHost.Get("LoadGalleryImages?pVenueID=1&pChannelPropertyID=7151"));
+            Assert.Equal("true", Post("DeleteGalleryImages?pVenueID=1&pChannelPropertyID=7150"));
+            Assert.Equal("[]", mHost.Get("LoadGalleryImages?pVenueID=1&pChannelPropertyID=7150"));
+        }
+
+        // Policies sent for a property are the own channel's policies of that property only.
+        [Fact]
+        public void PoliciesAreListedForTheirPropertyOnly()
+        {
+            Assert.True((bool)JObject.Parse(Post("UploadPolicySetups?pToBookingCom=false&pVenueID=1&pChannelPropertyID=7160",
+                "[{\"ProductTypeID\":7101,\"PolicyCode\":\"FLEX\",\"Description\":\"Free cancellation\"},{\"ProductTypeID\":7102,\"PolicyCode\":\"NR\",\"IsCancelPolicy\":true}]"))["Result"]);
+            JArray lPolicies = JArray.Parse(mHost.Get("GetLordaliaChannelPolicySetups?pVenueID=1&pChannelPropertyID=7160"));
+            Assert.Equal(new[] { "FLEX", "NR" }, lPolicies.Select(p => (string)p["PolicyCode"]));
+            Assert.Equal("[]", mHost.Get("GetLordaliaChannelPolicySetups?pVenueID=1&pChannelPropertyID=7161"));
+        }
+
+        // The own website offers its four rates with what their price includes; another channel
+        // the rates set for it. The rooms offered on a channel are the accommodation rooms.
+        [Fact]
+        public void ChannelRatesAndRoomsFollowTheVenueChannel()
+        {
+            JArray lOwn = JArray.Parse(mHost.Get("GetVenueChannelRates?pVenueID=1&pChannelID=1"));
+            Assert.Equal(new[] { 7101, 7102, -1, -1 }, lOwn.Select(r => (int)r["PublictRateID"]));
+            Assert.Equal(new[] { "Breakfast", "", "", "" }, lOwn.Select(r => (string)r["IncludedPriceText"]));
+            Assert.Equal(new[] { 7103, 7101 }, JArray.Parse(mHost.Get("GetVenueChannelRates?pVenueID=1&pChannelID=84")).Select(r => (int)r["PublictRateID"]));
+
+            JArray lRooms = JArray.Parse(mHost.Get("GetVenueChannelRooms?pVenueID=1&pChannelID=1"));
+            Assert.Equal(new[] { "D1", "S1" }, lRooms.Where(r => (int)r["ProductID"] >= 7100 && (int)r["ProductID"] < 7200).Select(r => (string)r["ProductName"]));
+        }
+
+        // A package is offered on the own website, but on a channel manager channel only when its
+        // price includes its extras; a conference-only rate is offered on neither.
+        [Fact]
+        public void PackagesGoToOtherChannelsOnlyWhenInclusive()
+        {
+            Func<int, int[]> lOffered = c => JArray.Parse(mHost.Get("GetChannelRateSelection?pVenueID=1&pChannelID=" + c)).Select(r => (int)r["ID"]).Where(id => id >= 7100 && id < 7200).OrderBy(id => id).ToArray();
+            Assert.Equal(new[] { 7101, 7102, 7103 }, lOffered(1));
+            Assert.Equal(new[] { 7101, 7103 }, lOffered(84));
+        }
+
+        // Rate rules sent for a room type are listed for it and not for another; deactivating one on
+        // a channel manager channel sends an open rule in its place, while on the own website it is
+        // deleted. (Rules are sent by WEBController.cs's actions, so this runs in process.)
+        [Fact]
+        public void DeactivatedRateRulesAreReopenedOnChannelManagersOnly()
+        {
+            Func<int, Rates.RateRuleValues> lRule = t => new Rates.RateRuleValues { RuleType = t, Active = true, Value = 1, PublicRateID = 7101, Advance = "D",
+                FromDate = new DateTime(2031, 1, 1), ToDate = new DateTime(2031, 12, 31) };
+            Rates.RateRules lRules = new Rates.RateRules { ProductTypeID = 7101, CloseRoom = lRule((int)SPMS2CRS.SdlDB.RateRuleType.Closed),
+                MinLengthOfStay = lRule((int)SPMS2CRS.SdlDB.RateRuleType.MinLOS), MaxLengthOfStay = new Rates.RateRuleValues(), ClosedOnArrival = new Rates.RateRuleValues(),
+                ClosedOnDeparture = new Rates.RateRuleValues(), MinAdvance = new Rates.RateRuleValues(), MaxAdvance = new Rates.RateRuleValues() };
+            foreach (int lChannel in new[] { 1, 84 })
+            {
+                Assert.True(Rates.UploadRateRules(lRules, 1, lChannel, 7100));
+                List<Rates.UploadedRateRule> lUploaded = Rates.GetUploadedRateRules(7101, 7101, 1, lChannel);
+                Assert.Equal(new[] { "Closed: Yes", "Min LOS: 1 Days" }, lUploaded.Select(r => r.RuleText + ": " + r.Value));
+                Assert.Empty(Rates.GetUploadedRateRules(7102, 7101, 1, lChannel));
+                Assert.True(Rates.DeActivateRateRules(lUploaded.Select(r => r.RateRuleID).ToList(), 7101, 1, lChannel, 7100));
+            }
+            Assert.Empty(Rates.GetUploadedRateRules(7101, 7101, 1, 1));
+            Assert.Equal(new[] { "Closed: Yes: False", "Min LOS: 1 Days: False", "Closed: No: True" },
+                Rates.GetUploadedRateRules(7101, 7101, 1, 84).Select(r => r.RuleText + ": " + r.Value + ": " + r.IsActive));
+        }
+    }
+}
