@@ -65,8 +65,8 @@ namespace Tests
             return JObject.Parse(mHost.Get("PullBookingComHotel?pVenueID=1&pChannelPropertyID=-1&pHotelCode=" + pHotelCode));
         }
 
-        // A property saved is pulled by its hotel code with its room types and policies, follows a
-        // new hotel code and is gone once removed.
+        // A property saved is pulled by its hotel code with its room types, policies and the venue's
+        // restaurant; it follows a new hotel code and is gone once removed.
         [Fact]
         public void ChannelPropertySavedIsPulledByItsHotelCode()
         {
@@ -76,11 +76,13 @@ namespace Tests
             Assert.False((bool)JObject.Parse(Post("SaveChannelPropertyInfo", "{\"VenueID\":1,\"Name\":\"Other\",\"HotelCode\":\"H7100\"}"))["Result"]);
             Assert.True((bool)JObject.Parse(Post("UploadRoomTypeInfo", new JArray(RoomType(7101, "Sea view", "H7100"), new JObject { ["ProductTypeID"] = 7101 }).ToString()))["Result"]);
             Assert.True((bool)JObject.Parse(Post("UploadPolicySetups?pToBookingCom=true&pVenueID=1&pChannelPropertyID=" + lID, "[{\"ProductTypeID\":7101,\"PolicyCode\":\"NR7100\",\"IsCancelPolicy\":true}]"))["Result"]);
+            Assert.Equal("true", Post("SaveVenueRestaurant?pVenueID=1", "{\"Name\":\"Bistro 7100\",\"Description\":\"Lunch and dinner\"}"));
 
             JObject lPulled = Pull("H7100");
             Assert.Equal("Hotel 7100", (string)lPulled["ChannelProperty"]["Name"]);
             Assert.Equal("Sea view", (string)lPulled["OnlineRoomTypes"].Single()["Description"]);
             Assert.Equal("NR7100", (string)lPulled["CancelPolicies"].Single()["PolicyCode"]);
+            Assert.Equal("Bistro 7100", (string)lPulled["Restaurant"]["Name"]);
 
             Assert.Equal("true", Post("UpdatePropertyHotelcode?pChannelPropertyID=" + lID + "&pVenueID=1&pPropertyName=Hotel%207100&pOldHotelCode=H7100&pHotelCode=H7101&pActiveUserID=7100"));
             Assert.Null(Pull("H7100")["ChannelProperty"]);
