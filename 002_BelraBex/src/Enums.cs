@@ -110,7 +110,8 @@ namespace BelraBex.Enums
     public enum ActivityCategory
     {
         Housekeeping,
-        DayEnd
+        DayEnd,
+        UI, ChannelOptions, Input, Internet
     }
 
     public enum TransactionTypes
