@@ -27,7 +27,7 @@ namespace BelraBex
         /// </summary>
         public static List<DateTime> GetAccomSavedDates(int pRateNameID)
         {
-            return SdlCache.Query("SELECT DISTINCT RateYear,RateMonth FROM SdlMonthRates WHERE RateNameID=@RateNameID ORDER BY RateYear,RateMonth",
+            return SdlCache.LoadList("SELECT DISTINCT RateYear,RateMonth FROM SdlMonthRates WHERE RateNameID=@RateNameID ORDER BY RateYear,RateMonth",
                 (db, r) => new DateTime(db.SQLGetId(r, 0), db.SQLGetId(r, 1), 1), "@RateNameID", pRateNameID);
         }
     }

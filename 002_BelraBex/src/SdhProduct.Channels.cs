@@ -25,7 +25,7 @@ namespace BelraBex
             {
                 if (mOnline == null)
                 {
-                    mOnline = SdlCache.Query("SELECT IsHidden,OwnWebsiteProduct,DispSequence,Price,Image1ID,Image2ID,Image3ID,Image4ID FROM SdlProducts WHERE ProductID=@ProductID",
+                    mOnline = SdlCache.LoadList("SELECT IsHidden,OwnWebsiteProduct,DispSequence,Price,Image1ID,Image2ID,Image3ID,Image4ID FROM SdlProducts WHERE ProductID=@ProductID",
                         (db, r) => new Online
                         {
                             IsHidden = db.SQLGetBoolean(r, 0),

@@ -26,7 +26,7 @@ namespace BelraBex
             {
                 if (mOnline == null)
                 {
-                    mOnline = SdlCache.Query("SELECT Description,ChildPolicy,VideoLink,InternetDescription,MaxPax,DisplayDateTime,AlwaysVisible,Image1ID,Image2ID,Image3ID,Image4ID FROM SdlProductTypes WHERE ProductTypeID=@ProductTypeID",
+                    mOnline = SdlCache.LoadList("SELECT Description,ChildPolicy,VideoLink,InternetDescription,MaxPax,DisplayDateTime,AlwaysVisible,Image1ID,Image2ID,Image3ID,Image4ID FROM SdlProductTypes WHERE ProductTypeID=@ProductTypeID",
                         (db, r) => new Online
                         {
                             Description = db.SQLGetString(r, 0),

@@ -23,7 +23,7 @@ namespace BelraBex
 
         private static Row row(int pRateNameID)
         {
-            return SdlCache.Query("SELECT Name,Description,ConfOnlyRate,PackageInclusive FROM SdlRateNames WHERE RateNameID=@RateNameID",
+            return SdlCache.LoadList("SELECT Name,Description,ConfOnlyRate,PackageInclusive FROM SdlRateNames WHERE RateNameID=@RateNameID",
                 (db, r) => new Row { Name = db.SQLGetString(r, 0), Description = db.SQLGetString(r, 1), ConfOnlyRate = db.SQLGetBoolean(r, 2), PackageInclusive = db.SQLGetBoolean(r, 3) },
                 "@RateNameID", pRateNameID).FirstOrDefault() ?? new Row { Name = "", Description = "" };
         }

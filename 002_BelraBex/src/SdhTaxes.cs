@@ -9,7 +9,7 @@ namespace BelraBex
     {
         public static List<int> GetTaxIDs(int pProductTypeID)
         {
-            return SdlCache.Query("SELECT TaxID FROM SdlProductTypeTaxes WHERE ProductTypeID=@ProductTypeID ORDER BY TaxID", (db, r) => db.SQLGetId(r, 0), "@ProductTypeID", pProductTypeID);
+            return SdlCache.LoadList("SELECT TaxID FROM SdlProductTypeTaxes WHERE ProductTypeID=@ProductTypeID ORDER BY TaxID", (db, r) => db.SQLGetId(r, 0), "@ProductTypeID", pProductTypeID);
         }
     }
 }

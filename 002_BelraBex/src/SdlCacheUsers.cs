@@ -22,7 +22,7 @@ namespace BelraBex
         /// <summary>
         /// Runs pSql with its parameters (name, value pairs) and turns each row into an item with pRead.
         /// </summary>
-        internal static List<T> LoadList<T>(string pSql, Func<IDatabase, DbDataReader, T> pRead, params object[] pParams)
+        public static List<T> LoadList<T>(string pSql, Func<IDatabase, DbDataReader, T> pRead, params object[] pParams)
         {
             List<T> lList = new List<T>();
             try
@@ -50,7 +50,7 @@ namespace BelraBex
         /// <summary>
         /// Runs pSql with its parameters (name, value pairs) and gives the number of rows it changed.
         /// </summary>
-        internal static int Execute(string pSql, params object[] pParams)
+        public static int Execute(string pSql, params object[] pParams)
         {
             try
             {
@@ -70,7 +70,7 @@ namespace BelraBex
         /// <summary>
         /// The first column of the first row pSql gives, or null.
         /// </summary>
-        internal static object Scalar(string pSql, params object[] pParams)
+        public static object Scalar(string pSql, params object[] pParams)
         {
             try
             {

@@ -20,7 +20,7 @@ namespace BelraBex
 
         public static List<SdlFeePolicies> LoadAll(int pChannelPropertyID)
         {
-            return SdlCache.Query("SELECT Code,Amount,ChargeFrequency,Condition,Coverage,PolicyType,Reserve,Type FROM SdFeePolicies WHERE ChannelPropertyID=@ChannelPropertyID ORDER BY Code",
+            return SdlCache.LoadList("SELECT Code,Amount,ChargeFrequency,Condition,Coverage,PolicyType,Reserve,Type FROM SdFeePolicies WHERE ChannelPropertyID=@ChannelPropertyID ORDER BY Code",
                 (db, r) => new SdlFeePolicies
                 {
                     ChannelPropertyID = pChannelPropertyID,

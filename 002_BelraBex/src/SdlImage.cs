@@ -75,7 +75,7 @@ namespace BelraBex
         public bool Save()
         {
             byte[] lBytes = ImageExtensions.ToBytes(Image);
-            if (ImageID > 0 && Convert.ToInt32(SdlCache.Execute("SELECT COUNT(*) FROM SdImages WHERE ImageID=@ImageID", "@ImageID", ImageID)) > 0)
+            if (ImageID > 0 && Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdImages WHERE ImageID=@ImageID", "@ImageID", ImageID)) > 0)
             {
                 SdlCache.Execute("UPDATE SdImages SET Image=@Image,BDCTagID=@BDCTagID,IsMain=@IsMain,IsGalleryImage=@IsGalleryImage WHERE ImageID=@ImageID",
                     "@Image", lBytes, "@BDCTagID", BDCTagID, "@IsMain", IsMain, "@IsGalleryImage", IsGalleryImage, "@ImageID", ImageID);
@@ -119,7 +119,7 @@ namespace BelraBex
 
         private static List<SdlImage> load(string pWhere, params object[] pParams)
         {
-            return SdlCache.Query("SELECT ImageID,BDCTagID,IsMain,IsGalleryImage,Image FROM SdImages WHERE " + pWhere + " ORDER BY ImageID",
+            return SdlCache.LoadList("SELECT ImageID,BDCTagID,IsMain,IsGalleryImage,Image FROM SdImages WHERE " + pWhere + " ORDER BY ImageID",
                 (db, r) => new SdlImage
                 {
                     ImageID = db.SQLGetId(r, 0),

@@ -13,7 +13,7 @@ namespace ChannelManagement
     {
         public static IEnumerable<ChannelManagementStructs.VenueChannelInfo> GetVenueChannels(int pVenueID)
         {
-            List<ChannelManagementStructs.VenueChannelInfo> lChannels = SdlCache.Query(
+            List<ChannelManagementStructs.VenueChannelInfo> lChannels = SdlCache.LoadList(
                 "SELECT C.ChannelID,C.Name,C.OwnWebsiteChannel,V.CurrencyNumber,V.RateNameID,V.RateNameID2,V.RateNameID3,V.RateNameID4,V.IncludedPriceText,V.IncludedPriceText2,V.IncludedPriceText3,V.IncludedPriceText4 " +
                 "FROM SdVenueChannels V INNER JOIN SdlChannels C ON C.ChannelID=V.ChannelID WHERE V.VenueID=@VenueID ORDER BY C.ChannelID",
                 (db, r) => new ChannelManagementStructs.VenueChannelInfo
@@ -37,7 +37,7 @@ namespace ChannelManagement
             foreach (ChannelManagementStructs.VenueChannelInfo lChannel in lChannels)
             {
                 lChannel.mVenueChannel.CurrencySymbol = SdlCache.CurrencyCodes.GetSymbol(lChannel.mVenueChannel.CurrencyNumber);
-                lChannel.mVenueChannel.Rates = SdlCache.Query("SELECT RateNameID FROM SdVenueChannelRates WHERE VenueID=@VenueID AND ChannelID=@ChannelID ORDER BY DisplaySequence,RateNameID",
+                lChannel.mVenueChannel.Rates = SdlCache.LoadList("SELECT RateNameID FROM SdVenueChannelRates WHERE VenueID=@VenueID AND ChannelID=@ChannelID ORDER BY DisplaySequence,RateNameID",
                     (db, r) => new BelraBex.Structs.VenueChannelRatesStruct { RateNameID = db.SQLGetId(r, 0) }, "@VenueID", pVenueID, "@ChannelID", lChannel.mChannel.ChannelID);
             }
             return lChannels;
