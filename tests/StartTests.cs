@@ -20,8 +20,9 @@ namespace Tests
         [Fact]
         public void StartWithUrlServesUntilInputEnds()
         {
-            var host = new WebHostProcess("http://127.0.0.1:18091");
-            Assert.Equal("Web Server running on http://127.0.0.1:18091/SemperServer/WEB/", host.FirstLine);
+            string url = "http://127.0.0.1:" + (int.Parse(Environment.GetEnvironmentVariable("WEBHOST_TEST_PORT") ?? "18092") + 50);
+            var host = new WebHostProcess(url);
+            Assert.Equal("Web Server running on " + url + "/SemperServer/WEB/", host.FirstLine);
             var response = WebHostProcess.Http.GetAsync(host.Url + "/SemperServer/WEB/NoSuchAction").Result;
             Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
             host.Dispose();
