@@ -78,7 +78,7 @@ namespace BelraBex
         }
     }
 
-    public class SdhCurrencies
+    public partial class SdhCurrencies
     {
         public static List<SdhCurrency> LoadAll()
         {

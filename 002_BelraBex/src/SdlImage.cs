@@ -13,7 +13,7 @@ namespace BelraBex
     /// gallery images, with the tag a channel gave it (BDCTagID).
     /// </summary>
     [DataContract]
-    public class SdlImage
+    public partial class SdlImage
     {
         [DataMember]
         public int ImageID { get; set; } = -1;

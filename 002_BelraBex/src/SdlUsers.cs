@@ -15,7 +15,7 @@ namespace BelraBex
         public bool IsSuperUser { get; set; }
     }
 
-    public class SdlUsers
+    public partial class SdlUsers
     {
         public static List<SdlUser> LoadAll()
         {

@@ -1,4 +1,4 @@
-using System.Diagnostics;using DatabaseHandlers;using CurrencyCodes;using System.Collections.Generic;using System.Linq;using System;using System.Data;using SdlBase;using TorteBex;using ShInterface;using Housekeeping=BelraBex.Housekeeping;using System.Net;using System.Web.Http;using System.Text;using WEBHOST.Attributes;using System.Web.Http.Filters;using Newtonsoft.Json;using System.Net.Http;using System.Threading.Tasks;using SetCacheValueStruct=BelraBex.BelraBex.SetCacheValueStruct;using Structs=BelraBex.Structs;using System.Text.RegularExpressions;using DDC=BelraBex.BelraBex.ParseControls.DataDelimitConvert;using SdlAccount=BelraBex.SdlAccount;using MappingAndTransfer=BelraBex.SdlAccountingExports.SetMapping;using MappingAndTransferStruct=BelraBex.SdlAccountingExports.SetMapping.MappingAndTransferStruct;using SetMapping=BelraBex.SdlAccountingExports.SetMapping;using ResponseStruct=BelraBex.Structs.ResponseStruct;using LookupTable=BelraBex.LookupTable;
+using System.Diagnostics;using DatabaseHandlers;using CurrencyCodes;using System.Collections.Generic;using System.Linq;using System;using System.Data;using SdlBase;using TorteBex;using Housekeeping=BelraBex.Housekeeping;using System.Net;using System.Web.Http;using System.Text;using WEBHOST.Attributes;using System.Web.Http.Filters;using Newtonsoft.Json;using System.Net.Http;using System.Threading.Tasks;using System.Text.RegularExpressions;using SdlAccount=BelraBex.SdlAccount;using ResponseStruct=BelraBex.Structs.ResponseStruct;
 
 namespace WEBHOST {
 	public partial class WEBController : ApiController {
@@ -771,6 +771,107 @@ namespace WEBHOST {
 			public bool AllocateAccommodation(int pResID, int pProductID, int pActiveUserID) {
 				try {
 					return BelraBex.SdhTransaction.AllocateAccommodation(pResID, pProductID, pActiveUserID);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+		#endregion
+
+		#region Lookups of the reservation form
+			/// <summary>
+			/// ID and name of each row of a lookup table, the active ones only when pActiveOnly.
+			/// </summary>
+			private static List<Structs.ComboStruct> lookupList(string pTable, string pIDColumn, string pNameColumn, bool pActiveOnly) {
+				return BelraBex.SdlCache.LoadList("SELECT " + pIDColumn + "," + pNameColumn + " FROM " + pTable + (pActiveOnly ? " WHERE IsActive=@IsActive" : "") + " ORDER BY " + pNameColumn,
+					(db, r) => new Structs.ComboStruct { ID = db.SQLGetId(r, 0), Text = db.SQLGetString(r, 1) }, "@IsActive", true);
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetAllMarketCategories(bool pActiveOnly) {
+				try {
+					return lookupList(BelraBex.SdlCache.GetSharedTableName("SdlMarketCategories"), "MarketCategoryID", "Name", pActiveOnly);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetAllReservationText3s(bool pActiveOnly) {
+				try {
+					return lookupList("SdlReservationText3s", "ReservationText3ID", "Name", pActiveOnly);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetReservationReasons(bool pActiveOnly) {
+				try {
+					return lookupList("SdlReservationReasons", "ReservationReasonID", "Description", pActiveOnly);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetReferals() {
+				try {
+					return lookupList("SdlReferals", "ReferalID", "Name", false);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetLookupTitles() {
+				try {
+					return lookupList("SdlTitles", "TitleID", "Name", false);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetAllContactText1s() {
+				try {
+					return lookupList("GarletorContactText1s", "ContactText1ID", "Name", false);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			[HttpGet]
+			public List<Structs.ComboStruct> GetAllContactText2s() {
+				try {
+					return lookupList("GarletorContactText2s", "ContactText2ID", "Name", false);
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			/// <summary>
+			/// The room with its housekeeping status and the status's colours.
+			/// </summary>
+			[HttpGet]
+			public Structs.RoomStatusStruct GetRoomStatus(int pProductID) {
+				try {
+					return BelraBex.SdlCache.LoadList("SELECT P.ProductID,P.Name,P.Description,P.ProductStatusID,S.BackColor,S.ForeColor FROM SdlProducts P LEFT JOIN SdlProductStatuses S ON S.ProductStatusID=P.ProductStatusID WHERE P.ProductID=@ProductID",
+						(db, r) => new Structs.RoomStatusStruct {
+							ProductID = db.SQLGetId(r, 0), ProductName = db.SQLGetString(r, 1), ProductDescription = db.SQLGetString(r, 2), ProductStatusID = db.SQLGetId(r, 3),
+							ProductStatusBackColor = System.Drawing.Color.FromArgb(db.SQLGetZeroId(r, 4)), ProductStatusForeColor = System.Drawing.Color.FromArgb(db.SQLGetZeroId(r, 5))
+						}, "@ProductID", pProductID).FirstOrDefault();
+				} catch (ApplicationException ex) {
+					throw new Exception(ex.Message, ex.InnerException);
+				}
+			}
+
+			/// <summary>
+			/// The venue served, as SdVenues holds it now.
+			/// </summary>
+			[HttpGet]
+			public BelraBex.SdlVenueInfo GetVenue() {
+				try {
+					return BelraBex.SdlCache.ActiveVenueFromDB;
 				} catch (ApplicationException ex) {
 					throw new Exception(ex.Message, ex.InnerException);
 				}

@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using System;
+
+namespace BelraBex
+{
+    public partial class SdhMonthRates
+    {
+        /// <summary>
+        /// For the rates calendar: each month of pYear and whether the rate has rates in it.
+        /// </summary>
+        public static List<object> CheckYearForMonthRates(int pRateNameID, int pYear)
+        {
+            List<int> lMonths = SdlCache.LoadList("SELECT DISTINCT RateMonth FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateYear=@Year",
+                (db, r) => db.SQLGetId(r, 0), "@RateNameID", pRateNameID, "@Year", pYear);
+            return Enumerable.Range(1, 12).Select(m => (object)new { Month = m, HasRates = lMonths.Contains(m) }).ToList();
+        }
+
+        private const string accomRows = "ProductTypeID>0", productRows = "ProductID>0";
+
+        /// <summary>
+        /// Puts the rates of the rate in the month of pFromDate into the month of pRatesDate, in
+        /// place of the rates there: the accommodation rows (per product type) when pIsAccom,
+        /// otherwise the product rows. Each month holds one amount per row, so the days'
+        /// pattern is the month's whichever pRetainPattern asks.
+        /// </summary>
+        public static Structs.ResponseStruct CopyFromOtherMonth(DateTime pRatesDate, DateTime pFromDate, bool pRetainPattern, int pRateNameID, bool pIsAccom, int pActiveUserID)
+        {
+            string lKind = pIsAccom ? accomRows : productRows;
+            var lRows = SdlCache.LoadList("SELECT ProductTypeID,ProductID,InvoiceDescription,Amount FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateMonth=@Month AND RateYear=@Year AND " + lKind + " ORDER BY MonthRateID",
+                (db, r) => new { ProductTypeID = db.SQLGetId(r, 0), ProductID = db.SQLGetId(r, 1), Description = db.SQLGetString(r, 2), Amount = db.SQLGetDecimal(r, 3) },
+                "@RateNameID", pRateNameID, "@Month", pFromDate.Month, "@Year", pFromDate.Year);
+            if (lRows.Count == 0)
+                return new Structs.ResponseStruct { Result = false, MessageText = "There are no rates in " + pFromDate.ToString("MMMM yyyy") + " to copy." };
+
+            SdlCache.Execute("DELETE FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateMonth=@Month AND RateYear=@Year AND " + lKind,
+                "@RateNameID", pRateNameID, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year);
+            foreach (var lRow in lRows)
+            {
+                SdlCache.Execute("INSERT INTO SdlMonthRates (MonthRateID,RateNameID,ProductTypeID,ProductID,RateMonth,RateYear,InvoiceDescription,Amount) VALUES (@ID,@RateNameID,@ProductTypeID,@ProductID,@Month,@Year,@Description,@Amount)",
+                    "@ID", SdlSequence.GetNextValue("SdlMonthRates"), "@RateNameID", pRateNameID, "@ProductTypeID", lRow.ProductTypeID > 0 ? (object)lRow.ProductTypeID : null,
+                    "@ProductID", lRow.ProductID > 0 ? (object)lRow.ProductID : null, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year, "@Description", lRow.Description, "@Amount", lRow.Amount);
+            }
+            return new Structs.ResponseStruct { ID = pRateNameID, Result = true, MessageText = lRows.Count + " rates copied." };
+        }
+
+        /// <summary>
+        /// Takes the product's (or, without one, the product type's) rows of the rate out of every month.
+        /// </summary>
+        public bool RemoveMonthRates(int pProductID, int pProductTypeID, int pRateNameID, int pActiveUserID)
+        {
+            return SdlCache.Execute("DELETE FROM SdlMonthRates WHERE RateNameID=@RateNameID AND " + (pProductID > 0 ? "ProductID=@ID" : "ProductTypeID=@ID"),
+                "@RateNameID", pRateNameID, "@ID", pProductID > 0 ? pProductID : pProductTypeID) > 0;
+        }
+
+        /// <summary>
+        /// A month without rates gets an empty row to fill in: per active accommodation product type
+        /// for a room rate, per active product of the other types for a product rate.
+        /// </summary>
+        public static void CheckForEmptyRates(ref SdhMonthRates pMonthRates, int pRateNameID, int pMonth, int pYear)
+        {
+            if (pMonthRates.mRateVals != null && pMonthRates.mRateVals.Count > 0)
+                return;
+            bool lProductRate = Convert.ToBoolean(SdlCache.Scalar("SELECT IsProductRate FROM SdlRateNames WHERE RateNameID=@RateNameID", "@RateNameID", pRateNameID) ?? false);
+            string lSql = lProductRate
+                ? "SELECT -1,P.ProductID FROM SdlProducts P JOIN SdlProductTypes T ON T.ProductTypeID=P.ProductTypeID WHERE P.IsActive=@IsActive AND T.ProductTypeType<>0 ORDER BY P.ProductID"
+                : "SELECT ProductTypeID,-1 FROM SdlProductTypes WHERE IsActive=@IsActive AND ProductTypeType=0 ORDER BY ProductTypeID";
+            pMonthRates.mRateVals = SdlCache.LoadList(lSql, (db, r) => new kRateVals
+            {
+                mMonthRateID = -1, mRateNameID = pRateNameID, mProductTypeID = db.SQLGetId(r, 0), mProductID = db.SQLGetId(r, 1), mMonth = pMonth, mYear = pYear
+            }, "@IsActive", true);
+        }
+    }
+}
