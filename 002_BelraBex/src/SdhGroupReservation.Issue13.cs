@@ -39,8 +39,8 @@ namespace BelraBex
             SdlCache.Execute("UPDATE SdReservations SET Group_ReservationID=@New WHERE ReservationID=@Old OR Group_ReservationID=@Old", "@New", pReservationID, "@Old", lOld);
             SdlCache.Execute("UPDATE SdReservations SET Group_ReservationID=NULL WHERE ReservationID=@New", "@New", pReservationID);
             if (pCancelInvoices)
-                SdlCache.Execute("UPDATE SdInvoices SET IsCancelled=@Yes,CancelDate=@Now,CancelReason=@Reason,Cancel_UserID=@UserID WHERE ReservationID=@Old AND ISNULL(IsCancelled,0)=0",
-                    "@Yes", true, "@Now", DateTime.Now, "@Reason", pCancelReason ?? "", "@UserID", pActiveUserID, "@Old", lOld);
+                SdlCache.Execute("UPDATE SdInvoices SET IsCancelled=@Yes,CancelDate=@Now,CancelReason=@Reason,Cancel_UserID=@UserID WHERE ReservationID=@Old AND (IsCancelled IS NULL OR IsCancelled=@No)",
+                    "@Yes", true, "@Now", DateTime.Now, "@Reason", pCancelReason ?? "", "@UserID", pActiveUserID, "@Old", lOld, "@No", false);
             return new Structs.ResponseStruct { ID = pReservationID, Result = true, MessageText = "" };
         }
 

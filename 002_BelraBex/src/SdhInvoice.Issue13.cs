@@ -28,8 +28,8 @@ namespace BelraBex
         /// </summary>
         public static bool MayCreditNoteInvoice(int pInvoiceID, int pActiveUserID)
         {
-            return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdInvoices I WHERE I.InvoiceID=@ID AND ISNULL(I.IsCancelled,0)=0 AND ISNULL(I.IsProforma,0)=0" +
-                " AND NOT EXISTS (SELECT 1 FROM SdTransactions T WHERE T.CreditNote_InvoiceID=I.InvoiceID AND T.Cancel_TransactionID IS NULL)", "@ID", pInvoiceID)) > 0;
+            return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdInvoices I WHERE I.InvoiceID=@ID AND (I.IsCancelled IS NULL OR I.IsCancelled=@No) AND (I.IsProforma IS NULL OR I.IsProforma=@No)" +
+                " AND NOT EXISTS (SELECT 1 FROM SdTransactions T WHERE T.CreditNote_InvoiceID=I.InvoiceID AND T.Cancel_TransactionID IS NULL)", "@ID", pInvoiceID, "@No", false)) > 0;
         }
 
         /// <summary>
@@ -40,18 +40,18 @@ namespace BelraBex
         {
             string lWhere = pIsAccount ? "I.AccountID=@ID" : pIsGroup ? "(I.ReservationID=@ID OR I.ReservationID IN (SELECT R.ReservationID FROM SdReservations R WHERE R.Group_ReservationID=@ID))" : "I.ReservationID=@ID";
             return SdlCache.LoadList("SELECT I.InvoiceID,I.IssueDate,I.AccountID,I.ReservationID,I.IsCancelled,I.IsProforma,I.Comments," +
-                "(SELECT SUM(T.Amount) FROM SxInvoiceTransaction X JOIN SdTransactions T ON T.TransactionID=X.TransactionID WHERE X.InvoiceID=I.InvoiceID AND ISNULL(X.IsCancelled,0)=0) " +
-                "FROM SdInvoices I WHERE " + lWhere + (pShowCancel ? "" : " AND ISNULL(I.IsCancelled,0)=0") + " ORDER BY I.InvoiceID",
+                "(SELECT SUM(T.Amount) FROM SxInvoiceTransaction X JOIN SdTransactions T ON T.TransactionID=X.TransactionID WHERE X.InvoiceID=I.InvoiceID AND (X.IsCancelled IS NULL OR X.IsCancelled=@No)) " +
+                "FROM SdInvoices I WHERE " + lWhere + (pShowCancel ? "" : " AND (I.IsCancelled IS NULL OR I.IsCancelled=@No)") + " ORDER BY I.InvoiceID",
                 (db, r) => new Structs.InvoiceViewStruct
                 {
                     InvoiceID = db.SQLGetId(r, 0), IssueDate = db.SQLGetDateTime(r, 1), AccountID = db.SQLGetId(r, 2), ReservationID = db.SQLGetId(r, 3),
                     IsCancelled = db.SQLGetBoolean(r, 4), IsProforma = db.SQLGetBoolean(r, 5), Comments = db.SQLGetString(r, 6), Amount = db.SQLGetDecimal(r, 7)
-                }, "@ID", pID);
+                }, "@ID", pID, "@No", false);
         }
 
         private static int countOnReservation(int pResID, string pAccount)
         {
-            return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdInvoices WHERE ReservationID=@ResID AND ISNULL(IsCancelled,0)=0 AND AccountID IS " + pAccount, "@ResID", pResID));
+            return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdInvoices WHERE ReservationID=@ResID AND (IsCancelled IS NULL OR IsCancelled=@No) AND AccountID IS " + pAccount, "@ResID", pResID, "@No", false));
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace BelraBex
         public static bool IsAccommodationChargeInvoiced(int pResID)
         {
             return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) " + accomCharges + " AND EXISTS (SELECT 1 FROM SxInvoiceTransaction X JOIN SdInvoices I ON I.InvoiceID=X.InvoiceID" +
-                " WHERE X.TransactionID=T.TransactionID AND ISNULL(X.IsCancelled,0)=0 AND ISNULL(I.IsCancelled,0)=0)", "@ResID", pResID, "@Room", (int)Enums.ProductTypeType.Room)) > 0;
+                " WHERE X.TransactionID=T.TransactionID AND (X.IsCancelled IS NULL OR X.IsCancelled=@No) AND (I.IsCancelled IS NULL OR I.IsCancelled=@No))", "@ResID", pResID, "@Room", (int)Enums.ProductTypeType.Room, "@No", false)) > 0;
         }
 
         /// <summary>
@@ -41,8 +41,8 @@ namespace BelraBex
             if (SdlCache.Execute("UPDATE SdReservations SET ProductID=@ProductID WHERE ReservationID=@ResID", "@ProductID", pProductID, "@ResID", pResID) != 1)
                 return false;
             SdlCache.Execute("UPDATE SdTransactions SET ProductID=@ProductID,Change_UserID=@UserID,DateChanged=@Now WHERE TransactionID IN (SELECT T.TransactionID " + accomCharges +
-                " AND NOT EXISTS (SELECT 1 FROM SxInvoiceTransaction X WHERE X.TransactionID=T.TransactionID AND ISNULL(X.IsCancelled,0)=0))",
-                "@ProductID", pProductID, "@UserID", pActiveUserID, "@Now", DateTime.Now, "@ResID", pResID, "@Room", (int)Enums.ProductTypeType.Room);
+                " AND NOT EXISTS (SELECT 1 FROM SxInvoiceTransaction X WHERE X.TransactionID=T.TransactionID AND (X.IsCancelled IS NULL OR X.IsCancelled=@No)))",
+                "@ProductID", pProductID, "@UserID", pActiveUserID, "@Now", DateTime.Now, "@ResID", pResID, "@Room", (int)Enums.ProductTypeType.Room, "@No", false);
             return true;
         }
     }
