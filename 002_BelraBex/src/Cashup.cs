@@ -11,7 +11,7 @@ namespace BelraBex
     /// Amount is negative, so what a user took is the amounts' sum negated. Cash-ups are
     /// later consolidated: the ones handed in together get one consolidation number.
     /// </summary>
-    public class Cashup
+    public partial class Cashup
     {
         public struct UsersModel
         {
@@ -149,7 +149,7 @@ namespace BelraBex
     /// <summary>
     /// The review of past cash-ups (SdCashups) and what each took per payment type.
     /// </summary>
-    public class CashupManagement
+    public partial class CashupManagement
     {
         public struct SearchUserComboModel
         {

@@ -111,7 +111,8 @@ namespace BelraBex.Enums
     {
         Housekeeping,
         DayEnd,
-        UI, ChannelOptions, Input, Internet
+        UI, ChannelOptions, Input, Internet,
+        Default
     }
 
     public enum TransactionTypes

@@ -20,7 +20,7 @@ namespace BelraBex
     /// OnlineOrderingProducts, whose name, description and price (when set) stand for the
     /// product's own online. Image is the picture as base64, loaded only when asked for.
     /// </summary>
-    public class OnlineOrderingProduct
+    public partial class OnlineOrderingProduct
     {
         public struct SelectedOnlineOrderCategories
         {
@@ -103,7 +103,7 @@ namespace BelraBex
     /// (OnlineOrderingDisplaySequences: a category row has SubCategoryID 0). A category is a
     /// sales product type (ProductTypeType 1).
     /// </summary>
-    public class OnlineOrderingProducts
+    public partial class OnlineOrderingProducts
     {
         public struct OnlineOrderingCategory
         {

@@ -40,7 +40,7 @@ namespace BelraBex
     /// The online ordering store settings: the one row of OnlineOrderingSetup, with the POS
     /// terminal that takes the orders and the employee told of them.
     /// </summary>
-    public class OnlineOrderingSetup
+    public partial class OnlineOrderingSetup
     {
         public struct DisplayEmployeesDropDownModel
         {

@@ -4,7 +4,7 @@ namespace BelraBex
     /// A group booking: the group reservation and the reservations whose Group_ReservationID
     /// names it.
     /// </summary>
-    public class SdhGroupReservation
+    public partial class SdhGroupReservation
     {
         /// <summary>
         /// Marks the reservation tentative or not; when the group's tentative status changed

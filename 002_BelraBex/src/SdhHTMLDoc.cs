@@ -3,7 +3,7 @@ namespace BelraBex
     /// <summary>
     /// HTML documents (invoices, statements) built from templates.
     /// </summary>
-    public class SdhHTMLDoc
+    public partial class SdhHTMLDoc
     {
         /// <summary>
         /// Which entries a statement shows: Current hides future-dated entries and zero balances,

@@ -13,7 +13,7 @@ namespace BelraBex
     /// number and fiscal code; every signing, also of credit notes and write-offs, is recorded in
     /// SdESDConfirmations.
     /// </summary>
-    public class SdhInvoice
+    public partial class SdhInvoice
     {
         public int InvoiceID { get; set; }
         public DateTime IssueDate { get; set; }

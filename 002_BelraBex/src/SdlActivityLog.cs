@@ -9,7 +9,7 @@ namespace BelraBex
     /// <summary>
     /// The user activity log: one row in SdActivityLog per action a user takes.
     /// </summary>
-    public class SdlActivityLog
+    public partial class SdlActivityLog
     {
         /// <summary>
         /// Records pDescription under its category, with the record it concerns (-1 for none) and

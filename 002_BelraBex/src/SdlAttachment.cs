@@ -6,7 +6,7 @@ namespace BelraBex
     /// A file attached to a reservation, account or contact: its row in SdAttachments names the
     /// file by FileName and where it is kept by FilePath.
     /// </summary>
-    public class SdlAttachment
+    public partial class SdlAttachment
     {
         /// <summary>
         /// Removes the attachment's row and its file (kept at FilePath, else at pFileName); false

@@ -5,7 +5,7 @@ namespace BelraBex
     /// <summary>
     /// A user of SdUsers.
     /// </summary>
-    public class SdlUser
+    public partial class SdlUser
     {
         public int UserID { get; set; }
         public string LoginName { get; set; }
@@ -15,7 +15,7 @@ namespace BelraBex
         public bool IsSuperUser { get; set; }
     }
 
-    public class SdlUsers
+    public partial class SdlUsers
     {
         public static List<SdlUser> LoadAll()
         {

@@ -9,7 +9,7 @@ namespace ChannelManagement
     /// The channels the venue sells on (SdVenueChannels, with the channel of SdlChannels and the
     /// rates offered there, SdVenueChannelRates).
     /// </summary>
-    public class VenueChannels
+    public partial class VenueChannels
     {
         public static IEnumerable<ChannelManagementStructs.VenueChannelInfo> GetVenueChannels(int pVenueID)
         {

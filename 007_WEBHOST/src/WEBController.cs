@@ -15,7 +15,6 @@ using System.Net.Http.Headers;
 using WEBHOST.Attributes;
 
 namespace WEBHOST {
-    [ReloadCacheActionFilter]
     public partial class WEBController : ApiController {
         [HttpPost]
         public bool SendEmail(Email pEmail) {
