@@ -24,7 +24,7 @@ namespace BelraBex
             foreach (Structs.BlockedReservation lBlock in pBlockedRooms)
             {
                 SdlCache.Execute("INSERT INTO SdBlockedRooms (BlockedRoomID,ProductID,DateFrom,DateTo,Reason,UserID,DateCreated) VALUES (@ID,@P,@From,@To,@Reason,@User,@Now)",
-                    "@ID", SdlSequence.GetNextValue("SdBlockedRooms"), "@P", lBlock.ProductID, "@From", lBlock.DateFrom.Date, "@To", lBlock.DateTo.Date, "@Reason", lBlock.Reason ?? "",
+                    "@ID", SdlCache.NewID("SdBlockedRooms", "BlockedRoomID"), "@P", lBlock.ProductID, "@From", lBlock.DateFrom.Date, "@To", lBlock.DateTo.Date, "@Reason", lBlock.Reason ?? "",
                     "@User", SdhReservation.Id(pActiveUserID), "@Now", DateTime.Now);
                 SdlActivityLog.AddActivity("User blocked " + SdhProducts.GetProductName(lBlock.ProductID) + " from " + lBlock.DateFrom.ToShortDateString() + " to " + lBlock.DateTo.ToShortDateString(),
                     Enums.ActivityCategory.Default, lBlock.ProductID, pActiveUserID);

@@ -63,7 +63,7 @@ namespace BelraBex
             {
                 return false;
             }
-            OrderID = SdlSequence.GetNextValue("OnlineOrders");
+            OrderID = SdlCache.NewID("OnlineOrders", "OrderID");
             if (OrderDate == DateTime.MinValue)
             {
                 OrderDate = DateTime.Now;
@@ -92,7 +92,7 @@ namespace BelraBex
             {
                 return Convert.ToString(SdlCache.Scalar("SELECT TabName FROM SdPosTabs WHERE POSTabID=@ID", "@ID", POSTabID));
             }
-            int lTabID = SdlSequence.GetNextValue("SdPosTabs");
+            int lTabID = SdlCache.NewID("SdPosTabs", "POSTabID");
             string lName = "Online #" + OrderID + " " + (CustomerName ?? "").Trim();
             OnlineOrderingSetup lSetup = OnlineOrderingSetup.LoadOnlineOrderingExistingSettings();
             SdlCache.Execute("INSERT INTO SdPosTabs (POSTabID,TabName,POSTerminalID,OnlineOrderID,Closed,DateCreated,UserID) VALUES (@ID,@Name,@Terminal,@Order,@No,@Now,@User)",

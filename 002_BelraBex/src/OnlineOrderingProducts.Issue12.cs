@@ -25,7 +25,7 @@ namespace BelraBex
         /// </summary>
         public static int SaveAddedProd(OnlineOrderingProd pProduct)
         {
-            int lID = SdlSequence.GetNextValue("SdlProducts");
+            int lID = SdlCache.NewID("SdlProducts", "ProductID");
             SdlCache.Execute("INSERT INTO SdlProducts (ProductID,ProductTypeID,SubCategoryID,Name,Description,Price,IsActive) VALUES (@ID,@Type,@Sub,@Name,@Description,@Price,@Yes)",
                 "@ID", lID, "@Type", pProduct.CategoryID, "@Sub", SdhReservation.Id(pProduct.SubCategoryID), "@Name", pProduct.Name, "@Description", pProduct.Description, "@Price", pProduct.Price, "@Yes", true);
             SdlCache.Execute("INSERT INTO OnlineOrderingProducts (ProductID,Name,Description,Price,IsActive,DispSequence,Image) VALUES (@ID,@Name,@Description,@Price,@Yes,0,@Image)",

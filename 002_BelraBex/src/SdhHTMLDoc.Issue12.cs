@@ -19,7 +19,7 @@ namespace BelraBex
             bool lNew = HTMLDocID <= 0 || SdlCache.Scalar("SELECT HTMLDocID FROM SdHTMLDocs WHERE HTMLDocID=@ID", "@ID", HTMLDocID) == null;
             if (HTMLDocID <= 0)
             {
-                HTMLDocID = SdlSequence.GetNextValue("SdHTMLDocs");
+                HTMLDocID = SdlCache.NewID("SdHTMLDocs", "HTMLDocID");
             }
             object[] lParams = { "@ID", HTMLDocID, "@Type", (int)HTMLDocType, "@Name", Name, "@HTML", HTMLText, "@WebOnly", WebOnly };
             return SdlCache.Execute(lNew ? "INSERT INTO SdHTMLDocs (HTMLDocID,HTMLDocType,Name,HTMLText,WebOnly) VALUES (@ID,@Type,@Name,@HTML,@WebOnly)"

@@ -72,7 +72,7 @@ namespace BelraBex
             bool lNew = ReservationID <= 0 || SdlCache.Scalar("SELECT ReservationID FROM SdReservations WHERE ReservationID=@ID", "@ID", ReservationID) == null;
             if (ReservationID <= 0)
             {
-                ReservationID = SdlSequence.GetNextValue("SdReservations");
+                ReservationID = SdlCache.NewID("SdReservations", "ReservationID");
             }
             object[] lParams = { "@ID", ReservationID, "@ProductID", Id(ProductID), "@RateNameID", Id(RateNameID), "@Adults", Adults, "@Child1", Child1,
                 "@DateArrival", DateArrival, "@DateDepart", DateDeparture, "@Status", ReservationStatusID >= 0 ? (object)ReservationStatusID : null, "@ContactID", Id(ContactID), "@GroupID", Id(GroupReservationFolio),

@@ -24,7 +24,7 @@ namespace BelraBex
             }
             foreach (int lID in lIDs)
             {
-                int lReversal = SdlSequence.GetNextValue("SdTransactions");
+                int lReversal = SdlCache.NewID("SdTransactions", "TransactionID");
                 object[] lParams = { "@ID", lID, "@New", lReversal, "@Reason", pReason ?? "", "@UserID", SdhReservation.Id(pActiveUserID), "@Now", DateTime.Now };
                 SdlCache.Execute("INSERT INTO SdTransactions (TransactionID,ProductID,Amount,Tax1,Tax1Perc,Tax1_TaxID,Quantity,UnitPrice,PaymentTypeID,ExpenseTypeID,LevyID,AccountID,ContactID,ReservationID," +
                     "Conf_ReservationID,VenueID,Package_RateNameID,DateEffective,DateCreated,UserID,Comments,Cancel_TransactionID) SELECT @New,ProductID,-Amount,-Tax1,Tax1Perc,Tax1_TaxID,-Quantity,UnitPrice," +

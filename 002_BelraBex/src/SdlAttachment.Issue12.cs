@@ -53,7 +53,7 @@ namespace BelraBex
             {
                 throw new ApplicationException("No attachment folder is set for the venue.");
             }
-            int lID = SdlSequence.GetNextValue("SdAttachments");
+            int lID = SdlCache.NewID("SdAttachments", "AttachmentID");
             string lName = Path.GetFileName(pFile.FileName ?? "");
             string lPath = Path.Combine(lFolder.ToString().Trim(), lID + "_" + lName);
             Directory.CreateDirectory(lFolder.ToString().Trim());

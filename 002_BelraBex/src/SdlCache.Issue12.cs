@@ -21,6 +21,20 @@ namespace BelraBex
         };
 
         /// <summary>
+        /// The next number of the table's sequence (SdlSequence, named after the table) that no
+        /// row of the table holds yet.
+        /// </summary>
+        internal static int NewID(string pTable, string pIDColumn)
+        {
+            int lID;
+            do
+            {
+                lID = SdlSequence.GetNextValue(pTable);
+            } while (Scalar("SELECT " + pIDColumn + " FROM " + pTable + " WHERE " + pIDColumn + "=@ID", "@ID", lID) != null);
+            return lID;
+        }
+
+        /// <summary>
         /// Sets the items (pIDs) of the list pType names active or inactive; false when none was found.
         /// </summary>
         public static bool SetIsActive(int pType, List<int> pIDs, bool pIsActive)

@@ -62,7 +62,7 @@ namespace BelraBex
             bool lNew = ContactID <= 0 || SdlCache.Scalar("SELECT ContactID FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE ContactID=@ID", "@ID", ContactID) == null;
             if (ContactID <= 0)
             {
-                ContactID = SdlSequence.GetNextValue("SdContacts");
+                ContactID = SdlCache.NewID(SdlCache.GetSharedTableName("SdContacts"), "ContactID");
             }
             object[] lParams = { "@ID", ContactID, "@First", FirstName, "@Last", LastName, "@Country", SdhReservation.Id(CountryID), "@Email", EmailAddress, "@Cell", TelNumberCell,
                 "@Work", TelNumberWork, "@Home", TelNumberHome, "@City", AddressPostalCity, "@Car", CarRegistration1, "@Text1", SdhReservation.Id(ContactText1ID), "@Text2", SdhReservation.Id(ContactText2ID) };

@@ -14,7 +14,7 @@ namespace BelraBex
             bool lNew = ReservationReasonID <= 0 || SdlCache.Scalar("SELECT ReservationReasonID FROM SdlReservationReasons WHERE ReservationReasonID=@ID", "@ID", ReservationReasonID) == null;
             if (ReservationReasonID <= 0)
             {
-                ReservationReasonID = SdlSequence.GetNextValue("SdlReservationReasons");
+                ReservationReasonID = SdlCache.NewID("SdlReservationReasons", "ReservationReasonID");
             }
             bool lSaved = SdlCache.Execute(lNew ? "INSERT INTO SdlReservationReasons (ReservationReasonID,Description) VALUES (@ID,@Description)"
                 : "UPDATE SdlReservationReasons SET Description=@Description WHERE ReservationReasonID=@ID", "@ID", ReservationReasonID, "@Description", Description) == 1;

@@ -19,7 +19,7 @@ namespace BelraBex
             bool lNew = UserID <= 0 || SdlCache.Scalar("SELECT UserID FROM SdUsers WHERE UserID=@ID", "@ID", UserID) == null;
             if (UserID <= 0)
             {
-                UserID = SdlSequence.GetNextValue("SdUsers");
+                UserID = SdlCache.NewID("SdUsers", "UserID");
             }
             object[] lParams = { "@ID", UserID, "@Name", LoginName, "@First", FirstName, "@Last", LastName, "@Active", IsActive, "@Super", IsSuperUser, "@Password", Password };
             bool lSaved = SdlCache.Execute(lNew ? "INSERT INTO SdUsers (UserID,Username,Firstname,Lastname,IsActive,IsSuperUser,Password) VALUES (@ID,@Name,@First,@Last,@Active,@Super,@Password)"

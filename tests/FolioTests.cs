@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Folio transactions, allocations and invoice views of WEBController.cs over HTTP, on rows in the 12000 range.
+    /// </summary>
+    [Collection("WebHost")]
+    public class FolioTests
+    {
+        readonly WebHostProcess mHost;
+
+        public FolioTests(WebHostFixture pFixture)
+        {
+            mHost = pFixture.Host;
+            Rows.Clear(12000, 12099, "SdReservations.ReservationID", "SdTransactions.ReservationID", "SdTransactions.TransactionID", "SdInvoices.InvoiceID", "SxInvoiceTransaction.InvoiceID", "SdActivityLog.ReferenceID");
+            Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, ReservationStatusID", Rows.V(12000, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3), 1),
+                Rows.V(12020, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3), 1));
+            Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, ReservationStatusID, Group_ReservationID", Rows.V(12021, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3), 1, 12020));
+        }
+
+        static void Charge(int pID, int pResID, decimal pAmount, object pLevySource = null, object pPaymentType = null)
+        {
+            Rows.Insert("SdTransactions", "TransactionID, ReservationID, Amount, LevySource_TransactionID, PaymentTypeID, DateEffective", Rows.V(pID, pResID, pAmount, pLevySource, pPaymentType, new DateTime(2032, 3, 1)));
+        }
+
+        decimal Balance(int pResID)
+        {
+            return (decimal)JArray.Parse(mHost.Post("SearchFilter", "{\"ReservationID\":" + pResID + "}")).Single()["Balance"];
+        }
+
+        // J16: a transaction cancelled with its reason (and its levy with it) no longer counts in the
+        // folio's balance; a second cancel is refused; the reason is in the reservation's activities.
+        [Fact]
+        public void CancelledTransactionLeavesTheBalance()
+        {
+            Charge(12000, 12000, 500m);
+            Charge(12001, 12000, 200m);
+            Charge(12002, 12000, 20m, 12001);
+            Charge(12003, 12020, 80m);
+            Assert.Equal(720m, Balance(12000));
+            Assert.Equal("true", mHost.Post("CancelTransaction?pReason=Wrong%20room&pActiveUserID=-1", "{\"TransactionID\":12001}"));
+            Assert.Equal(500m, Balance(12000));
+            Assert.Equal("false", mHost.Post("CancelTransaction?pReason=Again&pActiveUserID=-1", "{\"TransactionID\":12001}"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 12002 AND Cancel_TransactionID IS NOT NULL"));
+
+            JObject lResult = JObject.Parse(mHost.Post("CancelReservationTransactions?pReason=Void&pReservationID=12000&pActiveUserID=-1", "[12000, 12003]"));
+            Assert.Equal(new[] { 12000 }, lResult["Cancelled"].Select(t => (int)t));
+            Assert.Equal(new[] { 12003 }, lResult["NotCancelled"].Select(t => (int)t));
+            Assert.Equal(0m, Balance(12000));
+            Assert.Contains(JArray.Parse(mHost.Post("ActivitiesLoadWeb?pCategoryID=-1&pUserID=-1", "[{\"ReferenceID\":12000}]")), a => ((string)a["Description"]).Contains("Wrong room"));
+        }
+
+        // J15/J16: a payment allocated to an invoice shows in its view with allocations, and is gone
+        // once the allocation is removed; a charge cannot be allocated.
+        [Fact]
+        public void AllocationsSavedThenRemoved()
+        {
+            Rows.Insert("SdInvoices", "InvoiceID, ReservationID", Rows.V(12000, 12000));
+            Charge(12010, 12000, 300m);
+            Charge(12011, 12000, -300m, null, 1);
+            Rows.Insert("SxInvoiceTransaction", "InvoiceID, TransactionID, Amount, IsAllocated, IsCancelled", Rows.V(12000, 12010, 300m, false, false));
+            string lAllocation = "[{\"InvoiceID\":12000,\"TransactionID\":12011,\"Amount\":-300}]";
+            Func<bool, int> lLines = pShow => JArray.Parse(mHost.Post("LoadTransInvoicesView?pCheckShowAllocations=" + pShow, "{\"InvoiceID\":12000}")).Count;
+
+            Assert.Equal("true", mHost.Post("SaveAllocations?pActiveUserID=-1", lAllocation));
+            Assert.Equal(new[] { 2, 1 }, new[] { lLines(true), lLines(false) });
+            Assert.Equal("true", mHost.Post("RemoveAllocations?pActiveUserID=-1", lAllocation));
+            Assert.Equal(1, lLines(true));
+            Assert.Equal("false", mHost.Post("SaveAllocations?pActiveUserID=-1", "[{\"InvoiceID\":12000,\"TransactionID\":12010,\"Amount\":300}]"));
+
+            Assert.Equal("true", mHost.Post("SaveAllocations?pActiveUserID=-1", lAllocation));
+            Assert.True((bool)JObject.Parse(mHost.Post("RemoveAllocationViewInvoiceTrans", "{\"InvoiceID\":12000}"))["Result"]);
+            Assert.Equal(1, lLines(true));
+
+            Assert.True((bool)JObject.Parse(mHost.Post("InvoiceTransViewDateChange?pActiveUserID=-1", "{\"InvoiceID\":12000,\"TransactionID\":12010,\"NewDate\":\"2032-03-02\"}"))["Result"]);
+            Assert.Equal(new DateTime(2032, 3, 2), (DateTime)JArray.Parse(mHost.Post("LoadTransInvoicesView?pCheckShowAllocations=false", "{\"InvoiceID\":12000}"))[0]["DateEffective"]);
+            Seed.Sql("UPDATE SdTransactions SET SalesReconID = 1 WHERE TransactionID = 12010");
+            Assert.False((bool)JObject.Parse(mHost.Post("InvoiceTransViewDateChange?pActiveUserID=-1", "{\"InvoiceID\":12000,\"TransactionID\":12010,\"NewDate\":\"2032-03-03\"}"))["Result"]);
+        }
+
+        // J16: a charge master takes the group's charges and gives them back; chosen transactions
+        // move between billing accounts, payments staying put.
+        [Fact]
+        public void GroupAndBillingAccountMoves()
+        {
+            Charge(12030, 12021, 150m);
+            Charge(12031, 12021, -50m, null, 1);
+            Assert.Equal("true", mHost.Post("ChangeGroupAllocation?pGroupResID=12020&pChargeMaster=true&pActiveUserID=-1", ""));
+            Assert.Equal(new[] { 150m, -50m }, new[] { Balance(12020), Balance(12021) });
+            Assert.Equal("true", mHost.Post("ChangeGroupAllocation?pGroupResID=12020&pChargeMaster=false&pActiveUserID=-1", ""));
+            Assert.Equal(new[] { 0m, 100m }, new[] { Balance(12020), Balance(12021) });
+
+            Assert.Equal("true", mHost.Post("SplitBillingAccountTransactions?pActiveUserID=-1", "{\"ReservationID\":12021,\"To_ReservationID\":12000,\"TransactionIDs\":[12030]}"));
+            Assert.Equal("true", mHost.Post("ReAllocateTransToBillingAccount?pOrigionalReservationID=12021&pActiveUserID=-1", "{\"ReservationID\":12020,\"TransactionIDs\":[12031]}"));
+            Assert.Equal(new[] { 150m, -50m, 0m }, new[] { Balance(12000), Balance(12020), Balance(12021) });
+            Assert.Equal("false", mHost.Post("ReAllocateTransToBillingAccount?pOrigionalReservationID=12021&pActiveUserID=-1", "{\"ReservationID\":12020,\"TransactionIDs\":[12031]}"));
+        }
+    }
+}
