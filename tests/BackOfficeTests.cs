@@ -142,6 +142,17 @@ namespace Tests
             JObject lRecon = JObject.Parse(mHost.Get("GetAccountingReconBalances?pAccountingLedgerReconID=12200"));
             Assert.Equal(new[] { 1500m, 250m }, new[] { (decimal)lRecon["OpeningBalance"], (decimal)lRecon["DebtorLedgerOpening"] });
 
+            object lDeposit = BelraBex.SdlCache.Scalar("SELECT DepositPercentage FROM SdVenues WHERE VenueID = 1"), lConfDeposit = BelraBex.SdlCache.Scalar("SELECT ConfDepositPercentage FROM SdVenues WHERE VenueID = 1");
+            Seed.Sql("UPDATE SdVenues SET DepositPercentage = 30, ConfDepositPercentage = 60 WHERE VenueID = 1");
+            try
+            {
+                Assert.Equal(new[] { "30.0", "60.0" }, new[] { mHost.Post("GetDepositPercFromRes", "{\"IsConference\":false}"), mHost.Post("GetDepositPercFromRes", "{\"IsConference\":true}") });
+            }
+            finally
+            {
+                Seed.Sql("UPDATE SdVenues SET DepositPercentage = @p0, ConfDepositPercentage = @p1 WHERE VenueID = 1", lDeposit, lConfDeposit);
+            }
+
             Rows.Insert("SdNotes", "NoteID, Description, IsCompleted", Rows.V(12200, "Check minibar", false));
             Assert.Equal(new[] { "true", "false" }, new[] { mHost.Post("CompleteEmployeeTaskNotes", "[\"[12200]\", 12200]"), mHost.Post("CompleteEmployeeTaskNotes", "[\"[12200]\", 12200]") });
 

@@ -63,6 +63,9 @@ namespace Tests
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = " + (int)lCopy["ID"] +
                 " AND ProductID = 12101 AND DateArrival = '2032-06-01' AND Group_ReservationID = 12130 AND ContactID = 12150 AND ReservationStatusID = 1"));
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SxReservationContacts WHERE ReservationID = " + (int)lCopy["ID"] + " AND ContactID = 12151"));
+            Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, Group_ReservationID", Rows.V(12133, new DateTime(2032, 5, 1), new DateTime(2032, 5, 4), 12130));
+            Assert.Equal(new[] { (int)lCopy["ID"] + " False Zebediah Quill", "12133 True Zebediah Quill" },
+                JArray.Parse(mHost.Post("ReservationMoveContactDetails?pActiveUserID=-1", "{\"ReservationID\":12130}")).Select(r => (int)r["ReservationID"] + " " + r["Moved"] + " " + r["GuestName"]).OrderBy(l => l.Length).ThenBy(l => l));
             Assert.False((bool)JObject.Parse(mHost.Post("CopyReservation?pArrivalDate=2032-05-03&pDepartureDate=2032-05-05&pProdID=12100&pAddResToGroup=false&pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
         }
 
