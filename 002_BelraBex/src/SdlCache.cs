@@ -113,7 +113,7 @@ namespace BelraBex
         public static List<Structs.LevyInfo> Levies { get { return cached(ref mLevies, SdhLevies.LoadAll); } }
         public static List<SdlPaymentType> PaymentTypes { get { return cached(ref mPaymentTypes, SdlPaymentType.LoadAll); } }
         public static List<SdlExpenseType> ExpenseTypes { get { return cached(ref mExpenseTypes, SdlExpenseType.LoadAll); } }
-        public static List<SdlUser> Users { get { return cached(ref mUsers, SdlUsers.LoadAll); } set { mUsers = value; } }
+        public static List<SdlUser> Users { get { return cached(ref mUsers, SdlUsers.LoadAll); } set { lock (mLock) { mUsers = value; } } }
 
         /// <summary>
         /// Drops the active venue and every cached list, so each is read again on its next use.
