@@ -5,7 +5,7 @@ namespace BelraBex
     /// <summary>
     /// A user of SdUsers.
     /// </summary>
-    public class SdlUser
+    public partial class SdlUser
     {
         public int UserID { get; set; }
         public string LoginName { get; set; }
