@@ -194,7 +194,7 @@ namespace Tests
         {
             Rows.Insert("SdlEmployeeGroups", "EmployeeGroupID, Name, IsActive", Rows.V(13000, "Kitchen13000", true), Rows.V(13001, "Night13001", false));
             Rows.Insert("SxEmployeeGroupUsers", "EmployeeGroupID, UserID", Rows.V(13000, 1));
-            Rows.Insert("SdNotes", "NoteID, MasterNoteID, EmployeeGroupID, Note, IsActive", Rows.V(13000, 13999, 13000, "Clean up", true));
+            Rows.Insert("SdNotes", "NoteID, Master_NoteID, EmployeeGroupID, Description, IsActive", Rows.V(13000, 13999, 13000, "Clean up", true));
             Func<string, int[]> lIDs = a => JArray.Parse(mHost.Get(a)).Select(g => (int)g["EmployeeGroupID"]).Where(i => i >= 13000).ToArray();
             Assert.Equal(new[] { 13000 }, lIDs("LoadEmployeeGroups?pIsActive=true"));
             Assert.Equal(new[] { 13001 }, lIDs("LoadEmployeeGroups?pIsActive=false"));

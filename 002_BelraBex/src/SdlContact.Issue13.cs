@@ -6,14 +6,6 @@ namespace BelraBex
     public partial class SdlContact
     {
         /// <summary>
-        /// "First Last" of the contact; "" for an unknown contact.
-        /// </summary>
-        public static string GetNameSurname(int pContactID)
-        {
-            return (GetFirstName(pContactID) + " " + GetLastName(pContactID)).Trim();
-        }
-
-        /// <summary>
         /// The guest survey of SdSurveys found by its Booking.com review ID, or (with an empty
         /// pBDCReviewID) by pSurveyID, with its answers; an empty survey (SurveyID -1) when none is stored.
         /// </summary>

@@ -5,7 +5,7 @@ using System;
 namespace BelraBex
 {
     /// <summary>
-    /// A note (SdNotes) sent to an employee group; a master note's copies name it in MasterNoteID.
+    /// A note (SdNotes) sent to an employee group; a master note's copies name it in Master_NoteID.
     /// </summary>
     public partial class SdlNote
     {
@@ -17,10 +17,10 @@ namespace BelraBex
         /// <summary>
         /// Takes the note off the group.
         /// </summary>
-        public static bool RemoveGroupNote(int pEmployeeGroupID, int pMasterNoteID, int pNoteID)
+        public static bool RemoveGroupNote(int pEmployeeGroupID, int pMaster_NoteID, int pNoteID)
         {
-            return SdlCache.Execute("DELETE FROM SdNotes WHERE NoteID=@NoteID AND EmployeeGroupID=@GroupID AND " + (pMasterNoteID > 0 ? "MasterNoteID=@MasterID" : "MasterNoteID IS NULL"),
-                "@NoteID", pNoteID, "@GroupID", pEmployeeGroupID, "@MasterID", pMasterNoteID) == 1;
+            return SdlCache.Execute("DELETE FROM SdNotes WHERE NoteID=@NoteID AND EmployeeGroupID=@GroupID AND " + (pMaster_NoteID > 0 ? "Master_NoteID=@MasterID" : "Master_NoteID IS NULL"),
+                "@NoteID", pNoteID, "@GroupID", pEmployeeGroupID, "@MasterID", pMaster_NoteID) == 1;
         }
     }
 }

@@ -39,7 +39,8 @@ CREATE TABLE dbo.SdNotes (
 	DateCreated datetime,
 	IsCompleted bit NOT NULL DEFAULT 0,
 	DateCompleted datetime,
-	Completed_UserID int
+	Completed_UserID int,
+	IsActive bit NOT NULL DEFAULT 1
 )
 GO
 CREATE TABLE dbo.OnlineOrders (

@@ -68,14 +68,6 @@ CREATE TABLE dbo.SxEmployeeGroupUsers (
 	PRIMARY KEY (EmployeeGroupID, UserID)
 )
 GO
-CREATE TABLE dbo.SdNotes (
-	NoteID int NOT NULL PRIMARY KEY,
-	MasterNoteID int,
-	EmployeeGroupID int,
-	Note nvarchar(max),
-	IsActive bit NOT NULL DEFAULT 1
-)
-GO
 CREATE TABLE dbo.SdSurveys (
 	SurveyID int NOT NULL PRIMARY KEY,
 	BDCReviewID nvarchar(100),
