@@ -11,7 +11,7 @@ namespace Tests
     /// </summary>
     public sealed class WebHostProcess : IDisposable
     {
-        public readonly Process Process;
+        public Process Process { get; private set; }
         public readonly string Url;
         public readonly string FirstLine;
         public static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
@@ -21,6 +21,13 @@ namespace Tests
             Url = url;
             Process = Start(url);
             FirstLine = Process.StandardOutput.ReadLine();
+            // Mono's self host now and then fails to open its listener (a race in
+            // HttpSelfHostServer.BeginAcceptChannel, logged); the host then ends at once, and a user starts it again.
+            if (FirstLine == null)
+            {
+                Process = Start(url);
+                FirstLine = Process.StandardOutput.ReadLine();
+            }
         }
 
         public static Process Start(string args)
