@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using ChannelManagement;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -169,7 +170,7 @@ namespace Tests
 
         // Rate rules sent for a room type are listed for it and not for another; deactivating one on
         // a channel manager channel sends an open rule in its place, while on the own website it is
-        // deleted. (Rules are sent by WEBController.cs's actions, so this runs in process.)
+        // deleted.
         [Fact]
         public void DeactivatedRateRulesAreReopenedOnChannelManagersOnly()
         {
@@ -178,17 +179,17 @@ namespace Tests
             Rates.RateRules lRules = new Rates.RateRules { ProductTypeID = 7101, CloseRoom = lRule((int)SPMS2CRS.SdlDB.RateRuleType.Closed),
                 MinLengthOfStay = lRule((int)SPMS2CRS.SdlDB.RateRuleType.MinLOS), MaxLengthOfStay = new Rates.RateRuleValues(), ClosedOnArrival = new Rates.RateRuleValues(),
                 ClosedOnDeparture = new Rates.RateRuleValues(), MinAdvance = new Rates.RateRuleValues(), MaxAdvance = new Rates.RateRuleValues() };
+            Func<int, int, JArray> lUploaded = (t, c) => JArray.Parse(mHost.Get("GetUploadedRateRules?pProductTypeID=" + t + "&pPublicRateID=7101&pVenueID=1&pChannelID=" + c));
             foreach (int lChannel in new[] { 1, 84 })
             {
-                Assert.True(Rates.UploadRateRules(lRules, 1, lChannel, 7100));
-                List<Rates.UploadedRateRule> lUploaded = Rates.GetUploadedRateRules(7101, 7101, 1, lChannel);
-                Assert.Equal(new[] { "Closed: Yes", "Min LOS: 1 Days" }, lUploaded.Select(r => r.RuleText + ": " + r.Value));
-                Assert.Empty(Rates.GetUploadedRateRules(7102, 7101, 1, lChannel));
-                Assert.True(Rates.DeActivateRateRules(lUploaded.Select(r => r.RateRuleID).ToList(), 7101, 1, lChannel, 7100));
+                Assert.Equal("true", mHost.Post("UploadRateRules?pVenueID=1&pChannelID=" + lChannel + "&pActiveUserID=7100", JsonConvert.SerializeObject(lRules)));
+                Assert.Equal(new[] { "Closed: Yes", "Min LOS: 1 Days" }, lUploaded(7101, lChannel).Select(r => r["RuleText"] + ": " + r["Value"]));
+                Assert.Empty(lUploaded(7102, lChannel));
+                Assert.Equal("true", mHost.Post("DeActivateRateRules?pPublicRateID=7101&pVenueID=1&pChannelID=" + lChannel + "&pActiveUserID=7100",
+                    new JArray(lUploaded(7101, lChannel).Select(r => r["RateRuleID"])).ToString()));
             }
-            Assert.Empty(Rates.GetUploadedRateRules(7101, 7101, 1, 1));
-            Assert.Equal(new[] { "Closed: Yes: False", "Min LOS: 1 Days: False", "Closed: No: True" },
-                Rates.GetUploadedRateRules(7101, 7101, 1, 84).Select(r => r.RuleText + ": " + r.Value + ": " + r.IsActive));
+            Assert.Empty(lUploaded(7101, 1));
+            Assert.Equal(new[] { "Closed: Yes: False", "Min LOS: 1 Days: False", "Closed: No: True" }, lUploaded(7101, 84).Select(r => r["RuleText"] + ": " + r["Value"] + ": " + (bool)r["IsActive"]));
         }
     }
 }
