@@ -7,7 +7,7 @@ namespace BelraBex
     /// <summary>
     /// A POS terminal of SdPosTerminals.
     /// </summary>
-    public class SdhTerminal
+    public partial class SdhTerminal
     {
         public int TerminalID { get; set; }
         public string TerminalNo { get; set; }

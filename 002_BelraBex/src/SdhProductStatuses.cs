@@ -13,7 +13,7 @@ namespace BelraBex
     /// A housekeeping status of SdlProductStatuses (clean, dirty, ...), with the colours a room in
     /// it is shown in (stored as ARGB numbers).
     /// </summary>
-    public class SdhProductStatus
+    public partial class SdhProductStatus
     {
         public int ProductStatusID { get; set; }
         public string Name { get; set; }

@@ -11,7 +11,7 @@ namespace BelraBex
     /// <summary>
     /// A reservation (a row of SdReservations) as the documents and charge rules read it.
     /// </summary>
-    public class SdhReservation
+    public partial class SdhReservation
     {
         public int ReservationID { get; set; }
         /// <summary>

@@ -11,7 +11,7 @@ namespace BelraBex
     /// A transaction on a folio or account (a row of SdTransactions): a charge for a product, a
     /// levy, a payment or an expense. Amount includes the tax Tax1.
     /// </summary>
-    public class SdhTransaction
+    public partial class SdhTransaction
     {
         /// <summary>
         /// One line of a document as it is shown: the transactions behind it (mTransacts) summed,

@@ -3,7 +3,7 @@ namespace BelraBex
     /// <summary>
     /// A contact of SdContacts (in the shared contacts database when the venue shares one).
     /// </summary>
-    public class SdlContact
+    public partial class SdlContact
     {
         /// <summary>
         /// The contact's first name; "" for an unknown contact or no contact (-1).

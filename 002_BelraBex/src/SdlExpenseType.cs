@@ -27,7 +27,8 @@ namespace BelraBex
             PaymentAdjustment = 3,
             DepositAdjustment = 4,
             OutstandingAllocationAdjustment = 5,
-            Discount = 7
+            Discount = 7,
+            CancellationFee = 25
         }
 
         // The names ReservationByRate gives these types.

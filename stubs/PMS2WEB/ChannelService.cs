@@ -759,5 +759,31 @@ namespace PMS2WEB
                 return true;
             }
         }
+
+        private readonly List<string[]> mGuestReviews = new List<string[]>();   // venue, reservation number, review
+
+        /// <summary>
+        /// Keeps a guest's review of a Booking.com reservation, as the channel hands it on.
+        /// </summary>
+        public bool UploadGuestReview(int pVenueID, string pWebResNumber, string pReview)
+        {
+            lock (mLock)
+            {
+                mGuestReviews.Add(new[] { pVenueID.ToString(), pWebResNumber, pReview });
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// The reviews kept for the venue (reservation number, review); false when there are none.
+        /// </summary>
+        public bool DownloadGuestReviews(int pVenueID, out List<string[]> pReviews)
+        {
+            lock (mLock)
+            {
+                pReviews = mGuestReviews.Where(r => r[0] == pVenueID.ToString()).Select(r => new[] { r[1], r[2] }).ToList();
+                return pReviews.Count > 0;
+            }
+        }
     }
 }
