@@ -2,12 +2,14 @@
 # Builds and starts, in the background on 127.0.0.1, the stand-ins of the venue's outside devices and services:
 #   stubs/ESD       the Inspur ESD fiscal device   (port ESDSTUB_PORT, default 19100)
 #   stubs/GuestAPI  the guest web API (GuestAPI)   (port GUESTAPI_PORT, default 19101)
+#   stubs/AccountingAPI  the accounting system's web API (port ACCOUNTINGAPI_PORT, default 19102)
 # A stand-in already running is left as it is. Logs and pids: <stub>/bin/<name>.log and .pid.
-# Point the venue at them: SdVenues.ESDHostName '127.0.0.1', ESDPort 19100, CRSAddress 'http://127.0.0.1:19101/'.
-# `bash stubs/start-devices.sh stop` stops both.
+# Point the venue at them: SdVenues.ESDHostName '127.0.0.1', ESDPort 19100, CRSAddress 'http://127.0.0.1:19101/',
+# WebService 'http://127.0.0.1:19102/api'.
+# `bash stubs/start-devices.sh stop` stops them.
 set -euo pipefail
 DIR="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
-export ESDSTUB_PORT="${ESDSTUB_PORT:-19100}" GUESTAPI_PORT="${GUESTAPI_PORT:-19101}"
+export ESDSTUB_PORT="${ESDSTUB_PORT:-19100}" GUESTAPI_PORT="${GUESTAPI_PORT:-19101}" ACCOUNTINGAPI_PORT="${ACCOUNTINGAPI_PORT:-19102}"
 
 start() { # name project-dir port
 	local name="$1" dir="$DIR/$2" port="$3"
@@ -33,3 +35,4 @@ start() { # name project-dir port
 ACTION="${1:-start}"
 start esd ESD "$ESDSTUB_PORT"
 start guestapi GuestAPI "$GUESTAPI_PORT"
+start accountingapi AccountingAPI "$ACCOUNTINGAPI_PORT"

@@ -77,8 +77,26 @@ sealed class Engine
 				break;
 			case "CreateDb": Scalar($"CREATE SCHEMA IF NOT EXISTS {TSql.Schema(s.Name)}"); break;
 			case "DropDb": Scalar($"DROP SCHEMA IF EXISTS {TSql.Schema(s.Name)} CASCADE"); break;
+			case "Backup": Backup(s.Name.Trim('[', ']'), (string)Eval(s.A, "text")); break;
 			case "Sql": Sql(s); break;
 		}
+	}
+
+	/// <summary>BACKUP DATABASE: pg_dump writes the database's schema and rows (plain SQL) to the file named.</summary>
+	void Backup(string db, string file)
+	{
+		if (Scalar("SELECT 1 FROM pg_namespace WHERE nspname = $1", new Var("text", db.ToLowerInvariant())) == null)
+			throw new TSqlException(911, $"Database '{db}' does not exist. Make sure that the name is entered correctly.");
+		var b = new NpgsqlConnectionStringBuilder(Program.PgConn);
+		var psi = new System.Diagnostics.ProcessStartInfo("pg_dump") { RedirectStandardError = true };
+		foreach (var a in new[] { "-h", b.Host, "-p", b.Port.ToString(), "-U", b.Username, "-d", b.Database, "-n", TSql.Schema(db), "-f", file.Replace('\\', '/') })
+			psi.ArgumentList.Add(a);
+		psi.Environment["PGPASSWORD"] = b.Password ?? "";
+		using var p = System.Diagnostics.Process.Start(psi);
+		string err = p.StandardError.ReadToEnd();
+		p.WaitForExit();
+		if (p.ExitCode != 0)
+			throw new TSqlException(3201, $"Cannot open backup device '{file}'. {err.Trim()}\nBACKUP DATABASE is terminating abnormally.");
 	}
 
 	Var Lookup(string name) => vars.TryGetValue(Key(name), out var v) ? v : throw new TSqlException(137, $"Must declare the scalar variable \"{name}\".");

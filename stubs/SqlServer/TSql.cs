@@ -30,7 +30,7 @@ sealed class TSqlException : Exception
 	public TSqlException(int n, string m) : base(m) { Number = n; }
 }
 
-/// <summary>One parsed T-SQL statement. Kind: Block, Declare, Set, SetOpt, While, If, Use, Exec, Return, CreateProc, DropProc, CreateDb, DropDb, Nop, Sql.</summary>
+/// <summary>One parsed T-SQL statement. Kind: Block, Declare, Set, SetOpt, While, If, Use, Exec, Return, CreateProc, DropProc, CreateDb, DropDb, Backup, Nop, Sql.</summary>
 sealed class Stmt
 {
 	public string Kind, Name, Text, Text2; public List<Tok> A, B; public Stmt Then, Else; public List<Stmt> Body;
@@ -437,7 +437,7 @@ static class TSql
 sealed class Parser
 {
 	readonly List<Tok> t; readonly string src; int i;
-	static readonly HashSet<string> Starters = new() { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "WHILE", "IF", "BEGIN", "END", "ELSE", "USE", "EXEC", "EXECUTE", "PRINT", "RETURN", "CREATE", "ALTER", "DROP", "TRUNCATE", "COMMIT", "ROLLBACK" };
+	static readonly HashSet<string> Starters = new() { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "WHILE", "IF", "BEGIN", "END", "ELSE", "USE", "EXEC", "EXECUTE", "PRINT", "RETURN", "CREATE", "ALTER", "DROP", "TRUNCATE", "COMMIT", "ROLLBACK", "BACKUP" };
 
 	public Parser(string sql) { src = sql; t = TSql.Nest(TSql.Lex(sql)); }
 
@@ -501,6 +501,18 @@ sealed class Parser
 				return s;
 			}
 			case "USE": i++; return new Stmt { Kind = "Use", Name = NameAt() };
+			case "BACKUP":
+			{
+				// BACKUP DATABASE name TO DISK = file [WITH ...]: A is the file's expression; the options are left out.
+				i++;
+				if (U(i) == "DATABASE") i++;
+				var s = new Stmt { Kind = "Backup", Name = NameAt() };
+				while (i < t.Count && (U(i) is "TO" or "DISK" || t[i].IsOp("="))) i++;
+				if (i >= t.Count) throw new TSqlException(102, "Incorrect syntax near 'BACKUP'.");
+				s.A = new List<Tok> { t[i++] };
+				Until(false, null);
+				return s;
+			}
 			case "EXEC": case "EXECUTE": i++; return new Stmt { Kind = "Exec", Name = NameAt(), A = Until(false, null) };
 			case "RETURN": i++; Until(false, null); return new Stmt { Kind = "Return" };
 			case "CREATE": case "ALTER": case "DROP":
