@@ -120,8 +120,8 @@ namespace BelraBex
                 SdlCache.LoadList(sql, (db, r) => new Structs.DeletedProductsList { ID = db.SQLGetId(r, 0), Name = db.SQLGetString(r, 1), Type = type });
             if (pProduct)
             {
-                lList.AddRange(lLoad("SELECT ProductID,Name FROM SdlProducts WHERE IsActive" + lInactive + " AND ISNULL(IsSmallerUnit," + DatabaseHandler.SQLBoolean(false) + ")=" +
-                    DatabaseHandler.SQLBoolean(pIsSmallerUnits) + " ORDER BY Name", "Product"));
+                lList.AddRange(lLoad("SELECT ProductID,Name FROM SdlProducts WHERE IsActive" + lInactive + " AND " + (pIsSmallerUnits ? "IsSmallerUnit=" + DatabaseHandler.SQLBoolean(true)
+                    : "(IsSmallerUnit IS NULL OR IsSmallerUnit=" + DatabaseHandler.SQLBoolean(false) + ")") + " ORDER BY Name", "Product"));
             }
             if (pCategory)
             {

@@ -130,7 +130,7 @@ namespace WEBHOST
         }
 
         [HttpGet]
-        public BelraBex.Structs.AccountingExportStruct GetAccountingExportData(int pReconID, BelraBex.Structs.AccountingExportBalances pBalances, DateTime pDateExported)
+        public BelraBex.Structs.AccountingExportStruct GetAccountingExportData(int pReconID, [FromUri] BelraBex.Structs.AccountingExportBalances pBalances, DateTime pDateExported)
         {
             try
             {
