@@ -223,5 +223,31 @@ namespace Tests
                 File.WriteAllText(lConfig, lOriginal);
             }
         }
+
+        // J13: an agent's reservation gets the commission its percentage of the accommodation comes to, once.
+        [Fact]
+        public void CommissionsAreMadeWhatTheAgentsPercentageGives()
+        {
+            Rows.Insert("SdAccounts", "AccountID, Name, CommissionPerc", Rows.V(14070, "Agent14070", 10.0));
+            Rows.Insert("SdlProductTypes", "ProductTypeID, ProductTypeType, Name, IsActive", Rows.V(14070, 0, "Rooms14070", true));
+            Rows.Insert("SdlProducts", "ProductID, ProductTypeID, Name, IsActive", Rows.V(14070, 14070, "Room14070", true));
+            Rows.Insert("SdReservations", "ReservationID, ReservationStatusID, DateArrival, DateDepart, Agent_AccountID", Rows.V(14070, 3, Day(6, 1), Day(6, 3), 14070));
+            Trans(14070, 14070, 14070, null, null, 500m, Day(6, 1));
+            Trans(14071, 14070, 14070, null, null, 500m, Day(6, 2));
+            for (int i = 0; i < 2; i++)
+                Assert.Equal("true", mHost.Get("VerifyCommisions?pStartDate=2034-06-01&pEndDate=2034-06-30&pActiveUser=14000"));
+            Assert.Equal(-100m, Convert.ToDecimal(BelraBex.SdlCache.Scalar("SELECT SUM(Amount) FROM SdTransactions WHERE ReservationID = 14070 AND ExpenseTypeID = 2")));
+            Assert.Equal(1, Convert.ToInt32(BelraBex.SdlCache.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE ReservationID = 14070 AND ExpenseTypeID = 2")));
+        }
+
+        // J24: birthdays and anniversaries in a range over the year's end, whatever the year of the date kept.
+        [Fact]
+        public void BirthdaysAndAnniversariesInTheRange()
+        {
+            Rows.Insert("SdContacts", "ContactID, FirstName, LastName, Birthday, Anniversary", Rows.V(14080, "Ann", "Jan14080", new DateTime(1980, 1, 2), new DateTime(2001, 6, 1)),
+                Rows.V(14081, "Bob", "Dec14081", new DateTime(1975, 12, 30), null), Rows.V(14082, "Cy", "Mar14082", new DateTime(1990, 3, 1), new DateTime(2010, 12, 31)));
+            Assert.Equal(new[] { "Bob Dec14081", "Ann Jan14080" }, JArray.Parse(mHost.Get("GetBirthdays?pStartDate=2034-12-20&pEndDate=2035-01-10")).Select(c => (string)c["Name"]).Where(n => n.Contains("140")));
+            Assert.Equal(new[] { "Cy Mar14082" }, JArray.Parse(mHost.Get("GetAnniversaries?pStartDate=2034-12-20&pEndDate=2035-01-10")).Select(c => (string)c["Name"]).Where(n => n.Contains("140")));
+        }
     }
 }
