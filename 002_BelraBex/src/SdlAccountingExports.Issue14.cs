@@ -136,13 +136,13 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// True when every account on transactions not in a closed export has an account number
-        /// in the accounting system; otherwise false with pMessage naming those without.
+        /// True when every account on the transactions of the open export has an account number in
+        /// the accounting system; otherwise false with pMessage naming those without.
         /// </summary>
         public static bool ValidateAccountData(out string pMessage)
         {
-            List<string> lMissing = SdlAccount.withoutAccountNumber("T.Cancel_TransactionID IS NULL AND (T.Pastel_ExportID IS NULL OR T.Pastel_ExportID IN" +
-                " (SELECT E.AccountingExportID FROM GarletorAccountingExports E WHERE E.DateClosed IS NULL))", 0);
+            List<string> lMissing = SdlAccount.withoutAccountNumber("T.Cancel_TransactionID IS NULL AND T.Pastel_ExportID IN" +
+                " (SELECT E.AccountingExportID FROM GarletorAccountingExports E WHERE E.DateClosed IS NULL)", 0);
             pMessage = lMissing.Count == 0 ? "" : "No account number is set for:\n" + string.Join("\n", lMissing);
             return lMissing.Count == 0;
         }
