@@ -56,7 +56,10 @@ namespace Tests
         [Fact]
         public void AccountingExportValidatedAndPosted()
         {
-            int lCompany = 14000 + Environment.TickCount % 900;
+            // A company the accounting API keeps nothing for yet.
+            int lCompany = 14000000 + new Random().Next(900000);
+            while (JArray.Parse(WebHostProcess.Http.GetStringAsync("http://127.0.0.1:19102/api/Documents?companyid=" + lCompany).Result).Count > 0)
+                lCompany++;
             Seed.Sql("UPDATE SdVenues SET WebService = 'http://127.0.0.1:19102/api', PastelCompanyID = @p0, AccountingSystemType = 1, PastelCashSaleID = 999999, PostSummary = 0 WHERE VenueID = 1", lCompany);
             // Everything the other tests left before 2034 goes into an export that is skipped.
             Assert.Equal("true", mHost.Get("CreateAccountingExport?pCreateDate=2033-12-31&pActiveUserID=14000"));
@@ -212,7 +215,7 @@ namespace Tests
             lListener.Start();
             try
             {
-                File.WriteAllText(lConfig, lOriginal.Replace("</AppSettings>", "<InternetCheckAddress>127.0.0.1:" + ((System.Net.IPEndPoint)lListener.LocalEndpoint).Port + "</InternetCheckAddress></AppSettings>"));
+                WriteConfig(lConfig, lOriginal.Replace("</AppSettings>", "<InternetCheckAddress>127.0.0.1:" + ((System.Net.IPEndPoint)lListener.LocalEndpoint).Port + "</InternetCheckAddress></AppSettings>"));
                 Assert.Equal("true", mHost.Get("IsConnectedToInternet"));
                 lListener.Stop();
                 Assert.Equal("false", mHost.Get("IsConnectedToInternet"));
@@ -220,8 +223,15 @@ namespace Tests
             finally
             {
                 lListener.Stop();
-                File.WriteAllText(lConfig, lOriginal);
+                WriteConfig(lConfig, lOriginal);
             }
+        }
+
+        // Replaces the file in one step, so the programs reading it beside the tests never see it half written.
+        static void WriteConfig(string pFile, string pText)
+        {
+            File.WriteAllText(pFile + ".14000", pText);
+            File.Replace(pFile + ".14000", pFile, null);
         }
 
         // J13: an agent's reservation gets the commission its percentage of the accommodation comes to, once.
