@@ -9,7 +9,7 @@ namespace SPMS2CRS
     /// The booking engine's database and mail settings, read from the application's settings: the
     /// connection string "BookingEngine" and the app settings APIHost, APIUser and APIPass.
     /// </summary>
-    public class SdlDB
+    public partial class SdlDB
     {
         public enum LogType
         {

@@ -3,7 +3,7 @@ namespace SPMS2CRS
     /// <summary>
     /// A room type of a venue (table RoomTypes); each room (table Rooms) is of one type.
     /// </summary>
-    public class SdlRoomType
+    public partial class SdlRoomType
     {
         /// <summary>
         /// The name of the type of room pProductID at the venue, or "".

@@ -7,9 +7,8 @@ namespace SPMS2CRS
     /// A venue of the booking engine (table Venues): its name, the admin contact that the
     /// confirmations name and whether confirmations also go out by SMS.
     /// </summary>
-    public class SdlVenue
+    public partial class SdlVenue
     {
-        public int VenueID;
         public string Name = "";
         public string AdminFirstname = "";
         public string AdminLastname = "";

@@ -11,7 +11,7 @@ namespace SPMS2CRS
     /// A room type as the channel service holds it for a venue.
     /// </summary>
     [Serializable]
-    public class SdlRoomType
+    public partial class SdlRoomType
     {
         public int RoomTypeID = -1;
         public int VenueID;
@@ -88,7 +88,7 @@ namespace SPMS2CRS
     /// The venue's online settings: which guest fields the booking pages ask for and enforce.
     /// </summary>
     [Serializable]
-    public class SdlVenue
+    public partial class SdlVenue
     {
         public int VenueID;
         public bool EnforceModeOfTravel;
@@ -151,7 +151,7 @@ namespace SPMS2CRS
         public string Description;
     }
 
-    public class SdlDB
+    public partial class SdlDB
     {
         public enum RateTypeID
         {
@@ -377,40 +377,5 @@ namespace SPMS2CRS
         public int ChannelID;
         public string Name;
         public bool OwnWebsiteChannel;
-    }
-
-    /// <summary>
-    /// A venue's settings on a channel: its currency and the rates it offers there (the own
-    /// website offers up to four, each with the text of what its price includes).
-    /// </summary>
-    [Serializable]
-    public class SdlVenueChannel
-    {
-        public int VenueID;
-        public int ChannelID;
-        public int CurrencyNumber;
-        public string CurrencySymbol;
-        public int RateNameID, RateNameID2, RateNameID3, RateNameID4;
-        public string RateName, RateName2, RateName3, RateName4;
-        public string IncludedPriceText, IncludedPriceText2, IncludedPriceText3, IncludedPriceText4;
-        public List<BelraBex.Structs.VenueChannelRatesStruct> Rates;
-
-        /// <summary>
-        /// A rate of the venue sent to a channel manager channel.
-        /// </summary>
-        [Serializable]
-        public class ChannelManagerRateInfo
-        {
-            public int VenueID;
-            public int ChannelID;
-            public int ChannelPropertyID;
-            public int RateNameID;
-            public string RateName;
-            public string RateDesc;
-            public int CurrencyNumber;
-            public string CurrencySymbol;
-            public bool IsPackage;
-            public bool IsPackageInclusive;
-        }
     }
 }
