@@ -22,9 +22,9 @@ namespace Tests
                 "SdlGLCodes.PaymentTypeID", "SdlPastelMappings.AccountID", "SdlPastelMappings.TransactionID", "SdSalesRecon.SalesReconID", "SdClosingStock.DayEndID",
                 "SdlMonthEnds.MonthEndID", "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlStorageAreas.StorageAreaID", "SdStockBalances.ProductID",
                 "SdPosTerminals.POSTerminalID", "SdGoodsReceivedDetails.ProductID", "SdlRecipes.ProductID", "SdContacts.ContactID");
-            // The transaction numbers the program hands out follow the rows the tests put in.
+            // The transaction numbers the program hands out run into the rows the tests put in (14020 on).
             Seed.Sql("DELETE FROM SdlSequences WHERE SequenceName = 'SdTransactions'");
-            Seed.Sql("INSERT INTO SdlSequences (SequenceName, SequenceValue) SELECT 'SdTransactions', ISNULL(MAX(TransactionID), 0) + 1000 FROM SdTransactions");
+            Seed.Sql("INSERT INTO SdlSequences (SequenceName, SequenceValue) VALUES ('SdTransactions', 14019)");
         }
 
         static DateTime Day(int pMonth, int pDay)

@@ -38,7 +38,7 @@ namespace BelraBex
             foreach (var lRow in lRows)
             {
                 SdlCache.Execute("INSERT INTO SdlMonthRates (MonthRateID,RateNameID,ProductTypeID,ProductID,RateMonth,RateYear,InvoiceDescription,Amount) VALUES (@ID,@RateNameID,@ProductTypeID,@ProductID,@Month,@Year,@Description,@Amount)",
-                    "@ID", SdlSequence.GetNextValue("SdlMonthRates"), "@RateNameID", pRateNameID, "@ProductTypeID", lRow.ProductTypeID > 0 ? (object)lRow.ProductTypeID : null,
+                    "@ID", SdlCache.NewID("SdlMonthRates", "MonthRateID"), "@RateNameID", pRateNameID, "@ProductTypeID", lRow.ProductTypeID > 0 ? (object)lRow.ProductTypeID : null,
                     "@ProductID", lRow.ProductID > 0 ? (object)lRow.ProductID : null, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year, "@Description", lRow.Description, "@Amount", lRow.Amount);
             }
             return new Structs.ResponseStruct { ID = pRateNameID, Result = true, MessageText = lRows.Count + " rates copied." };

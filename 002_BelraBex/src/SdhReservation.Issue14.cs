@@ -37,7 +37,7 @@ namespace BelraBex
                 (db, r) => new[] { db.SQLGetId(r, 0), db.SQLGetId(r, 1) }, "@Status", (int)pStatus);
             foreach (int[] lR in lRes)
             {
-                int lInvoiceID = SdlSequence.GetNextValue("SdInvoices");
+                int lInvoiceID = SdlCache.NewID("SdInvoices", "InvoiceID");
                 DateTime lNow = DateTime.Now;
                 SdlCache.Execute("INSERT INTO SdInvoices (InvoiceID,DateCreated,IssueDate,ReservationID,ContactID,IsCancelled,IsProforma,UserID) VALUES (@ID,@Now,@Date,@ResID,@ContactID,0,0,@UserID)",
                     "@ID", lInvoiceID, "@Now", lNow, "@Date", pInvDate, "@ResID", lR[0], "@ContactID", lR[1] > 0 ? (object)lR[1] : null, "@UserID", pUserID);

@@ -144,7 +144,7 @@ namespace BelraBex
                     DateTime lNow = DateTime.Now;
                     SdlCache.Execute("INSERT INTO SdTransactions (TransactionID,ExpenseTypeID,Amount,Tax1,Quantity,UnitPrice,DateEffective,DateCreated,Comments,ReservationID,AccountID,UserID)" +
                         " VALUES (@ID,@Commission,@Amount,0,1,@Amount,@Now,@Now,'Commission',@ResID,@AccountID,@UserID)",
-                        "@ID", SdlSequence.GetNextValue("SdTransactions"), "@Commission", lCommission, "@Amount", lDue, "@Now", lNow, "@ResID", lR[0], "@AccountID", lR[1], "@UserID", pActiveUser);
+                        "@ID", SdlCache.NewID("SdTransactions", "TransactionID"), "@Commission", lCommission, "@Amount", lDue, "@Now", lNow, "@ResID", lR[0], "@AccountID", lR[1], "@UserID", pActiveUser);
                 }
             }
             return true;
