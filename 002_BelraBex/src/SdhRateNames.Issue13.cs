@@ -57,7 +57,7 @@ namespace BelraBex
 
         public static Structs.ResponseStruct SetIsActive(int pRateNameID, bool pIsActive)
         {
-            bool lResult = SdlCache.Execute("UPDATE SdlRateNames SET IsActive=@IsActive WHERE RateNameID=@RateNameID", "@IsActive", pIsActive, "@RateNameID", pRateNameID) == 1;
+            bool lResult = SdlCache.SetIsActive((int)Structs.ActivateDataTableItem.ItemTypes.RateNames, new List<int> { pRateNameID }, pIsActive);
             return new Structs.ResponseStruct { ID = pRateNameID, Result = lResult, MessageText = lResult ? "" : "The rate was not found." };
         }
     }
