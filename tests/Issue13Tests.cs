@@ -323,6 +323,19 @@ namespace Tests
                 Seed.Sql("DELETE FROM SdlCurrencies WHERE CurrencyID = 13000");
             }
             Assert.Equal("true", mHost.Get("SetVenueForexDate?pForexDate=" + D(11, 5)));
+            // The venue's logo comes as the bitmap its data URL names.
+            var lLogo = new BelraBex.SdlImage { Image = new System.Drawing.Bitmap(2, 2) };
+            lLogo.Save();
+            Seed.Sql("UPDATE SdVenues SET Logo_ImageID = @p0 WHERE VenueID = 1", lLogo.ImageID);
+            try
+            {
+                Assert.StartsWith("data:image/bmp;base64,Qk", (string)JToken.Parse(mHost.Get("GetVenueLogo")));
+            }
+            finally
+            {
+                Seed.Sql("UPDATE SdVenues SET Logo_ImageID = NULL WHERE VenueID = 1");
+                lLogo.Delete();
+            }
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdVenues WHERE VenueID = 1 AND ForexDate = '2033-11-05'"));
         }
     }
