@@ -17,7 +17,7 @@ namespace BelraBex
         /// </summary>
         public SdhProduct(int pProductTypeID, int pProductID)
         {
-            SdhProduct lProduct = pProductID > 0 ? LoadAll().Find(p => p.ProductID == pProductID) : null;
+            SdhProduct lProduct = pProductID > 0 ? SdhProducts.GetProduct(pProductID) : null;
             if (lProduct == null)
             {
                 ProductID = -1;

@@ -7,12 +7,11 @@ namespace BelraBex
     public partial class SdlUsers
     {
         /// <summary>
-        /// "First Last" of the user, read afresh; "" for an unknown user.
+        /// "First Last" of the user; "" for an unknown user.
         /// </summary>
         public static string getUserFirstLastName(int pUserID)
         {
-            SdlUser lUser = LoadAll().FirstOrDefault(u => u.UserID == pUserID);
-            return lUser == null ? "" : ((lUser.FirstName ?? "") + " " + (lUser.LastName ?? "")).Trim();
+            return SdlCache.GetUserFirstLastName(pUserID);
         }
     }
 }
