@@ -32,7 +32,7 @@ namespace BelraBex
             DateTime lNow = DateTime.Now;
             return SdlCache.Execute("INSERT INTO SdTransactions (TransactionID,ExpenseTypeID,Amount,Tax1,Quantity,UnitPrice,DateEffective,BankDate,DateCreated,Comments,ReservationID,AccountID,Conf_ReservationID,POSTerminalIDs,VenueID,UserID,ContactID)" +
                 " VALUES (@ID,@ExpenseTypeID,@Amount,0,1,@Amount,@Now,@Now,@Now,@Comments,@ResID,@AccountID,@ConfID,@TerminalID,@VenueID,@UserID,(SELECT R.ContactID FROM SdReservations R WHERE R.ReservationID=@ResID))",
-                "@ID", SdlSequence.GetNextValue("SdTransactions"), "@ExpenseTypeID", pExpenseTypeID, "@Amount", pAmount, "@Now", lNow, "@Comments", pComments,
+                "@ID", SdlCache.NewID("SdTransactions", "TransactionID"), "@ExpenseTypeID", pExpenseTypeID, "@Amount", pAmount, "@Now", lNow, "@Comments", pComments,
                 "@ResID", pResID > 0 ? (object)pResID : null, "@AccountID", pAccountID > 0 ? (object)pAccountID : null, "@ConfID", pConfID > 0 ? (object)pConfID : null,
                 "@TerminalID", pTerminalID, "@VenueID", SdlCache.ActiveVenue == null ? null : (object)SdlCache.ActiveVenue.VenueID, "@UserID", pUserID) == 1;
         }
