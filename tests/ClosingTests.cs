@@ -21,7 +21,7 @@ namespace Tests
             mHost = pFixture.Host;
             Rows.Clear(11200, 11399, "SdTransactions.TransactionID", "SdSalesRecon.SalesReconID", "SdClosingStock.DayEndID", "SdlMonthEnds.MonthEndID", "SdPosTabs.UserID",
                 "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlPaymentTypes.PaymentTypeID", "SdlGLCodes.GLPastelID", "SdReservations.ReservationID",
-                "GarletorAccountingExports.AccountingExportID", "SdAccounts.AccountID", "SxInvoiceTransaction.TransactionID");
+                "GarletorAccountingExports.AccountingExportID", "SdAccounts.AccountID", "SxInvoiceTransaction.TransactionID", "SdlRateNames.RateNameID", "SdlMonthRates.MonthRateID");
             Rows.Insert("SdlProductTypes", "ProductTypeID, ProductTypeType, Name, IsActive", Rows.V(11200, 1, "Bar11200", true), Rows.V(11201, 0, "Rooms11201", true));
             Rows.Insert("SdlProducts", "ProductID, ProductTypeID, Name, IsActive", Rows.V(11200, 11200, "Beer11200", true), Rows.V(11201, 11201, "Room11201", true));
             Rows.Insert("SdlPaymentTypes", "PaymentTypeID, Name, IsActive", Rows.V(11200, "Cash11200", true));
@@ -73,6 +73,21 @@ namespace Tests
             Assert.Equal(new[] { 11200, 11202 }, new[] { 11200, 11201, 11202, 11203 }.Where(id => Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE SalesReconID = 11201 AND TransactionID = " + id)));
             Assert.Equal("\"2001-01-10T00:00:00\"", mHost.Get("getLastDayEndDate"));
             Assert.Throws<System.Net.Http.HttpRequestException>(() => DayEnd(11201, Jan(10), false));
+        }
+
+        // J08: generating the transactions charges the in-house stay its night at the month's rate,
+        // under a transaction number that no transaction holds yet.
+        [Fact]
+        public void GenerateTransactionsChargesTheNight()
+        {
+            Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive", Rows.V(11200, "Rack11200", true));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, Amount", Rows.V(11200, 11200, 11201, 1, 2001, 120m));
+            Rows.Insert("SdReservations", "ReservationID, IsActive, ReservationStatusID, NoShow, ProductID, RateNameID, Adults, Child1, Child2, Child3, IsConfRoom, ChargeMaster, TempStorage, DateArrival, DateDepart",
+                Rows.V(11200, true, 2, false, 11201, 11200, 2, 0, 0, 0, false, false, false, Jan(10), Jan(11)));
+            Seed.Sql("DELETE FROM SdlSequences WHERE SequenceName = 'SdTransactions'");
+            Seed.Sql("INSERT INTO SdlSequences (SequenceName, SequenceValue) VALUES ('SdTransactions', 11200)");
+            Assert.Equal("true", mHost.Get("DayEndGenTransButton?pActiveUserID=11200"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransferedFrom_ReservationID = 11200 AND ReservationID = 11200 AND Amount = 120"));
         }
 
         // J09: the trial balance and the guest ledger of a day-end come to what its transactions imply.

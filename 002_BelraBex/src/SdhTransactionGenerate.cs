@@ -60,7 +60,7 @@ namespace BelraBex
                     SdhRateName lRateName = SdlCache.RateNames.Find(r => r.RateNameID == pInfo.RateNameID);
                     lDB.CreateCommand("INSERT INTO SdTransactions (TransactionID,ProductID,Amount,Quantity,UnitPrice,DateEffective,ReservationID,TransferedFrom_ReservationID,Conf_ReservationID,AccountID,Package_RateNameID,VenueID,UserID,DateCreated)" +
                         " VALUES (@TransactionID,@ProductID,@Amount,1,@UnitPrice,@DateEffective,@ReservationID,@FromReservationID,@ConfReservationID,@AccountID,@PackageRateNameID,@VenueID,@UserID,@DateCreated)");
-                    lDB.AddParameter("@TransactionID", DbType.Int32, SdlSequence.GetNextValue("SdTransactions"));
+                    lDB.AddParameter("@TransactionID", DbType.Int32, SdlCache.NewID("SdTransactions", "TransactionID"));
                     lDB.AddParameter("@ProductID", DbType.Int32, pInfo.ProductID);
                     lDB.AddParameter("@Amount", DbType.Decimal, lAmount);
                     lDB.AddParameter("@UnitPrice", DbType.Decimal, lAmount);
