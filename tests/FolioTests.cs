@@ -16,7 +16,8 @@ namespace Tests
         public FolioTests(WebHostFixture pFixture)
         {
             mHost = pFixture.Host;
-            Rows.Clear(12000, 12099, "SdReservations.ReservationID", "SdTransactions.ReservationID", "SdTransactions.TransactionID", "SdInvoices.InvoiceID", "SxInvoiceTransaction.InvoiceID", "SdActivityLog.ReferenceID");
+            Rows.Clear(12000, 12099, "SdReservations.ReservationID", "SdTransactions.ReservationID", "SdTransactions.TransactionID", "SdInvoices.InvoiceID", "SxInvoiceTransaction.InvoiceID", "SdActivityLog.ReferenceID",
+                "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlRateNames.RateNameID", "SdlMonthRates.MonthRateID");
             Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, ReservationStatusID", Rows.V(12000, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3), 1),
                 Rows.V(12020, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3), 1));
             Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, ReservationStatusID, Group_ReservationID", Rows.V(12021, new DateTime(2032, 3, 1), new DateTime(2032, 3, 3), 1, 12020));
@@ -98,6 +99,29 @@ namespace Tests
             Assert.Equal("true", mHost.Post("ReAllocateTransToBillingAccount?pOrigionalReservationID=12021&pActiveUserID=-1", "{\"ReservationID\":12020,\"TransactionIDs\":[12031]}"));
             Assert.Equal(new[] { 150m, -50m, 0m }, new[] { Balance(12000), Balance(12020), Balance(12021) });
             Assert.Equal("false", mHost.Post("ReAllocateTransToBillingAccount?pOrigionalReservationID=12021&pActiveUserID=-1", "{\"ReservationID\":12020,\"TransactionIDs\":[12031]}"));
+        }
+
+        // J16: a room charge moved between folios (split off, to the charge master and back) stays
+        // its stay's night, so generating the day's transactions does not charge the night again.
+        [Fact]
+        public void MovedRoomChargeStaysTheStaysNight()
+        {
+            DateTime lDay = DateTime.Today.AddDays(-1);
+            Rows.Insert("SdlProductTypes", "ProductTypeID, ProductTypeType, Name, IsActive", Rows.V(12040, 0, "Rooms12040", true));
+            Rows.Insert("SdlProducts", "ProductID, ProductTypeID, Name, IsActive", Rows.V(12040, 12040, "Room12040", true));
+            Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive", Rows.V(12040, "Rack12040", true));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, Amount", Rows.V(12040, 12040, 12040, lDay.Month, lDay.Year, 100m));
+            Rows.Insert("SdReservations", "ReservationID, IsActive, ReservationStatusID, NoShow, ProductID, RateNameID, Adults, Child1, Child2, Child3, IsConfRoom, ChargeMaster, TempStorage, DateArrival, DateDepart, Group_ReservationID",
+                Rows.V(12041, true, 2, false, 12040, 12040, 1, 0, 0, 0, false, false, false, lDay, DateTime.Today, 12020));
+            Rows.Insert("SdTransactions", "TransactionID, ReservationID, TransferedFrom_ReservationID, ProductID, Amount, DateEffective", Rows.V(12040, 12041, 12041, 12040, 100m, lDay));
+            foreach (string lMove in new[] { "SplitBillingAccountTransactions?pActiveUserID=-1|{\"ReservationID\":12041,\"To_ReservationID\":12021,\"TransactionIDs\":[12040]}",
+                "ChangeGroupAllocation?pGroupResID=12020&pChargeMaster=true&pActiveUserID=-1|", "ChangeGroupAllocation?pGroupResID=12020&pChargeMaster=false&pActiveUserID=-1|",
+                "ChangeGroupAllocation?pGroupResID=12020&pChargeMaster=true&pActiveUserID=-1|", "SplitBillingAccountTransactions?pActiveUserID=-1|{\"ReservationID\":12020,\"To_ReservationID\":12000,\"TransactionIDs\":[12040]}" })
+            {
+                Assert.Equal("true", mHost.Post(lMove.Split('|')[0], lMove.Split('|')[1]));
+                mHost.Get("DayEndGenTransButton?pActiveUserID=-1");
+                Assert.False(Seed.Exists("SELECT COUNT(*) - 1 FROM SdTransactions WHERE ProductID = 12040"), lMove);
+            }
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Tests
             Rows.Insert("SdTransactions", "TransactionID, ReservationID, TransferedFrom_ReservationID, Amount", Rows.V(12100, 12130, 12131, 300m));
             Assert.True((bool)JObject.Parse(mHost.Post("NoShowRemoveFromGroup?pActiveUserID=-1", "{\"ReservationID\":12131}"))["Result"]);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = 12131 AND NoShow = 1 AND Group_ReservationID IS NULL"));
-            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 12100 AND ReservationID = 12131"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 12100 AND ReservationID = 12131 AND TransferedFrom_ReservationID = 12131"));
             Assert.True((bool)JObject.Parse(mHost.Post("NoShowGroupResult?pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
         }
 

@@ -20,7 +20,7 @@ namespace BelraBex
             }
             if (lRes.GroupReservationFolio > 0)
             {
-                SdlCache.Execute("UPDATE SdTransactions SET ReservationID=@ID,TransferedFrom_ReservationID=NULL WHERE ReservationID=@G AND TransferedFrom_ReservationID=@ID", "@ID", lResID, "@G", lRes.GroupReservationFolio);
+                SdlCache.Execute("UPDATE SdTransactions SET ReservationID=@ID WHERE ReservationID=@G AND TransferedFrom_ReservationID=@ID", "@ID", lResID, "@G", lRes.GroupReservationFolio);
             }
             SdlCache.Execute("UPDATE SdReservations SET NoShow=@Yes,Group_ReservationID=NULL,ChargeMaster=@No WHERE ReservationID=@ID", "@Yes", true, "@No", false, "@ID", lResID);
             SdlActivityLog.AddActivity("User marked the reservation a no-show and removed it from its group", Enums.ActivityCategory.Default, lResID, pActiveUserID);

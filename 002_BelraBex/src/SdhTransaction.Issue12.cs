@@ -63,12 +63,12 @@ namespace BelraBex
             SdlCache.Execute("UPDATE SdReservations SET ChargeMaster=@CM WHERE ReservationID=@G OR Group_ReservationID=@G", "@CM", pChargeMaster, "@G", pGroupResID);
             if (pChargeMaster)
             {
-                SdlCache.Execute("UPDATE SdTransactions SET TransferedFrom_ReservationID=ReservationID,ReservationID=@G WHERE PaymentTypeID IS NULL AND Cancel_TransactionID IS NULL" +
+                SdlCache.Execute("UPDATE SdTransactions SET TransferedFrom_ReservationID=ISNULL(TransferedFrom_ReservationID,ReservationID),ReservationID=@G WHERE PaymentTypeID IS NULL AND Cancel_TransactionID IS NULL" +
                     " AND ReservationID IN (SELECT ReservationID FROM SdReservations WHERE Group_ReservationID=@G AND ReservationID<>@G)", "@G", pGroupResID);
             }
             else
             {
-                SdlCache.Execute("UPDATE SdTransactions SET ReservationID=TransferedFrom_ReservationID,TransferedFrom_ReservationID=NULL WHERE ReservationID=@G AND TransferedFrom_ReservationID IS NOT NULL", "@G", pGroupResID);
+                SdlCache.Execute("UPDATE SdTransactions SET ReservationID=TransferedFrom_ReservationID WHERE ReservationID=@G AND TransferedFrom_ReservationID IS NOT NULL", "@G", pGroupResID);
             }
             SdlActivityLog.AddActivity("User " + (pChargeMaster ? "set" : "removed") + " the group's charge master", Enums.ActivityCategory.Default, pGroupResID, pActiveUserID);
         }
@@ -101,7 +101,7 @@ namespace BelraBex
             {
                 lParams.AddRange(new object[] { "@T" + i, pTranIDs[i] });
             }
-            int lMoved = SdlCache.Execute("UPDATE SdTransactions SET ReservationID=@To,TransferedFrom_ReservationID=@From WHERE ReservationID=@From AND TransactionID IN (" +
+            int lMoved = SdlCache.Execute("UPDATE SdTransactions SET ReservationID=@To,TransferedFrom_ReservationID=ISNULL(TransferedFrom_ReservationID,@From) WHERE ReservationID=@From AND TransactionID IN (" +
                 string.Join(",", Enumerable.Range(0, pTranIDs.Count).Select(i => "@T" + i)) + ")", lParams.ToArray());
             if (lMoved > 0)
             {
