@@ -119,15 +119,15 @@ namespace Tests
             Assert.True(int.Parse(mHost.Post("ContactSearchSave", "{\"FirstName\":\"Otto\",\"LastName\":\"Vandermeer13\"}")) > 0);
             Assert.Single(lSearch("Vandermeer13", true));
 
-            Seed.Sql("UPDATE SdVenues SET EnforceEmail = 1 WHERE VenueID = 1");
+            Seed.Sql("UPDATE SdVenues SET EnforceEmail = 1, EnforceTelNo = 1 WHERE VenueID = 1");
             try
             {
-                Assert.Contains("E-mail address", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\"}"));
-                Assert.Equal("\"\"", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\",\"EmailAddress\":\"u@example.com\"}"));
+                Assert.Contains("E-mail address", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\",\"TelNumberHome\":\"011 555 0100\"}"));
+                Assert.Equal("\"\"", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\",\"EmailAddress\":\"u@example.com\",\"TelNumberWork\":\"\",\"TelNumberHome\":\"011 555 0100\"}"));
             }
             finally
             {
-                Seed.Sql("UPDATE SdVenues SET EnforceEmail = 0 WHERE VenueID = 1");
+                Seed.Sql("UPDATE SdVenues SET EnforceEmail = 0, EnforceTelNo = 0 WHERE VenueID = 1");
             }
 
             Assert.Equal("true", mHost.Post("RemoveContactFromReservation?pContactID=12150&pActiveUserID=-1", "{\"ReservationID\":12130,\"ContactID\":12150,\"ProductID\":12100,\"DateArrival\":\"2032-05-01\",\"DateDeparture\":\"2032-05-04\",\"ReservationStatusID\":1}"));

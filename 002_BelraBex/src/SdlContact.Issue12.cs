@@ -88,7 +88,7 @@ namespace BelraBex
                 check(lMissing, lVenue.EnforceLname, LastName, "Last name");
                 check(lMissing, lVenue.EnforceEmail, EmailAddress, "E-mail address");
                 check(lMissing, lVenue.EnforceMobile, TelNumberCell, "Mobile number");
-                check(lMissing, lVenue.EnforceTelNo, TelNumberWork ?? TelNumberHome, "Telephone number");
+                check(lMissing, lVenue.EnforceTelNo, string.IsNullOrWhiteSpace(TelNumberWork) ? TelNumberHome : TelNumberWork, "Telephone number");
                 check(lMissing, lVenue.EnforceNationality, CountryID > 0 ? "x" : "", "Nationality");
                 check(lMissing, lVenue.EnforceCarReg1, CarRegistration1, "Car registration");
                 check(lMissing, lVenue.EnforceContactText1, ContactText1ID > 0 ? "x" : "", "Contact text 1");
