@@ -99,8 +99,7 @@ namespace BelraBex
         /// </summary>
         public static List<SdhTerminal> OnlineOrderingSetupTerminalLoad()
         {
-            return SdlCache.LoadList("SELECT POSTerminalID, TerminalNo, TerminalName FROM SdPosTerminals ORDER BY TerminalName",
-                (db, r) => new SdhTerminal { TerminalID = db.SQLGetId(r, 0), TerminalNo = db.SQLGetString(r, 1), TerminalName = db.SQLGetString(r, 2) });
+            return SdhTerminals.LoadAll();
         }
 
         /// <summary>
