@@ -86,6 +86,7 @@ namespace Tests
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = 12131 AND NoShow = 1 AND Group_ReservationID IS NULL"));
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 12100 AND ReservationID = 12131 AND TransferedFrom_ReservationID = 12131"));
             Assert.True((bool)JObject.Parse(mHost.Post("NoShowGroupResult?pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
+            Assert.Contains(12100, Rooms("2032-05-03", "2032-05-05"));
         }
 
         // J19: the search finds the reservation by part of a guest's name until it goes to
@@ -101,6 +102,7 @@ namespace Tests
             JObject lMoved = JObject.Parse(mHost.Post("MoveReservationToTempStorage?pActiveUserID=-1", "[12130, 12132]"));
             Assert.Equal(1, (int)lMoved["ID"]);
             Assert.Equal(new[] { 12132 }, lFound());
+            Assert.Contains(12100, Rooms("2032-05-03", "2032-05-05"));
         }
 
         // J24: a contact saved is found by SearchContact, exactly only by the whole name; the

@@ -74,10 +74,11 @@ namespace BelraBex
                 }, "@G", lGroup, "@ID", lRes.ReservationID);
         }
 
-        // Active rooms that no reservation (other than cancelled ones) holds and no block takes out
-        // of use in the stay; a block's DateTo is its last day.
+        // Active rooms that no reservation (other than cancelled ones, no-shows and those in temporary
+        // storage) holds and no block takes out of use in the stay; a block's DateTo is its last day.
         const string FreeRooms = " FROM SdlProducts P INNER JOIN SdlProductTypes PT ON PT.ProductTypeID=P.ProductTypeID WHERE PT.ProductTypeType=0 AND (P.IsActive IS NULL OR P.IsActive=@Yes)" +
-            " AND NOT EXISTS (SELECT 1 FROM SdReservations R WHERE R.ProductID=P.ProductID AND R.DateArrival<@Depart AND R.DateDepart>@Arrive AND (R.ReservationStatusID IS NULL OR R.ReservationStatusID<>@Cancelled))" +
+            " AND NOT EXISTS (SELECT 1 FROM SdReservations R WHERE R.ProductID=P.ProductID AND R.DateArrival<@Depart AND R.DateDepart>@Arrive AND (R.ReservationStatusID IS NULL OR R.ReservationStatusID<>@Cancelled)" +
+            " AND R.TempStorage<>@Yes AND (R.NoShow IS NULL OR R.NoShow<>@Yes))" +
             " AND NOT EXISTS (SELECT 1 FROM SdBlockedRooms B WHERE B.ProductID=P.ProductID AND B.DateFrom<@Depart AND B.DateTo>=@Arrive)";
 
         /// <summary>
