@@ -61,7 +61,7 @@ namespace Tests
             JObject lCopy = JObject.Parse(mHost.Post("CopyReservation?pArrivalDate=2032-06-01&pDepartureDate=2032-06-03&pProdID=12101&pAddResToGroup=true&pActiveUserID=-1", "{\"ReservationID\":12130}"));
             Assert.True((bool)lCopy["Result"]);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = " + (int)lCopy["ID"] +
-                " AND ProductID = 12101 AND DateArrival = '2032-06-01' AND Group_ReservationID = 12130 AND ContactID = 12150 AND ReservationStatusID = 1 AND IsActive = 1"));
+                " AND ProductID = 12101 AND DateArrival = '2032-06-01' AND Group_ReservationID = 12130 AND ContactID = 12150 AND ReservationStatusID = 1 AND IsActive = 1 AND IsTentative = 0"));
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SxReservationContacts WHERE ReservationID = " + (int)lCopy["ID"] + " AND ContactID = 12151"));
             Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, Group_ReservationID", Rows.V(12133, new DateTime(2032, 5, 1), new DateTime(2032, 5, 4), 12130));
             Assert.Equal(new[] { (int)lCopy["ID"] + " False Zebediah Quill", "12133 True Zebediah Quill" },

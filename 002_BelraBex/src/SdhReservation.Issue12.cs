@@ -77,12 +77,12 @@ namespace BelraBex
             object[] lParams = { "@ID", ReservationID, "@ProductID", Id(ProductID), "@RateNameID", Id(RateNameID), "@Adults", Adults, "@Child1", Child1,
                 "@DateArrival", DateArrival, "@DateDepart", DateDeparture, "@Status", ReservationStatusID >= 0 ? (object)ReservationStatusID : null, "@ContactID", Id(ContactID), "@GroupID", Id(GroupReservationFolio),
                 "@ChargeMaster", ChargeMaster, "@AgentID", Id(AgentID), "@ChannelID", Id(ChannelID), "@VenueID", Id(VenueID), "@WebResNumber", WebResNumber,
-                "@NoShow", NoShow, "@IsConference", IsConference, "@Remarks", Remarks, "@GroupName", GroupName, "@UserID", Id(pActiveUserID), "@Now", DateTime.Now, "@Active", true };
+                "@NoShow", NoShow, "@IsConference", IsConference, "@Remarks", Remarks, "@GroupName", GroupName, "@UserID", Id(pActiveUserID), "@Now", DateTime.Now, "@Active", true, "@No", false };
             if (lNew)
             {
                 return SdlCache.Execute("INSERT INTO SdReservations (ReservationID,ProductID,RateNameID,Adults,Child1,DateArrival,DateDepart,ReservationStatusID,ContactID,Group_ReservationID," +
-                    "ChargeMaster,Agent_AccountID,ChannelID,VenueID,WebResNumber,NoShow,IsConference,Remarks,GroupName,UserID,DateCreated,IsActive) VALUES (@ID,@ProductID,@RateNameID,@Adults,@Child1," +
-                    "@DateArrival,@DateDepart,@Status,@ContactID,@GroupID,@ChargeMaster,@AgentID,@ChannelID,@VenueID,@WebResNumber,@NoShow,@IsConference,@Remarks,@GroupName,@UserID,@Now,@Active)", lParams) == 1;
+                    "ChargeMaster,Agent_AccountID,ChannelID,VenueID,WebResNumber,NoShow,IsConference,Remarks,GroupName,UserID,DateCreated,IsActive,IsTentative) VALUES (@ID,@ProductID,@RateNameID,@Adults,@Child1," +
+                    "@DateArrival,@DateDepart,@Status,@ContactID,@GroupID,@ChargeMaster,@AgentID,@ChannelID,@VenueID,@WebResNumber,@NoShow,@IsConference,@Remarks,@GroupName,@UserID,@Now,@Active,@No)", lParams) == 1;
             }
             return SdlCache.Execute("UPDATE SdReservations SET ProductID=@ProductID,RateNameID=@RateNameID,Adults=@Adults,Child1=@Child1,DateArrival=@DateArrival,DateDepart=@DateDepart," +
                 "ReservationStatusID=@Status,ContactID=@ContactID,Group_ReservationID=@GroupID,ChargeMaster=@ChargeMaster,Agent_AccountID=@AgentID,ChannelID=@ChannelID,VenueID=@VenueID," +
