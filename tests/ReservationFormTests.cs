@@ -61,7 +61,7 @@ namespace Tests
             JObject lCopy = JObject.Parse(mHost.Post("CopyReservation?pArrivalDate=2032-06-01&pDepartureDate=2032-06-03&pProdID=12101&pAddResToGroup=true&pActiveUserID=-1", "{\"ReservationID\":12130}"));
             Assert.True((bool)lCopy["Result"]);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = " + (int)lCopy["ID"] +
-                " AND ProductID = 12101 AND DateArrival = '2032-06-01' AND Group_ReservationID = 12130 AND ContactID = 12150 AND ReservationStatusID = 1"));
+                " AND ProductID = 12101 AND DateArrival = '2032-06-01' AND Group_ReservationID = 12130 AND ContactID = 12150 AND ReservationStatusID = 1 AND IsActive = 1 AND IsTentative = 0"));
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SxReservationContacts WHERE ReservationID = " + (int)lCopy["ID"] + " AND ContactID = 12151"));
             Rows.Insert("SdReservations", "ReservationID, DateArrival, DateDepart, Group_ReservationID", Rows.V(12133, new DateTime(2032, 5, 1), new DateTime(2032, 5, 4), 12130));
             Assert.Equal(new[] { (int)lCopy["ID"] + " False Zebediah Quill", "12133 True Zebediah Quill" },
@@ -84,8 +84,9 @@ namespace Tests
             Rows.Insert("SdTransactions", "TransactionID, ReservationID, TransferedFrom_ReservationID, Amount", Rows.V(12100, 12130, 12131, 300m));
             Assert.True((bool)JObject.Parse(mHost.Post("NoShowRemoveFromGroup?pActiveUserID=-1", "{\"ReservationID\":12131}"))["Result"]);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = 12131 AND NoShow = 1 AND Group_ReservationID IS NULL"));
-            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 12100 AND ReservationID = 12131"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 12100 AND ReservationID = 12131 AND TransferedFrom_ReservationID = 12131"));
             Assert.True((bool)JObject.Parse(mHost.Post("NoShowGroupResult?pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
+            Assert.Contains(12100, Rooms("2032-05-03", "2032-05-05"));
         }
 
         // J19: the search finds the reservation by part of a guest's name until it goes to
@@ -101,6 +102,7 @@ namespace Tests
             JObject lMoved = JObject.Parse(mHost.Post("MoveReservationToTempStorage?pActiveUserID=-1", "[12130, 12132]"));
             Assert.Equal(1, (int)lMoved["ID"]);
             Assert.Equal(new[] { 12132 }, lFound());
+            Assert.Contains(12100, Rooms("2032-05-03", "2032-05-05"));
         }
 
         // J24: a contact saved is found by SearchContact, exactly only by the whole name; the
@@ -119,15 +121,15 @@ namespace Tests
             Assert.True(int.Parse(mHost.Post("ContactSearchSave", "{\"FirstName\":\"Otto\",\"LastName\":\"Vandermeer13\"}")) > 0);
             Assert.Single(lSearch("Vandermeer13", true));
 
-            Seed.Sql("UPDATE SdVenues SET EnforceEmail = 1 WHERE VenueID = 1");
+            Seed.Sql("UPDATE SdVenues SET EnforceEmail = 1, EnforceTelNo = 1 WHERE VenueID = 1");
             try
             {
-                Assert.Contains("E-mail address", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\"}"));
-                Assert.Equal("\"\"", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\",\"EmailAddress\":\"u@example.com\"}"));
+                Assert.Contains("E-mail address", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\",\"TelNumberHome\":\"011 555 0100\"}"));
+                Assert.Equal("\"\"", mHost.Post("CheckEnforcedFieldsText", "{\"FirstName\":\"Ulla\",\"EmailAddress\":\"u@example.com\",\"TelNumberWork\":\"\",\"TelNumberHome\":\"011 555 0100\"}"));
             }
             finally
             {
-                Seed.Sql("UPDATE SdVenues SET EnforceEmail = 0 WHERE VenueID = 1");
+                Seed.Sql("UPDATE SdVenues SET EnforceEmail = 0, EnforceTelNo = 0 WHERE VenueID = 1");
             }
 
             Assert.Equal("true", mHost.Post("RemoveContactFromReservation?pContactID=12150&pActiveUserID=-1", "{\"ReservationID\":12130,\"ContactID\":12150,\"ProductID\":12100,\"DateArrival\":\"2032-05-01\",\"DateDeparture\":\"2032-05-04\",\"ReservationStatusID\":1}"));
