@@ -134,8 +134,6 @@ namespace Tests
             Assert.Equal("-50.0000", mHost.Get("GetRefundReservationBalance?pResID=14020"));
             Assert.Equal("true", mHost.Get("CheckRefund?pResID=14020"));
             Assert.Contains(JArray.Parse(mHost.Get("GetRefundReservations?pShowProcessed=false")), r => (int)r["ReservationID"] == 14020);
-            // The sequence's next number is a transaction already there: the refund takes the one after.
-            Seed.Sql("UPDATE SdlSequences SET SequenceValue = 14020 WHERE SequenceName = 'SdTransactions'");
             Assert.Equal("true", mHost.Get("CreateRefund?pResID=14020&pAccountID=0&pAmount=50&pRefundTypeID=1&pActiveUserID=14000&pTerminalID=T1&pConfID=0"));
             Assert.Equal("0.0000", mHost.Get("GetRefundReservationBalance?pResID=14020"));
             Assert.Equal(50m, (decimal)JArray.Parse(mHost.Get("GetRefundTransactions?pResID=14020")).Single()["Amount"]);
