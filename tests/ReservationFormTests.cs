@@ -18,7 +18,7 @@ namespace Tests
         {
             mHost = pFixture.Host;
             Seed.Sql("DELETE FROM SdReservations WHERE Group_ReservationID = 12130 OR ContactID = 12150");
-            Seed.Sql("DELETE FROM SdBlockedRooms WHERE ProductID BETWEEN 12100 AND 12199");
+            Seed.Sql("DELETE FROM SdReservations WHERE ProductID BETWEEN 12100 AND 12199 AND ReservationStatusID = 6");
             Seed.Sql("DELETE FROM SdContacts WHERE LastName LIKE 'Vandermeer%'");
             Rows.Clear(12100, 12199, "SdReservations.ReservationID", "SdTransactions.TransactionID", "SdlProducts.ProductID", "SdlProductTypes.ProductTypeID", "SdContacts.ContactID",
                 "SxReservationContacts.ReservationID");
@@ -45,7 +45,9 @@ namespace Tests
             Assert.Equal("true", mHost.Post("SaveBlockedRooms?pCurrentApp=0&pActiveUserID=-1", "[{\"ProductID\":12101,\"DateFrom\":\"2032-06-02\",\"DateTo\":\"2032-06-02\"}]"));
             Assert.Equal(new[] { 12100, 12102 }, Rooms("2032-06-01", "2032-06-03"));
             Assert.Equal(new[] { 12100, 12101, 12102 }, Rooms("2032-06-03", "2032-06-04"));
-            string lBlock = "[{\"BlockedRoomID\":" + BelraBex.SdlCache.Scalar("SELECT BlockedRoomID FROM SdBlockedRooms WHERE ProductID = 12101") + "}]";
+            // The forecast counts the block among the day's out-of-service rooms.
+            Assert.Equal("1", (string)JObject.Parse(mHost.Get("GenerateHistoryAndForecastReport?pStartDate=2032-06-02&pEndDate=2032-06-02"))["Sections"][1]["Rows"][0]["Cells"][2]["Text"]);
+            string lBlock = "[{\"BlockedRoomID\":" + BelraBex.SdlCache.Scalar("SELECT ReservationID FROM SdReservations WHERE ProductID = 12101 AND ReservationStatusID = 6") + "}]";
             Assert.Equal("true", mHost.Post("ChangeBlockedRoomsDates?pFromDate=2032-07-01&pToDate=2032-07-05&pActiveUserID=-1", lBlock));
             Assert.Equal(new[] { 12100, 12101, 12102 }, Rooms("2032-06-01", "2032-06-03"));
             Assert.Equal(new[] { 12100, 12102 }, Rooms("2032-07-05", "2032-07-06"));

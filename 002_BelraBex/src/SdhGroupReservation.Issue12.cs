@@ -75,11 +75,10 @@ namespace BelraBex
         }
 
         // Active rooms that no reservation (other than cancelled ones, no-shows and those in temporary
-        // storage) holds and no block takes out of use in the stay; a block's DateTo is its last day.
+        // storage) holds in the stay; a block is a reservation of the room.
         const string FreeRooms = " FROM SdlProducts P INNER JOIN SdlProductTypes PT ON PT.ProductTypeID=P.ProductTypeID WHERE PT.ProductTypeType=0 AND (P.IsActive IS NULL OR P.IsActive=@Yes)" +
             " AND NOT EXISTS (SELECT 1 FROM SdReservations R WHERE R.ProductID=P.ProductID AND R.DateArrival<@Depart AND R.DateDepart>@Arrive AND (R.ReservationStatusID IS NULL OR R.ReservationStatusID<>@Cancelled)" +
-            " AND R.TempStorage<>@Yes AND (R.NoShow IS NULL OR R.NoShow<>@Yes))" +
-            " AND NOT EXISTS (SELECT 1 FROM SdBlockedRooms B WHERE B.ProductID=P.ProductID AND B.DateFrom<@Depart AND B.DateTo>=@Arrive)";
+            " AND R.TempStorage<>@Yes AND (R.NoShow IS NULL OR R.NoShow<>@Yes))";
 
         /// <summary>
         /// The rooms (of the room type, when one is given) free for the whole stay, by name.

@@ -138,7 +138,7 @@ namespace BelraBex.Structs
     }
 
     /// <summary>
-    /// A room taken out of use from DateFrom to DateTo (SdBlockedRooms).
+    /// A room taken out of use from DateFrom to DateTo (a reservation of the room, BlockedRoomID its number).
     /// </summary>
     public struct BlockedReservation
     {

@@ -63,16 +63,6 @@ CREATE TABLE dbo.OnlineOrderItems (
 	Comments nvarchar(max)
 )
 GO
-CREATE TABLE dbo.SdBlockedRooms (
-	BlockedRoomID int NOT NULL PRIMARY KEY,
-	ProductID int NOT NULL,
-	DateFrom datetime NOT NULL,
-	DateTo datetime NOT NULL,
-	Reason nvarchar(255),
-	UserID int,
-	DateCreated datetime
-)
-GO
 CREATE TABLE dbo.SdChannelContracts (
 	VenueID int NOT NULL,
 	ChannelID int NOT NULL,
