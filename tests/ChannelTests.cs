@@ -158,6 +158,29 @@ namespace Tests
             Assert.Equal(new[] { "D1", "S1" }, lRooms.Where(r => (int)r["ProductID"] >= 7100 && (int)r["ProductID"] < 7200).Select(r => (string)r["ProductName"]));
         }
 
+        // The rates uploaded to a channel are read back for it: on a channel manager channel those
+        // chosen, on the own website its four rates with what their price includes.
+        [Fact]
+        public void UploadedChannelRatesAreReadBack()
+        {
+            Assert.True((bool)JObject.Parse(Post("UploadVenueChannelRates?pVenueID=1&pChannelID=84&pActiveUserID=7100", "[{\"PublictRateID\":7101},{\"PublictRateID\":-1}]"))["Result"]);
+            Assert.Equal(new[] { 7101 }, JArray.Parse(mHost.Get("GetVenueChannelRates?pVenueID=1&pChannelID=84")).Select(r => (int)r["PublictRateID"]));
+            Assert.True((bool)JObject.Parse(Post("UploadVenueChannelRates?pVenueID=1&pChannelID=1&pActiveUserID=7100",
+                "[{\"PublictRateID\":-1},{\"PublictRateID\":7101,\"IncludedPriceText\":\"Dinner\"},{\"PublictRateID\":-1},{\"PublictRateID\":-1}]"))["Result"]);
+            JArray lOwn = JArray.Parse(mHost.Get("GetVenueChannelRates?pVenueID=1&pChannelID=1"));
+            Assert.Equal(new[] { -1, 7101, -1, -1 }, lOwn.Select(r => (int)r["PublictRateID"]));
+            Assert.Equal(new[] { "", "Dinner", "", "" }, lOwn.Select(r => (string)r["IncludedPriceText"]));
+        }
+
+        // Details of a venue that is not there are not saved, and the upload answers so.
+        [Fact]
+        public void VenueDetailsOfAnUnknownVenueAreNotUploaded()
+        {
+            JObject lResponse = JObject.Parse(Post("UploadVenueDetails?pActiveUserID=7100", "{\"VenueID\":7199,\"Name\":\"Nowhere 7199\"}"));
+            Assert.False((bool)lResponse["Result"]);
+            Assert.Equal("Could not upload venue details, please try again !", (string)lResponse["MessageText"]);
+        }
+
         // A package is offered on the own website, but on a channel manager channel only when its
         // price includes its extras; a conference-only rate is offered on neither.
         [Fact]

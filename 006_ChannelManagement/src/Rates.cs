@@ -271,6 +271,10 @@ namespace ChannelManagement
                     if (lIsOKToSave)
                     {
                         SdlCache.PMS2WEB.RemoveChannelManagementRateCodes(mChannelID, mVenueID);
+                        SdlCache.Execute("DELETE FROM SdVenueChannelRates WHERE VenueID=@VenueID AND ChannelID=@ChannelID", "@VenueID", mVenueID, "@ChannelID", mChannelID);
+                        for (int i = 0; i < lRatesSaved.Count; i++)
+                            SdlCache.Execute("INSERT INTO SdVenueChannelRates (VenueID,ChannelID,RateNameID,DisplaySequence) VALUES (@VenueID,@ChannelID,@RateNameID,@DisplaySequence)",
+                                "@VenueID", mVenueID, "@ChannelID", mChannelID, "@RateNameID", lRatesSaved[i], "@DisplaySequence", i + 1);
                     }
                     #endregion Upload New Rates
 
@@ -407,6 +411,15 @@ namespace ChannelManagement
                             if (!SdlCache.PMS2WEB.UpdateChannelVenueRateInfoOwnWebsite(Buffer, mChannelID, mVenueID, lRateName, lRateName2, lRateName3, lRateName4, lIsPackageRate, lIsPackageRate2, lIsPackageRate3, lIsPackageRate4))
                             {
                                 lIsOKToSave = false;
+                            }
+                            else
+                            {
+                                SdlCache.Execute("UPDATE SdVenueChannels SET RateNameID=@RateNameID,RateNameID2=@RateNameID2,RateNameID3=@RateNameID3,RateNameID4=@RateNameID4," +
+                                    "IncludedPriceText=@IncludedPriceText,IncludedPriceText2=@IncludedPriceText2,IncludedPriceText3=@IncludedPriceText3,IncludedPriceText4=@IncludedPriceText4 WHERE VenueID=@VenueID AND ChannelID=@ChannelID",
+                                    "@RateNameID", lOWN_Website_VenueChannel.RateNameID, "@RateNameID2", lOWN_Website_VenueChannel.RateNameID2, "@RateNameID3", lOWN_Website_VenueChannel.RateNameID3, "@RateNameID4", lOWN_Website_VenueChannel.RateNameID4,
+                                    "@IncludedPriceText", lOWN_Website_VenueChannel.IncludedPriceText, "@IncludedPriceText2", lOWN_Website_VenueChannel.IncludedPriceText2,
+                                    "@IncludedPriceText3", lOWN_Website_VenueChannel.IncludedPriceText3, "@IncludedPriceText4", lOWN_Website_VenueChannel.IncludedPriceText4,
+                                    "@VenueID", mVenueID, "@ChannelID", mChannelID);
                             }
                         }
                         else
