@@ -71,7 +71,10 @@ namespace ChannelManagement
         {
             try
             {
-                pVenue.Save();
+                if (!pVenue.Save())
+                {
+                    return new ResponseStruct { Result = false, MessageText = "Could not upload venue details, please try again !" };
+                }
                 SPMS2CRS.SdlVenue lWebVenue = new SPMS2CRS.SdlVenue { VenueID = mVenueID };
                 byte[] lBytes;
                 if (SdlCache.PMS2WEB.DownloadVenue(mVenueID, out lBytes))
