@@ -170,6 +170,22 @@ namespace Tests
             Assert.DoesNotContain(">1346.00<", lHtml);
         }
 
+        // J45: on an account statement the allocation rows leave the running balance as the net invoice left it.
+        [Fact]
+        public void AccountStatementBalanceCountsAllocationsOnce()
+        {
+            JObject lDebtor = new JObject
+            {
+                ["AccountID"] = 6010,
+                ["DebtorInvoices"] = new JArray(new JObject { ["mInvoiceID"] = 6010, ["mDate"] = "2031-03-02", ["mDescription"] = "Stay 6010", ["mTotal"] = 1000m, ["balance"] = 750m },
+                    new JObject { ["mInvoiceID"] = 6011, ["mDate"] = "2031-03-04", ["mDescription"] = "Stay 6011", ["mTotal"] = 480m, ["balance"] = 480m }),
+                ["PaymentAllocations"] = new JArray(new JObject { ["mTransactionID"] = 6012, ["mInvoiceID"] = 6010, ["mDate"] = "2031-03-03", ["mDescription"] = "EFT 6012", ["mAmount"] = -250m })
+            };
+            string lHtml = (string)JToken.Parse(Post("DoStatementBookmarks", new JArray("<div>[Transactions]</div>", (int)BelraBex.Enums.HTMLDocType.TaxInvoice, new JObject(),
+                new JArray(), 0, 0, lDebtor, "2031-03-01", "2031-03-31", (int)BelraBex.SdhHTMLDoc.StatementType.Custom).ToString()));
+            Assert.Contains(">1230.00<", lHtml);
+        }
+
         // J45: the HTML parser reads each tag's name and its quoted, unquoted and bare attributes, and rebuilds the tag.
         [Fact]
         public void HtmlTagsAreParsedAndRebuilt()

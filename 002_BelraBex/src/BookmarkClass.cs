@@ -293,13 +293,14 @@ namespace BelraBex {
                             result += getTableData(aBalance.ToString("0.00"), true, "right", 1);
                             result += "</tr>";
 
-                            // Each allocation row adds its amount to the running balance. On
-                            // account-level statements the amount has already been netted, so
-                            // those allocations are applied to the running balance a second time.
+                            // Each allocation row adds its amount to the running balance, except on
+                            // account-level statements, where the invoice amount is already net of it.
                             if (pDebtor.PaymentAllocations != null) {
                                 foreach (Structs.DebtorTrans PA in pDebtor.PaymentAllocations) {
                                     if (PA.mInvoiceID == S.mInvoiceID) {
-                                        aBalance += PA.mAmount;
+                                        if (!(pDebtor.AccountID > 0 && pDebtor.ReservationID <= 0)) {
+                                            aBalance += PA.mAmount;
+                                        }
                                         result += "<tr>";
                                         result += getTableData(PA.mDate != SqlDateTime.MinValue.Value ? PA.mDate.ToString("dd MMMM yy") : "", true, "left", 1);
                                         result += getTableData("", true, "center", 1);
