@@ -71,6 +71,18 @@ namespace Tests
             Assert.False((bool)JObject.Parse(mHost.Post("CopyReservation?pArrivalDate=2032-05-03&pDepartureDate=2032-05-05&pProdID=12100&pAddResToGroup=false&pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
         }
 
+        // J18, J22: the venue's count takes in a copy of an overnight stay and a block, as it does the other overnight stays.
+        [Fact]
+        public void CopyAndBlockCountedByTheVenue()
+        {
+            Seed.Sql("UPDATE SdReservations SET Is24Hours = 1, VenueID = 1 WHERE ReservationID = 12130");
+            Func<int> lCount = () => JArray.Parse(mHost.Get("CountReservationsOnAllProducts?pDateArrival=2032-05-02&pDateDeparture=2032-05-03&pStartTime=&pEndTime=&pIgnoreResID=-1")).Sum(c => (int)c);
+            int lBefore = lCount();
+            Assert.True((bool)JObject.Parse(mHost.Post("CopyReservation?pArrivalDate=2032-05-01&pDepartureDate=2032-05-04&pProdID=12101&pAddResToGroup=false&pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
+            Assert.Equal("true", mHost.Post("SaveBlockedRooms?pCurrentApp=0&pActiveUserID=-1", "[{\"ProductID\":12102,\"DateFrom\":\"2032-05-02\",\"DateTo\":\"2032-05-02\"}]"));
+            Assert.Equal(lBefore + 2, lCount());
+        }
+
         // J20: the Booking.com no-show report goes to the channel service only for a Booking.com
         // reservation within three days after arrival; a no-show taken out of its group gets its
         // charges back from the group's folio.

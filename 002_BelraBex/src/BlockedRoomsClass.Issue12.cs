@@ -24,8 +24,8 @@ namespace BelraBex
             }
             foreach (Structs.BlockedReservation lBlock in pBlockedRooms)
             {
-                SdlCache.Execute("INSERT INTO SdReservations (ReservationID,ProductID,DateArrival,DateDepart,ReservationStatusID,IsActive,NoShow,TempStorage,IsTentative,VenueID,Remarks,UserID,DateCreated)" +
-                    " VALUES (@ID,@P,@From,@To,@Blocked,@Yes,@No,@No,@No,@Venue,@Reason,@User,@Now)",
+                SdlCache.Execute("INSERT INTO SdReservations (ReservationID,ProductID,DateArrival,DateDepart,ReservationStatusID,IsActive,NoShow,TempStorage,IsTentative,Is24Hours,VenueID,Remarks,UserID,DateCreated)" +
+                    " VALUES (@ID,@P,@From,@To,@Blocked,@Yes,@No,@No,@No,@Yes,@Venue,@Reason,@User,@Now)",
                     "@ID", SdlCache.NewID("SdReservations", "ReservationID"), "@P", lBlock.ProductID, "@From", lBlock.DateFrom.Date, "@To", lBlock.DateTo.Date.AddDays(1),
                     "@Blocked", (int)RESERVATION_RECORD_STATUS_ENUM.Blocked, "@Yes", true, "@No", false, "@Venue", SdlCache.ActiveVenue.VenueID, "@Reason", lBlock.Reason ?? "",
                     "@User", SdhReservation.Id(pActiveUserID), "@Now", DateTime.Now);

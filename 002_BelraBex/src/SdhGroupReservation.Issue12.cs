@@ -128,6 +128,7 @@ namespace BelraBex
             if (lResponse.Result)
             {
                 SdlCache.Execute("INSERT INTO SxReservationContacts (ContactID,ReservationID) SELECT ContactID,@New FROM SxReservationContacts WHERE ReservationID=@Old", "@New", lCopy.ReservationID, "@Old", lOriginal);
+                SdlCache.Execute("UPDATE SdReservations SET Is24Hours=(SELECT O.Is24Hours FROM SdReservations O WHERE O.ReservationID=@Old) WHERE ReservationID=@New", "@New", lCopy.ReservationID, "@Old", lOriginal);
                 SdlActivityLog.AddActivity("User copied reservation " + lOriginal + " to reservation " + lCopy.ReservationID, Enums.ActivityCategory.Default, lCopy.ReservationID, pActiveUserID);
             }
             lResponse.ID = lCopy.ReservationID;
