@@ -139,6 +139,18 @@ namespace Tests
                 JArray.Parse(mHost.Get("GetSplitRoomsList?pProductID=13000&pDateArrival=" + D(6, 4) + "&pDateDeparture=" + D(6, 6))).Select(r => (string)r["Name"] + " " + (bool)r["IsAvailable"]));
         }
 
+        // J24: a room that only a no-show or a reservation in temporary storage holds is free to split onto, as the copy's room list has it.
+        [Fact]
+        public void SplitRoomsFreeUnderANoShowOrTempStorage()
+        {
+            Reservation(13002, 13000, new DateTime(2033, 6, 10), new DateTime(2033, 6, 12));
+            Reservation(13003, 13001, new DateTime(2033, 6, 10), new DateTime(2033, 6, 12));
+            Assert.True((bool)JObject.Parse(mHost.Post("NoShowGroupResult?pActiveUserID=-1", "{\"ReservationID\":13002}"))["Result"]);
+            Assert.True((bool)JObject.Parse(mHost.Post("MoveReservationToTempStorage?pActiveUserID=-1", "[13003]"))["Result"]);
+            Assert.Equal(new[] { "Suite A True", "Suite B True" },
+                JArray.Parse(mHost.Get("GetSplitRoomsList?pProductID=13000&pDateArrival=" + D(6, 10) + "&pDateDeparture=" + D(6, 12))).Select(r => (string)r["Name"] + " " + (bool)r["IsAvailable"]));
+        }
+
         // J21: a group added to a conference; the master room stays in its group until another room is made master.
         [Fact]
         public void ConferenceWithAGroupAddedAndMasterRoom()
