@@ -71,8 +71,17 @@ namespace Tests
             Assert.Equal(new[] { "30.00", "100.00", "-50.00", "80.00", "Stock" },
                 Row(JArray.Parse(mHost.Get("loadDayEnds?pFrom=-1&pSpecialText=Stock")), "ID", "11201", "OpeningBalance", "totalsales", "totalpayments", "closingbalance", "StockClosed"));
             Assert.Equal(new[] { 11200, 11202 }, new[] { 11200, 11201, 11202, 11203 }.Where(id => Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE SalesReconID = 11201 AND TransactionID = " + id)));
-            Assert.Equal("\"2001-01-10T00:00:00\"", mHost.Get("getLastDayEndDate"));
+            Assert.Equal("\"2001-01-10T23:59:59\"", mHost.Get("getLastDayEndDate"));
             Assert.Throws<System.Net.Http.HttpRequestException>(() => DayEnd(11201, Jan(10), false));
+        }
+
+        // J08: a guest's payment at noon of the day closed is a payment of that day, not a deposit: the guest ledger takes it.
+        [Fact]
+        public void DayEndTakesTheWholeDaysPayments()
+        {
+            Trans(11204, null, 11200, -30m, 0m, 0.0, Jan(10).AddHours(12));
+            DayEnd(11201, Jan(10), false);
+            Assert.Equal(new[] { "20.00" }, Row(JObject.Parse(mHost.Get("GuestLedgerPrintReport?pReconID=11201"))["Rows"], "Header", "Closing Balance", "CR"));
         }
 
         // J08: generating the transactions charges the in-house stay its night at the month's rate,

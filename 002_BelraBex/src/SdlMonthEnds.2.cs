@@ -12,7 +12,7 @@ namespace BelraBex
         internal const string NetAmount = "SUM(T.Amount)";
 
         /// <summary>
-        /// Records day-end pReconID on pReconDate: it takes in every transaction and goods
+        /// Records day-end pReconID at the end of pReconDate: it takes in every transaction and goods
         /// received no day-end has taken, up to the end of pReconDate, accommodation up to the end of pReconDate only when
         /// pIncludeAccomm (else up to the day before), and stores its totals; the opening balance
         /// is the previous day-end's closing, the closing that plus every amount taken in
@@ -33,7 +33,7 @@ namespace BelraBex
                 " SELECT @ID, @Date, @Opening, ISNULL(SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN T.Amount END), 0)," +
                 " ISNULL(SUM(CASE WHEN T.ExpenseTypeID IS NOT NULL THEN T.Amount END), 0), ISNULL(SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount END), 0)," +
                 " ISNULL(" + NetAmount + ", 0), @Opening + ISNULL(" + NetAmount + ", 0), @UserID, @Now FROM SdTransactions T WHERE T.SalesReconID=@ID",
-                "@ID", pReconID, "@Date", pReconDate, "@Opening", lOpening == null ? 0m : Convert.ToDecimal(lOpening), "@UserID", pCreatedUserID, "@Now", DateTime.Now);
+                "@ID", pReconID, "@Date", lEnd.AddSeconds(-1), "@Opening", lOpening == null ? 0m : Convert.ToDecimal(lOpening), "@UserID", pCreatedUserID, "@Now", DateTime.Now);
             if (pDoClosingStock)
             {
                 SdlCache.Execute("INSERT INTO SdClosingStock (DayEndID) VALUES (@ID)", "@ID", pReconID);
