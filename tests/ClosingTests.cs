@@ -84,6 +84,17 @@ namespace Tests
             Assert.Equal(new[] { "20.00" }, Row(JObject.Parse(mHost.Get("GuestLedgerPrintReport?pReconID=11201"))["Rows"], "Header", "Closing Balance", "CR"));
         }
 
+        // J08: the day-end keeps its trial balance for the day-end list: opening at the previous day-end's TB closing,
+        // the revenue, non-revenue (other payments) and deposit totals of its trial balance, and the closing they come to.
+        [Fact]
+        public void DayEndKeepsItsTrialBalance()
+        {
+            Seed.Sql("UPDATE SdSalesRecon SET TB_Closing = 40 WHERE SalesReconID = 11200");
+            DayEnd(11201, Jan(10), false);
+            Assert.Equal(new[] { "40.00", "100.00", "-50.00", "0.00", "90.00" }, Row(JArray.Parse(mHost.Get("loadDayEnds?pFrom=-1&pSpecialText=Stock")), "ID", "11201",
+                "TBOpeningBalance", "Revenue", "NonRevenue", "DepositActivity", "TBClosingBalance"));
+        }
+
         // J08: generating the transactions charges the in-house stay its night at the month's rate,
         // under a transaction number that no transaction holds yet.
         [Fact]

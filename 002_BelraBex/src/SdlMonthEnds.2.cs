@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelraBex
 {
@@ -38,6 +39,13 @@ namespace BelraBex
             {
                 SdlCache.Execute("INSERT INTO SdClosingStock (DayEndID) VALUES (@ID)", "@ID", pReconID);
             }
+            // The trial balance columns: the opening is the previous day-end's TB closing, the revenue, non-revenue
+            // (other payments) and deposits the totals of this day-end's trial balance, the closing their sum.
+            List<DayEndAnalysisClass.TrailBalanceRow> lTrial = DayEndAnalysisClass.TrailBalanceReport(GetAcountingSummaryData(Enums.ReportAccountingType.DayEnd, pReconID), pReconID, Enums.ReportAccountingType.DayEnd).Rows;
+            object lTBOpening = SdlCache.Scalar("SELECT TOP 1 TB_Closing FROM SdSalesRecon WHERE SalesReconID<@ID ORDER BY SalesReconID DESC", "@ID", pReconID);
+            decimal[] lTB = { lTBOpening == null ? 0m : Convert.ToDecimal(lTBOpening), trialTotal(lTrial, "Total Revenue"), trialTotal(lTrial, "Total Other Payments"), trialTotal(lTrial, "Total Deposits") };
+            SdlCache.Execute("UPDATE SdSalesRecon SET TB_Opening=@Opening, TB_Revenue=@Revenue, TB_NonRevenue=@NonRevenue, TB_Deposit=@Deposit, TB_Closing=@Closing WHERE SalesReconID=@ID",
+                "@Opening", lTB[0], "@Revenue", lTB[1], "@NonRevenue", lTB[2], "@Deposit", lTB[3], "@Closing", lTB[0] + lTB[1] + lTB[2] + lTB[3], "@ID", pReconID);
             // Once the ledgers have opening balances, each day-end carries them on: the debtors
             // ledger opens at the previous closing, and every ledger closes at what its report
             // for this day-end comes to.
@@ -52,6 +60,15 @@ namespace BelraBex
                     "@Debtor", closingBalance(DayEndAnalysisClass.DebtorprintReport(GetDebtorLedgerReportData(pReconID), pReconID).Rows.ConvertAll(r => new[] { r.Header, r.CR, r.DR })),
                     "@ID", pReconID);
             }
+        }
+
+        /// <summary>
+        /// What the trial balance's total row pTotal comes to, its DR (negative) plus its CR; 0 without that row.
+        /// </summary>
+        static decimal trialTotal(List<DayEndAnalysisClass.TrailBalanceRow> pRows, string pTotal)
+        {
+            DayEndAnalysisClass.TrailBalanceRow lRow = pRows.Find(r => r.Tag.GLCode == pTotal);
+            return new[] { lRow.TrailBalanceDR, lRow.TrailBalanceCR }.Sum(a => string.IsNullOrEmpty(a) ? 0m : decimal.Parse(a, System.Globalization.NumberStyles.Number, new System.Globalization.CultureInfo("en-US")));
         }
 
         /// <summary>
