@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelraBex
 {
@@ -12,7 +13,7 @@ namespace BelraBex
         internal const string NetAmount = "SUM(T.Amount)";
 
         /// <summary>
-        /// Records day-end pReconID on pReconDate: it takes in every transaction and goods
+        /// Records day-end pReconID at the end of pReconDate: it takes in every transaction and goods
         /// received no day-end has taken, up to the end of pReconDate, accommodation up to the end of pReconDate only when
         /// pIncludeAccomm (else up to the day before), and stores its totals; the opening balance
         /// is the previous day-end's closing, the closing that plus every amount taken in
@@ -33,11 +34,18 @@ namespace BelraBex
                 " SELECT @ID, @Date, @Opening, ISNULL(SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN T.Amount END), 0)," +
                 " ISNULL(SUM(CASE WHEN T.ExpenseTypeID IS NOT NULL THEN T.Amount END), 0), ISNULL(SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount END), 0)," +
                 " ISNULL(" + NetAmount + ", 0), @Opening + ISNULL(" + NetAmount + ", 0), @UserID, @Now FROM SdTransactions T WHERE T.SalesReconID=@ID",
-                "@ID", pReconID, "@Date", pReconDate, "@Opening", lOpening == null ? 0m : Convert.ToDecimal(lOpening), "@UserID", pCreatedUserID, "@Now", DateTime.Now);
+                "@ID", pReconID, "@Date", lEnd.AddSeconds(-1), "@Opening", lOpening == null ? 0m : Convert.ToDecimal(lOpening), "@UserID", pCreatedUserID, "@Now", DateTime.Now);
             if (pDoClosingStock)
             {
                 SdlCache.Execute("INSERT INTO SdClosingStock (DayEndID) VALUES (@ID)", "@ID", pReconID);
             }
+            // The trial balance columns: the opening is the previous day-end's TB closing, the revenue, non-revenue
+            // (other payments) and deposits the totals of this day-end's trial balance, the closing their sum.
+            List<DayEndAnalysisClass.TrailBalanceRow> lTrial = DayEndAnalysisClass.TrailBalanceReport(GetAcountingSummaryData(Enums.ReportAccountingType.DayEnd, pReconID), pReconID, Enums.ReportAccountingType.DayEnd).Rows;
+            object lTBOpening = SdlCache.Scalar("SELECT TOP 1 TB_Closing FROM SdSalesRecon WHERE SalesReconID<@ID ORDER BY SalesReconID DESC", "@ID", pReconID);
+            decimal[] lTB = { lTBOpening == null ? 0m : Convert.ToDecimal(lTBOpening), trialTotal(lTrial, "Total Revenue"), trialTotal(lTrial, "Total Other Payments"), trialTotal(lTrial, "Total Deposits") };
+            SdlCache.Execute("UPDATE SdSalesRecon SET TB_Opening=@Opening, TB_Revenue=@Revenue, TB_NonRevenue=@NonRevenue, TB_Deposit=@Deposit, TB_Closing=@Closing WHERE SalesReconID=@ID",
+                "@Opening", lTB[0], "@Revenue", lTB[1], "@NonRevenue", lTB[2], "@Deposit", lTB[3], "@Closing", lTB[0] + lTB[1] + lTB[2] + lTB[3], "@ID", pReconID);
             // Once the ledgers have opening balances, each day-end carries them on: the debtors
             // ledger opens at the previous closing, and every ledger closes at what its report
             // for this day-end comes to.
@@ -52,6 +60,15 @@ namespace BelraBex
                     "@Debtor", closingBalance(DayEndAnalysisClass.DebtorprintReport(GetDebtorLedgerReportData(pReconID), pReconID).Rows.ConvertAll(r => new[] { r.Header, r.CR, r.DR })),
                     "@ID", pReconID);
             }
+        }
+
+        /// <summary>
+        /// What the trial balance's total row pTotal comes to, its DR (negative) plus its CR; 0 without that row.
+        /// </summary>
+        static decimal trialTotal(List<DayEndAnalysisClass.TrailBalanceRow> pRows, string pTotal)
+        {
+            DayEndAnalysisClass.TrailBalanceRow lRow = pRows.Find(r => r.Tag.GLCode == pTotal);
+            return new[] { lRow.TrailBalanceDR, lRow.TrailBalanceCR }.Sum(a => string.IsNullOrEmpty(a) ? 0m : decimal.Parse(a, System.Globalization.NumberStyles.Number, new System.Globalization.CultureInfo("en-US")));
         }
 
         /// <summary>
