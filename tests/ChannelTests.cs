@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using ChannelManagement;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,7 +26,7 @@ namespace Tests
         public ChannelTests(WebHostFixture pFixture)
         {
             mHost = pFixture.Host;
-            foreach (string lTable in new[] { "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlRateNames.RateNameID" })
+            foreach (string lTable in new[] { "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlRateNames.RateNameID", "SdlMonthRates.RateNameID" })
                 Seed.Sql("DELETE FROM " + lTable.Split('.')[0] + " WHERE " + lTable.Split('.')[1] + " BETWEEN 7100 AND 7199");
             Seed.Sql("DELETE FROM SdVenueChannels WHERE VenueID = 1");
             Seed.Sql("DELETE FROM SdActivityLog WHERE UserID = 7100");
@@ -142,6 +143,20 @@ namespace Tests
             JArray lPolicies = JArray.Parse(mHost.Get("GetLordaliaChannelPolicySetups?pVenueID=1&pChannelPropertyID=7160"));
             Assert.Equal(new[] { "FLEX", "NR" }, lPolicies.Select(p => (string)p["PolicyCode"]));
             Assert.Equal("[]", mHost.Get("GetLordaliaChannelPolicySetups?pVenueID=1&pChannelPropertyID=7161"));
+        }
+
+        // A channel's rates upload carries each day's values of the rate's months to the channel
+        // service. The service's stand-in keeps rate values with no action that reads them back,
+        // so the upload runs here, against this process's stand-in.
+        [Fact]
+        public void ChannelRatesUploadCarriesTheDayValues()
+        {
+            Seed.Sql("INSERT INTO SdlMonthRates (MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, VenueID, RateType) VALUES (7101, 7101, 7101, 12, 2033, 1, 2)");
+            Seed.Sql("INSERT INTO SdlMonthRateDays (MonthRateID, RateDay, Adult1, Adult2, Unit, Quantity) VALUES (7101, 1, 1200, 300, 900, 2)");
+            Assert.True(new Rates(1, 84).UploadVenueChannelRates(new List<BelraBex.Structs.RatesSetup> { new BelraBex.Structs.RatesSetup { PublictRateID = 7101 } }, 7100).Result);
+            Assert.True(BelraBex.SdlCache.PMS2WEB.DownloadRateInfo(1, 7101, out byte[] lBytes));
+            SPMS2CRS.SdhRate.RateValues lValues = ((SPMS2CRS.SdhRate.RateValues[])new BinaryFormatter().Deserialize(new MemoryStream(lBytes))).Single();
+            Assert.Equal(new object[] { 7101, 2, 1200m, 300m, 900m, 2 }, new object[] { lValues.mMonthRateID, lValues.mRateType, lValues.mSingle[0], lValues.mSharing[0], lValues.mUnit[0], lValues.mQuantity[0] });
         }
 
         // The own website offers its four rates with what their price includes; another channel

@@ -81,7 +81,8 @@ namespace Tests
         public void GenerateTransactionsChargesTheNight()
         {
             Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive", Rows.V(11200, "Rack11200", true));
-            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, Amount", Rows.V(11200, 11200, 11201, 1, 2001, 120m));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(11200, 11200, 11201, 1, 2001));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult2", Rows.V(11200, 10, 120m));
             Rows.Insert("SdReservations", "ReservationID, IsActive, ReservationStatusID, NoShow, ProductID, RateNameID, Adults, Child1, Child2, Child3, IsConfRoom, ChargeMaster, TempStorage, DateArrival, DateDepart",
                 Rows.V(11200, true, 2, false, 11201, 11200, 2, 0, 0, 0, false, false, false, Jan(10), Jan(11)));
             Seed.Sql("DELETE FROM SdlSequences WHERE SequenceName = 'SdTransactions'");

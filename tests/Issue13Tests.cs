@@ -44,7 +44,7 @@ namespace Tests
         public void MonthRatesCopiedFromAnotherMonthReadBack()
         {
             Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive, IsMonthRate", Rows.V(13000, "Rack13000", true, true));
-            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, InvoiceDescription, Amount", Rows.V(13000, 13000, 13000, 1, 2033, "Suite night", 950m));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, InvoiceDescription", Rows.V(13000, 13000, 13000, 1, 2033, "Suite night"));
             Assert.Contains(13000, JObject.Parse(mHost.Get("LoadMonthRates?pRateNameID=13000&pMonth=2&pYear=2033"))["mRateVals"].Select(r => (int)r["mProductTypeID"]));
             Assert.True((bool)JObject.Parse(mHost.Get("CopyFromOtherMonth?pRatesDate=" + D(2, 1) + "&pFromDate=" + D(1, 1) + "&pRetainPattern=true&pRateNameID=13000&pIsAccom=true&pActiveUserID=1"))["Result"]);
 
@@ -88,11 +88,52 @@ namespace Tests
             Assert.Equal("false", mHost.Get("RateOnAccount?pAccID=13000&pRateNameID=13001"));
             Assert.Equal("Acme13000", (string)JArray.Parse(mHost.Get("GetAccountRatesList?pRateNameID=13000")).Single()["AccountName"]);
 
-            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, Amount", Rows.V(13000, 13000, 13000, 5, 2033, 800m));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(13000, 13000, 13000, 5, 2033));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult2", Rows.V(13000, 10, 800m), Rows.V(13000, 11, 800m), Rows.V(13000, 12, 800m));
             Reservation(13000, 13000, new DateTime(2033, 5, 10), new DateTime(2033, 5, 13));
             Rows.Insert("SdOverrideRates", "ReservationID, RateDate, Amount", Rows.V(13000, new DateTime(2033, 5, 11), 600m));
             Assert.Equal(new[] { "800 False", "600 True", "800 False" },
                 JArray.Parse(mHost.Get("GetOverrideRatesList?pRateNameID=13000&pDateArrival=" + D(5, 10) + "&pProductID=13000&pAdults=2&pResID=13000")).Select(i => (decimal)i["Amount"] + " " + (bool)i["IsOverride"]));
+        }
+
+        // J29: a month's rates load with their IDs, rate type and flags, and each day's values by kind.
+        [Fact]
+        public void MonthRatesLoadWithTheirDayValues()
+        {
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, RateType, IsPackage", Rows.V(13010, 13010, 13000, 3, 2033, 2, true));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult1, Adult2, Unit, Child3pp, Quantity", Rows.V(13010, 1, 1200m, 300m, 900m, 0m, 2), Rows.V(13010, 31, 0m, 0m, 0m, 45m, 0));
+            JToken lRow = JObject.Parse(mHost.Get("LoadMonthRates?pRateNameID=13010&pMonth=3&pYear=2033"))["mRateVals"].Single();
+            Assert.Equal(new object[] { 13010, 2, true, 2 }, new object[] { (int)lRow["mMonthRateID"], (int)lRow["mRateType"], (bool)lRow["mIsPackage"], (int)lRow["mQuantity"][0] });
+            Assert.Equal(new[] { 1200m, 300m, 900m, 0m, 45m }, new[] { lRow["mAdult1"][0], lRow["mAdult2"][0], lRow["mUnit"][0], lRow["mAdult1"][1], lRow["mChild3pp"][30] }.Select(v => (decimal)v));
+        }
+
+        // J29: a month copied takes the source month's day values, on the same day of the month or,
+        // with pRetainPattern, on a day of the same weekday.
+        [Fact]
+        public void MonthRatesCopiedKeepTheDayValues()
+        {
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(13020, 13020, 13000, 5, 2033));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult1", Enumerable.Range(1, 31).Select(d => Rows.V(13020, d, (decimal)d)).ToArray());
+            Func<int, bool, int[]> lCopy = (m, p) =>
+            {
+                Assert.True((bool)JObject.Parse(mHost.Get("CopyFromOtherMonth?pRatesDate=" + D(m, 1) + "&pFromDate=" + D(5, 1) + "&pRetainPattern=" + p + "&pRateNameID=13020&pIsAccom=true&pActiveUserID=1"))["Result"]);
+                return JObject.Parse(mHost.Get("LoadMonthRates?pRateNameID=13020&pMonth=" + m + "&pYear=2033"))["mRateVals"].Single()["mAdult1"].Select(v => (int)v).ToArray();
+            };
+            Assert.Equal(Enumerable.Range(1, 31), lCopy(6, false));
+            int[] lPattern = lCopy(7, true);
+            Assert.All(Enumerable.Range(1, 31), d => Assert.Equal(new DateTime(2033, 7, d).DayOfWeek, new DateTime(2033, 5, lPattern[d - 1]).DayOfWeek));
+        }
+
+        // J29: a stay's nightly rates are each night's value for the number of adults.
+        [Fact]
+        public void OverrideRatesTakeEachNightsValueForTheAdults()
+        {
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(13030, 13030, 13000, 7, 2033), Rows.V(13031, 13030, 13000, 8, 2033));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult1, Adult2", Rows.V(13030, 30, 130m, 230m), Rows.V(13030, 31, 131m, 231m), Rows.V(13031, 1, 101m, 201m));
+            Reservation(13030, 13000, new DateTime(2033, 7, 30), new DateTime(2033, 8, 2));
+            Func<int, decimal[]> lNights = a => JArray.Parse(mHost.Get("GetOverrideRatesList?pRateNameID=13030&pDateArrival=" + D(7, 30) + "&pProductID=13000&pAdults=" + a + "&pResID=13030")).Select(i => (decimal)i["Amount"]).ToArray();
+            Assert.Equal(new[] { 130m, 131m, 101m }, lNights(1));
+            Assert.Equal(new[] { 230m, 231m, 201m }, lNights(2));
         }
 
         // J18: the reservation form's lookups hold the active rows only, with the room's status and the user's name.

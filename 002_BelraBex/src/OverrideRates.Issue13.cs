@@ -5,7 +5,7 @@ using System;
 namespace BelraBex
 {
     /// <summary>
-    /// The nightly rates of a stay: the rate's month amount for the room's type, or the amount
+    /// The nightly rates of a stay: the rate's value for the room's type on the night, or the amount
     /// put in its place for the reservation (SdOverrideRates).
     /// </summary>
     public partial class OverrideRates
@@ -20,7 +20,7 @@ namespace BelraBex
 
         /// <summary>
         /// One item a night from pDateArrival to the reservation's departure (one night without a
-        /// reservation). The month amount is the room's price whatever pAdults.
+        /// reservation). The night's rate is the day's value for pAdults adults (Adult9p for 9 or more).
         /// </summary>
         public static List<Item> GetOverrideRatesList(int pRateNameID, DateTime pDateArrival, int pProductID, int pAdults, int pResID)
         {
@@ -33,8 +33,8 @@ namespace BelraBex
             for (int i = 0; i < lNights; i++)
             {
                 DateTime lDate = pDateArrival.Date.AddDays(i);
-                object lAmount = SdlCache.Scalar("SELECT Amount FROM SdlMonthRates WHERE RateNameID=@RateNameID AND ProductTypeID=@TypeID AND RateMonth=@Month AND RateYear=@Year",
-                    "@RateNameID", pRateNameID, "@TypeID", lType, "@Month", lDate.Month, "@Year", lDate.Year);
+                object lAmount = SdlCache.Scalar("SELECT D." + SdhMonthRates.adultsColumn(pAdults) + " FROM SdlMonthRates M INNER JOIN SdlMonthRateDays D ON D.MonthRateID=M.MonthRateID WHERE M.RateNameID=@RateNameID AND M.ProductTypeID=@TypeID AND M.RateMonth=@Month AND M.RateYear=@Year AND D.RateDay=@Day",
+                    "@RateNameID", pRateNameID, "@TypeID", lType, "@Month", lDate.Month, "@Year", lDate.Year, "@Day", lDate.Day);
                 Item lItem = new Item { Date = lDate, RateAmount = lAmount == null ? 0 : Convert.ToDecimal(lAmount) };
                 lItem.IsOverride = lOverrides.ContainsKey(lDate);
                 lItem.Amount = lItem.IsOverride ? lOverrides[lDate] : lItem.RateAmount;

@@ -21,25 +21,37 @@ namespace BelraBex
         /// <summary>
         /// Puts the rates of the rate in the month of pFromDate into the month of pRatesDate, in
         /// place of the rates there: the accommodation rows (per product type) when pIsAccom,
-        /// otherwise the product rows. Each month holds one amount per row, so the days'
-        /// pattern is the month's whichever pRetainPattern asks.
+        /// otherwise the product rows. With pRetainPattern each day takes the value of a day of
+        /// the same weekday in the source month; without it the source's same day of the month.
         /// </summary>
         public static Structs.ResponseStruct CopyFromOtherMonth(DateTime pRatesDate, DateTime pFromDate, bool pRetainPattern, int pRateNameID, bool pIsAccom, int pActiveUserID)
         {
             string lKind = pIsAccom ? accomRows : productRows;
-            var lRows = SdlCache.LoadList("SELECT ProductTypeID,ProductID,InvoiceDescription,Amount FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateMonth=@Month AND RateYear=@Year AND " + lKind + " ORDER BY MonthRateID",
-                (db, r) => new { ProductTypeID = db.SQLGetId(r, 0), ProductID = db.SQLGetId(r, 1), Description = db.SQLGetString(r, 2), Amount = db.SQLGetDecimal(r, 3) },
-                "@RateNameID", pRateNameID, "@Month", pFromDate.Month, "@Year", pFromDate.Year);
+            List<kRateVals> lRows = new SdhMonthRates(pFromDate.Month, pFromDate.Year, pRateNameID).mRateVals.FindAll(r => (pIsAccom ? r.mProductTypeID : r.mProductID) > 0);
             if (lRows.Count == 0)
                 return new Structs.ResponseStruct { Result = false, MessageText = "There are no rates in " + pFromDate.ToString("MMMM yyyy") + " to copy." };
 
             SdlCache.Execute("DELETE FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateMonth=@Month AND RateYear=@Year AND " + lKind,
                 "@RateNameID", pRateNameID, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year);
-            foreach (var lRow in lRows)
+            int lShift = ((int)new DateTime(pRatesDate.Year, pRatesDate.Month, 1).DayOfWeek - (int)new DateTime(pFromDate.Year, pFromDate.Month, 1).DayOfWeek + 7) % 7;
+            foreach (kRateVals lRow in lRows)
             {
-                SdlCache.Execute("INSERT INTO SdlMonthRates (MonthRateID,RateNameID,ProductTypeID,ProductID,RateMonth,RateYear,InvoiceDescription,Amount) VALUES (@ID,@RateNameID,@ProductTypeID,@ProductID,@Month,@Year,@Description,@Amount)",
-                    "@ID", SdlCache.NewID("SdlMonthRates", "MonthRateID"), "@RateNameID", pRateNameID, "@ProductTypeID", lRow.ProductTypeID > 0 ? (object)lRow.ProductTypeID : null,
-                    "@ProductID", lRow.ProductID > 0 ? (object)lRow.ProductID : null, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year, "@Description", lRow.Description, "@Amount", lRow.Amount);
+                int lID = SdlCache.NewID("SdlMonthRates", "MonthRateID");
+                SdlCache.Execute("INSERT INTO SdlMonthRates (MonthRateID,RateNameID,ProductTypeID,ProductID,RateMonth,RateYear,InvoiceDescription,VenueID,RateType,IsActive,IsPackage) VALUES (@ID,@RateNameID,@ProductTypeID,@ProductID,@Month,@Year,@Description,@VenueID,@RateType,@IsActive,@IsPackage)",
+                    "@ID", lID, "@RateNameID", pRateNameID, "@ProductTypeID", lRow.mProductTypeID > 0 ? (object)lRow.mProductTypeID : null,
+                    "@ProductID", lRow.mProductID > 0 ? (object)lRow.mProductID : null, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year, "@Description", lRow.mInvoiceDescription,
+                    "@VenueID", lRow.mVenueID > 0 ? (object)lRow.mVenueID : null, "@RateType", lRow.mRateType, "@IsActive", lRow.mIsActive, "@IsPackage", lRow.mIsPackage);
+                List<decimal>[] lKinds = lRow.kinds();
+                for (int lDay = 0; lDay < 31; lDay++)
+                {
+                    int lFrom = pRetainPattern ? lDay + lShift : lDay;
+                    while (pRetainPattern && lFrom >= DateTime.DaysInMonth(pFromDate.Year, pFromDate.Month))
+                        lFrom -= 7;
+                    List<object> lParams = new List<object> { "@ID", lID, "@Day", lDay + 1, "@Quantity", lRow.mQuantity[lFrom] };
+                    for (int i = 0; i < lKinds.Length; i++)
+                        lParams.AddRange(new object[] { "@V" + i, lKinds[i][lFrom] });
+                    SdlCache.Execute("INSERT INTO SdlMonthRateDays (MonthRateID,RateDay,Quantity," + dayColumns + ") VALUES (@ID,@Day,@Quantity," + string.Join(",", lKinds.Select((k, i) => "@V" + i)) + ")", lParams.ToArray());
+                }
             }
             return new Structs.ResponseStruct { ID = pRateNameID, Result = true, MessageText = lRows.Count + " rates copied." };
         }

@@ -1010,7 +1010,34 @@ CREATE TABLE dbo.SdlMonthRates (
 	RateMonth int,
 	RateYear int,
 	InvoiceDescription nvarchar(max),
-	Amount decimal(18,4)
+	VenueID int,
+	RateType int NOT NULL DEFAULT 0,
+	IsActive bit NOT NULL DEFAULT 1,
+	IsPackage bit NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE dbo.SdlMonthRateDays (
+	MonthRateID int NOT NULL REFERENCES dbo.SdlMonthRates (MonthRateID) ON DELETE CASCADE,
+	RateDay int NOT NULL,
+	Adult1 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult2 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult3 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult4 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult5 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult6 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult7 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult8 decimal(18,4) NOT NULL DEFAULT 0,
+	Adult9p decimal(18,4) NOT NULL DEFAULT 0,
+	Child1 decimal(18,4) NOT NULL DEFAULT 0,
+	Child2 decimal(18,4) NOT NULL DEFAULT 0,
+	Child3 decimal(18,4) NOT NULL DEFAULT 0,
+	Unit decimal(18,4) NOT NULL DEFAULT 0,
+	Adultpp decimal(18,4) NOT NULL DEFAULT 0,
+	Child1pp decimal(18,4) NOT NULL DEFAULT 0,
+	Child2pp decimal(18,4) NOT NULL DEFAULT 0,
+	Child3pp decimal(18,4) NOT NULL DEFAULT 0,
+	Quantity int NOT NULL DEFAULT 0,
+	PRIMARY KEY (MonthRateID, RateDay)
 )
 GO
 CREATE TABLE dbo.SdGoodsReceivedDetails (
