@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using ChannelManagement;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -147,15 +146,15 @@ namespace Tests
 
         // A channel's rates upload carries each day's values of the rate's months to the channel
         // service. The service's stand-in keeps rate values with no action that reads them back,
-        // so the upload runs here, against this process's stand-in.
+        // so the upload runs here, and the test reads what this process's stand-in keeps.
         [Fact]
         public void ChannelRatesUploadCarriesTheDayValues()
         {
             Seed.Sql("INSERT INTO SdlMonthRates (MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, VenueID, RateType) VALUES (7101, 7101, 7101, 12, 2033, 1, 2)");
             Seed.Sql("INSERT INTO SdlMonthRateDays (MonthRateID, RateDay, Adult1, Adult2, Unit, Quantity) VALUES (7101, 1, 1200, 300, 900, 2)");
             Assert.True(new Rates(1, 84).UploadVenueChannelRates(new List<BelraBex.Structs.RatesSetup> { new BelraBex.Structs.RatesSetup { PublictRateID = 7101 } }, 7100).Result);
-            Assert.True(BelraBex.SdlCache.PMS2WEB.DownloadRateInfo(1, 7101, out byte[] lBytes));
-            SPMS2CRS.SdhRate.RateValues lValues = ((SPMS2CRS.SdhRate.RateValues[])new BinaryFormatter().Deserialize(new MemoryStream(lBytes))).Single();
+            var lKept = (List<SPMS2CRS.SdhRate.RateValues>)BelraBex.SdlCache.PMS2WEB.GetType().GetField("mRateValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BelraBex.SdlCache.PMS2WEB);
+            SPMS2CRS.SdhRate.RateValues lValues = lKept.Single(v => v.mVenueID == 1 && v.mRateNameID == 7101);
             Assert.Equal(new object[] { 7101, 2, 1200m, 300m, 900m, 2 }, new object[] { lValues.mMonthRateID, lValues.mRateType, lValues.mSingle[0], lValues.mSharing[0], lValues.mUnit[0], lValues.mQuantity[0] });
         }
 

@@ -234,15 +234,6 @@ namespace PMS2WEB
             }
         }
 
-        public bool DownloadRateInfo(int pVenueID, int pRateNameID, out byte[] pBytes)
-        {
-            lock (mLock)
-            {
-                SdhRate.RateValues[] lValues = mRateValues.Where(v => v.mVenueID == pVenueID && v.mRateNameID == pRateNameID).ToArray();
-                return answer(lValues, lValues.Length > 0, out pBytes);
-            }
-        }
-
         public bool UpdateChannelManagerRateInfo2(byte[] pBytes)
         {
             lock (mLock)
