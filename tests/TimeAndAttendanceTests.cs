@@ -113,6 +113,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PickingTheDatesReloadsTheList()
+        {
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                Find<DateTimePicker>(lForm, "startDatePicker").Value = Day.AddDays(1);
+                Assert.Equal(new[] { "11/06/2030 09:00:00" }, Rows(lForm).Select(r => r[4]));
+                Find<DateTimePicker>(lForm, "endDatePicker").Value = Day.AddDays(5);
+                Assert.Equal(new[] { "11/06/2030 09:00:00", "15/06/2030 09:00:00" }, Rows(lForm).Select(r => r[4]));
+            }
+        }
+
+        [Fact]
         public void SaveStoresTheEditedClockOutAndWhoChangedIt()
         {
             using (SulTimeAndAttendance lForm = Open(15001))

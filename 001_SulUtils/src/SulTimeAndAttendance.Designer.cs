@@ -64,6 +64,7 @@ namespace SulUtils
             this.startDatePicker.Size = new System.Drawing.Size(169, 20);
             this.startDatePicker.TabIndex = 2;
             this.startDatePicker.CloseUp += new System.EventHandler(this.startDatePicker_CloseUp);
+            this.startDatePicker.ValueChanged += new System.EventHandler(this.startDatePicker_CloseUp);
             // 
             // label2
             // 
@@ -90,6 +91,7 @@ namespace SulUtils
             this.endDatePicker.Size = new System.Drawing.Size(169, 20);
             this.endDatePicker.TabIndex = 5;
             this.endDatePicker.CloseUp += new System.EventHandler(this.endDatePicker_CloseUp);
+            this.endDatePicker.ValueChanged += new System.EventHandler(this.endDatePicker_CloseUp);
             // 
             // label4
             // 
