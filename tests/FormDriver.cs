@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +25,18 @@ namespace Tests
         {
             pGrid.CurrentCell = pGrid.Rows[pRow].Cells[pCol];
             typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pGrid, new object[] { new DataGridViewCellEventArgs(pCol, pRow) });
+        }
+
+        /// <summary>
+        /// A left mouse click in the middle of a grid cell, as the mouse sends it to the grid: the
+        /// button down (WM_LBUTTONDOWN) and up (WM_LBUTTONUP).
+        /// </summary>
+        public static void MouseClickCell(DataGridView pGrid, int pCol, int pRow)
+        {
+            Rectangle lCell = pGrid.GetCellDisplayRectangle(pCol, pRow, false);
+            IntPtr lAt = (IntPtr)((lCell.Y + lCell.Height / 2) << 16 | (lCell.X + lCell.Width / 2));
+            foreach (int lMessage in new[] { 0x201, 0x202 })
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pGrid, new object[] { Message.Create(pGrid.Handle, lMessage, (IntPtr)(lMessage == 0x201 ? 1 : 0), lAt) });
         }
 
         /// <summary>

@@ -125,6 +125,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ARowTickedWithTheMouseIsSaved()
+        {
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                DataGridView lGrid = Find<DataGridView>(lForm, "dataGridView");
+                MouseClickCell(lGrid, 2, 0);
+                Button lSave = Find<Button>(lForm, "ClockOutButton");
+                lSave.Focus(); // as the mouse on Save takes the focus from the grid
+                Assert.True(Convert.ToBoolean(lGrid[2, 0].Value));
+                Click(lSave, DialogResult.Yes);
+            }
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdActivityLog WHERE UserID = 15000 AND ActivityCategoryID = 100 AND Description LIKE '%Cid Cook'"));
+        }
+
+        [Fact]
         public void SaveStoresTheEditedClockOutAndWhoChangedIt()
         {
             using (SulTimeAndAttendance lForm = Open(15001))

@@ -212,6 +212,7 @@ namespace SulUtils
             this.checkbox.FillWeight = 50F;
             this.checkbox.HeaderText = "";
             this.checkbox.Name = "checkbox";
+            this.checkbox.ReadOnly = true;
             this.checkbox.Width = 40;
             // 
             // employeeName
