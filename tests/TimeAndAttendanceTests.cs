@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using SulUtils;
@@ -110,6 +111,23 @@ namespace Tests
                 Application.DoEvents();
                 Assert.False(lForm.Visible);
             }
+        }
+
+        /// <summary>
+        /// A form left to the finalizer after the refusal ends the example's process with a GDI+ error.
+        /// </summary>
+        [Fact]
+        public void TheExampleDisposesTheFormItRefused()
+        {
+            Seed.Sql("DELETE FROM SxUserPermissions WHERE UserID = 15000 AND PermissionID = 1");
+            SulTimeAndAttendance lForm = null;
+            using (Timer lTimer = new Timer { Interval = 50 })
+            {
+                lTimer.Tick += (s, e) => lForm = lForm ?? Application.OpenForms.OfType<SulTimeAndAttendance>().FirstOrDefault();
+                lTimer.Start();
+                Do(() => typeof(TimeAndAttendanceExample.Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "boss15000" } }), DialogResult.OK);
+            }
+            Assert.True(lForm.IsDisposed);
         }
 
         [Fact]

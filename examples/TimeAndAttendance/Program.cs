@@ -18,7 +18,8 @@ namespace TimeAndAttendanceExample
         static void Main(string[] args)
         {
             LogIn(args.Length > 0 ? args[0] : "manager");
-            new SulTimeAndAttendance().ShowDialog();
+            using (SulTimeAndAttendance lForm = new SulTimeAndAttendance())
+                lForm.ShowDialog();
         }
 
         /// <summary>
