@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using SulUtils;
@@ -110,6 +111,50 @@ namespace Tests
                 Application.DoEvents();
                 Assert.False(lForm.Visible);
             }
+        }
+
+        /// <summary>
+        /// A form left to the finalizer after the refusal ends the example's process with a GDI+ error.
+        /// </summary>
+        [Fact]
+        public void TheExampleDisposesTheFormItRefused()
+        {
+            Seed.Sql("DELETE FROM SxUserPermissions WHERE UserID = 15000 AND PermissionID = 1");
+            SulTimeAndAttendance lForm = null;
+            using (Timer lTimer = new Timer { Interval = 50 })
+            {
+                lTimer.Tick += (s, e) => lForm = lForm ?? Application.OpenForms.OfType<SulTimeAndAttendance>().FirstOrDefault();
+                lTimer.Start();
+                Do(() => typeof(TimeAndAttendanceExample.Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "boss15000" } }), DialogResult.OK);
+            }
+            Assert.True(lForm.IsDisposed);
+        }
+
+        [Fact]
+        public void PickingTheDatesReloadsTheList()
+        {
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                Find<DateTimePicker>(lForm, "startDatePicker").Value = Day.AddDays(1);
+                Assert.Equal(new[] { "11/06/2030 09:00:00" }, Rows(lForm).Select(r => r[4]));
+                Find<DateTimePicker>(lForm, "endDatePicker").Value = Day.AddDays(5);
+                Assert.Equal(new[] { "11/06/2030 09:00:00", "15/06/2030 09:00:00" }, Rows(lForm).Select(r => r[4]));
+            }
+        }
+
+        [Fact]
+        public void ARowTickedWithTheMouseIsSaved()
+        {
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                DataGridView lGrid = Find<DataGridView>(lForm, "dataGridView");
+                MouseClickCell(lGrid, 2, 0);
+                Button lSave = Find<Button>(lForm, "ClockOutButton");
+                lSave.Focus(); // as the mouse on Save takes the focus from the grid
+                Assert.True(Convert.ToBoolean(lGrid[2, 0].Value));
+                Click(lSave, DialogResult.Yes);
+            }
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdActivityLog WHERE UserID = 15000 AND ActivityCategoryID = 100 AND Description LIKE '%Cid Cook'"));
         }
 
         [Fact]
