@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
+using System.Linq;
 
 namespace BelraBex
 {
@@ -211,6 +212,119 @@ namespace BelraBex
             foreach (int lID in lIDs)
                 lInvoices.Add(new SdhInvoice(lID));
             return lInvoices;
+        }
+
+        /// <summary>
+        /// The invoice's transactions (their invoice lines not cancelled) and, with
+        /// pCheckShowAllocations, the payments allocated to it, by date.
+        /// </summary>
+        public static List<Structs.AllocInvoiceTransDetail> LoadTransInvoicesView(SdhInvoice pInvoice, bool pCheckShowAllocations)
+        {
+            return SdlCache.LoadList("SELECT X.InvoiceID,T.TransactionID,T.DateEffective,ISNULL(T.Comments,''),X.Amount,X.IsAllocated," +
+                "(SELECT P.Name FROM SdlProducts P WHERE P.ProductID=T.ProductID),(SELECT P.Name FROM SdlPaymentTypes P WHERE P.PaymentTypeID=T.PaymentTypeID)" +
+                " FROM SxInvoiceTransaction X INNER JOIN SdTransactions T ON T.TransactionID=X.TransactionID WHERE X.InvoiceID=@ID AND (X.IsCancelled IS NULL OR X.IsCancelled=@No)" +
+                (pCheckShowAllocations ? "" : " AND X.IsAllocated=@No") + " ORDER BY T.DateEffective,T.TransactionID",
+                (db, r) => new Structs.AllocInvoiceTransDetail
+                {
+                    InvoiceID = db.SQLGetId(r, 0),
+                    TransactionID = db.SQLGetId(r, 1),
+                    DateEffective = db.SQLGetDateTime(r, 2),
+                    Description = db.SQLGetString(r, 6).Length > 0 ? db.SQLGetString(r, 6) : db.SQLGetString(r, 7).Length > 0 ? db.SQLGetString(r, 7) : db.SQLGetString(r, 3),
+                    Amount = db.SQLGetDecimal(r, 4),
+                    IsAllocation = db.SQLGetBoolean(r, 5)
+                }, "@ID", pInvoice.InvoiceID, "@No", false);
+        }
+
+        /// <summary>
+        /// Moves the date of a transaction of the invoice; not once a day-end has taken it in.
+        /// </summary>
+        public static Structs.ResponseStruct InvoiceTransViewDateChange(Structs.UpdateInvoiceTransactionDate pData)
+        {
+            Structs.ResponseStruct lResponse = new Structs.ResponseStruct { ID = pData.TransactionID, CaptionText = "Transaction date" };
+            lResponse.Result = SdlCache.Execute("UPDATE SdTransactions SET DateEffective=@Date WHERE TransactionID=@ID AND SalesReconID IS NULL" +
+                " AND TransactionID IN (SELECT X.TransactionID FROM SxInvoiceTransaction X WHERE X.InvoiceID=@InvoiceID)",
+                "@Date", pData.NewDate, "@ID", pData.TransactionID, "@InvoiceID", pData.InvoiceID) > 0;
+            lResponse.MessageText = lResponse.Result ? "The transaction date was changed." : "The transaction is not on the invoice or a day-end has taken it in; its date was not changed.";
+            return lResponse;
+        }
+
+        /// <summary>
+        /// Takes the allocations of the payments in the invoice's Transactions off the invoice,
+        /// or all its allocations when none is given.
+        /// </summary>
+        public static Structs.ResponseStruct RemoveAllocationViewInvoiceTrans(SdhInvoice pInvoice)
+        {
+            List<int> lIDs = (pInvoice.Transactions ?? new List<SdhTransaction>()).Select(t => t.TransactionID).ToList();
+            List<object> lParams = new List<object> { "@ID", pInvoice.InvoiceID, "@Yes", true };
+            for (int i = 0; i < lIDs.Count; i++)
+            {
+                lParams.AddRange(new object[] { "@T" + i, lIDs[i] });
+            }
+            int lRemoved = SdlCache.Execute("UPDATE SxInvoiceTransaction SET IsCancelled=@Yes WHERE InvoiceID=@ID AND IsAllocated=@Yes AND (IsCancelled IS NULL OR IsCancelled<>@Yes)" +
+                (lIDs.Count > 0 ? " AND TransactionID IN (" + string.Join(",", Enumerable.Range(0, lIDs.Count).Select(i => "@T" + i)) + ")" : ""), lParams.ToArray());
+            return new Structs.ResponseStruct { ID = pInvoice.InvoiceID, Result = lRemoved > 0, CaptionText = "Allocations", MessageText = lRemoved + " allocation(s) removed." };
+        }
+
+        public SdhInvoice()
+        {
+        }
+
+        public SdhInvoice LoadInvoice1(int pInvoiceID)
+        {
+            return new SdhInvoice(pInvoiceID);
+        }
+
+        /// <summary>
+        /// An invoice may not be dated before the last day-end: that day is closed.
+        /// </summary>
+        public static bool IsValidInvoiceDate(DateTime pDateTime)
+        {
+            return pDateTime.Date >= DayEndAnalysisClass.getLastDayEndDate().Date;
+        }
+
+        /// <summary>
+        /// A stored invoice that is neither cancelled nor a pro forma and carries no credit note
+        /// that stands.
+        /// </summary>
+        public static bool MayCreditNoteInvoice(int pInvoiceID, int pActiveUserID)
+        {
+            return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdInvoices I WHERE I.InvoiceID=@ID AND (I.IsCancelled IS NULL OR I.IsCancelled=@No) AND (I.IsProforma IS NULL OR I.IsProforma=@No)" +
+                " AND NOT EXISTS (SELECT 1 FROM SdTransactions T WHERE T.CreditNote_InvoiceID=I.InvoiceID AND T.Cancel_TransactionID IS NULL)", "@ID", pInvoiceID, "@No", false)) > 0;
+        }
+
+        /// <summary>
+        /// The invoices of an account (pIsAccount), of a reservation, or of a group reservation
+        /// and its rooms (pIsGroup); cancelled ones only with pShowCancel.
+        /// </summary>
+        public static List<Structs.InvoiceViewStruct> LoadInvoicesView(int pID, bool pIsAccount, bool pIsGroup, bool pShowCancel)
+        {
+            string lWhere = pIsAccount ? "I.AccountID=@ID" : pIsGroup ? "(I.ReservationID=@ID OR I.ReservationID IN (SELECT R.ReservationID FROM SdReservations R WHERE R.Group_ReservationID=@ID))" : "I.ReservationID=@ID";
+            return SdlCache.LoadList("SELECT I.InvoiceID,I.IssueDate,I.AccountID,I.ReservationID,I.IsCancelled,I.IsProforma,I.Comments," +
+                "(SELECT SUM(T.Amount) FROM SxInvoiceTransaction X JOIN SdTransactions T ON T.TransactionID=X.TransactionID WHERE X.InvoiceID=I.InvoiceID AND (X.IsCancelled IS NULL OR X.IsCancelled=@No)) " +
+                "FROM SdInvoices I WHERE " + lWhere + (pShowCancel ? "" : " AND (I.IsCancelled IS NULL OR I.IsCancelled=@No)") + " ORDER BY I.InvoiceID",
+                (db, r) => new Structs.InvoiceViewStruct
+                {
+                    InvoiceID = db.SQLGetId(r, 0), IssueDate = db.SQLGetDateTime(r, 1), AccountID = db.SQLGetId(r, 2), ReservationID = db.SQLGetId(r, 3),
+                    IsCancelled = db.SQLGetBoolean(r, 4), IsProforma = db.SQLGetBoolean(r, 5), Comments = db.SQLGetString(r, 6), Amount = db.SQLGetDecimal(r, 7)
+                }, "@ID", pID, "@No", false);
+        }
+
+        private static int countOnReservation(int pResID, string pAccount)
+        {
+            return Convert.ToInt32(SdlCache.Scalar("SELECT COUNT(*) FROM SdInvoices WHERE ReservationID=@ResID AND (IsCancelled IS NULL OR IsCancelled=@No) AND AccountID IS " + pAccount, "@ResID", pResID, "@No", false));
+        }
+
+        /// <summary>
+        /// The reservation's invoices that stand, made out to an account.
+        /// </summary>
+        public static int CountAccountInvoicesOnReservation(int pResID)
+        {
+            return countOnReservation(pResID, "NOT NULL");
+        }
+
+        public static int CountGuestInvoicesOnReservation(int pResID)
+        {
+            return countOnReservation(pResID, "NULL");
         }
     }
 }

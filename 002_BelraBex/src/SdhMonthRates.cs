@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
+using System.Linq;
 
 namespace BelraBex
 {
@@ -110,6 +111,83 @@ namespace BelraBex
                 throw new Exception("Could not load the rates of rate name " + pRateNameID.ToString() + " for " + pMonth.ToString() + "/" + pYear.ToString(), ex);
             }
             mRateVals = lRateVals;
+        }
+
+        /// <summary>
+        /// For the rates calendar: each month of pYear and whether the rate has rates in it.
+        /// </summary>
+        public static List<object> CheckYearForMonthRates(int pRateNameID, int pYear)
+        {
+            List<int> lMonths = SdlCache.LoadList("SELECT DISTINCT RateMonth FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateYear=@Year",
+                (db, r) => db.SQLGetId(r, 0), "@RateNameID", pRateNameID, "@Year", pYear);
+            return Enumerable.Range(1, 12).Select(m => (object)new { Month = m, HasRates = lMonths.Contains(m) }).ToList();
+        }
+
+        private const string accomRows = "ProductTypeID>0", productRows = "ProductID>0";
+
+        /// <summary>
+        /// Puts the rates of the rate in the month of pFromDate into the month of pRatesDate, in
+        /// place of the rates there: the accommodation rows (per product type) when pIsAccom,
+        /// otherwise the product rows. With pRetainPattern each day takes the value of a day of
+        /// the same weekday in the source month; without it the source's same day of the month.
+        /// </summary>
+        public static Structs.ResponseStruct CopyFromOtherMonth(DateTime pRatesDate, DateTime pFromDate, bool pRetainPattern, int pRateNameID, bool pIsAccom, int pActiveUserID)
+        {
+            string lKind = pIsAccom ? accomRows : productRows;
+            List<kRateVals> lRows = new SdhMonthRates(pFromDate.Month, pFromDate.Year, pRateNameID).mRateVals.FindAll(r => (pIsAccom ? r.mProductTypeID : r.mProductID) > 0);
+            if (lRows.Count == 0)
+                return new Structs.ResponseStruct { Result = false, MessageText = "There are no rates in " + pFromDate.ToString("MMMM yyyy") + " to copy." };
+
+            SdlCache.Execute("DELETE FROM SdlMonthRates WHERE RateNameID=@RateNameID AND RateMonth=@Month AND RateYear=@Year AND " + lKind,
+                "@RateNameID", pRateNameID, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year);
+            int lShift = ((int)new DateTime(pRatesDate.Year, pRatesDate.Month, 1).DayOfWeek - (int)new DateTime(pFromDate.Year, pFromDate.Month, 1).DayOfWeek + 7) % 7;
+            foreach (kRateVals lRow in lRows)
+            {
+                int lID = SdlCache.NewID("SdlMonthRates", "MonthRateID");
+                SdlCache.Execute("INSERT INTO SdlMonthRates (MonthRateID,RateNameID,ProductTypeID,ProductID,RateMonth,RateYear,InvoiceDescription,VenueID,RateType,IsActive,IsPackage) VALUES (@ID,@RateNameID,@ProductTypeID,@ProductID,@Month,@Year,@Description,@VenueID,@RateType,@IsActive,@IsPackage)",
+                    "@ID", lID, "@RateNameID", pRateNameID, "@ProductTypeID", lRow.mProductTypeID > 0 ? (object)lRow.mProductTypeID : null,
+                    "@ProductID", lRow.mProductID > 0 ? (object)lRow.mProductID : null, "@Month", pRatesDate.Month, "@Year", pRatesDate.Year, "@Description", lRow.mInvoiceDescription,
+                    "@VenueID", lRow.mVenueID > 0 ? (object)lRow.mVenueID : null, "@RateType", lRow.mRateType, "@IsActive", lRow.mIsActive, "@IsPackage", lRow.mIsPackage);
+                List<decimal>[] lKinds = lRow.kinds();
+                for (int lDay = 0; lDay < 31; lDay++)
+                {
+                    int lFrom = pRetainPattern ? lDay + lShift : lDay;
+                    while (pRetainPattern && lFrom >= DateTime.DaysInMonth(pFromDate.Year, pFromDate.Month))
+                        lFrom -= 7;
+                    List<object> lParams = new List<object> { "@ID", lID, "@Day", lDay + 1, "@Quantity", lRow.mQuantity[lFrom] };
+                    for (int i = 0; i < lKinds.Length; i++)
+                        lParams.AddRange(new object[] { "@V" + i, lKinds[i][lFrom] });
+                    SdlCache.Execute("INSERT INTO SdlMonthRateDays (MonthRateID,RateDay,Quantity," + dayColumns + ") VALUES (@ID,@Day,@Quantity," + string.Join(",", lKinds.Select((k, i) => "@V" + i)) + ")", lParams.ToArray());
+                }
+            }
+            return new Structs.ResponseStruct { ID = pRateNameID, Result = true, MessageText = lRows.Count + " rates copied." };
+        }
+
+        /// <summary>
+        /// Takes the product's (or, without one, the product type's) rows of the rate out of every month.
+        /// </summary>
+        public bool RemoveMonthRates(int pProductID, int pProductTypeID, int pRateNameID, int pActiveUserID)
+        {
+            return SdlCache.Execute("DELETE FROM SdlMonthRates WHERE RateNameID=@RateNameID AND " + (pProductID > 0 ? "ProductID=@ID" : "ProductTypeID=@ID"),
+                "@RateNameID", pRateNameID, "@ID", pProductID > 0 ? pProductID : pProductTypeID) > 0;
+        }
+
+        /// <summary>
+        /// A month without rates gets an empty row to fill in: per active accommodation product type
+        /// for a room rate, per active product of the other types for a product rate.
+        /// </summary>
+        public static void CheckForEmptyRates(ref SdhMonthRates pMonthRates, int pRateNameID, int pMonth, int pYear)
+        {
+            if (pMonthRates.mRateVals != null && pMonthRates.mRateVals.Count > 0)
+                return;
+            bool lProductRate = Convert.ToBoolean(SdlCache.Scalar("SELECT IsProductRate FROM SdlRateNames WHERE RateNameID=@RateNameID", "@RateNameID", pRateNameID) ?? false);
+            string lSql = lProductRate
+                ? "SELECT -1,P.ProductID FROM SdlProducts P JOIN SdlProductTypes T ON T.ProductTypeID=P.ProductTypeID WHERE P.IsActive=@IsActive AND T.ProductTypeType<>0 ORDER BY P.ProductID"
+                : "SELECT ProductTypeID,-1 FROM SdlProductTypes WHERE IsActive=@IsActive AND ProductTypeType=0 ORDER BY ProductTypeID";
+            pMonthRates.mRateVals = SdlCache.LoadList(lSql, (db, r) => new kRateVals
+            {
+                mMonthRateID = -1, mRateNameID = pRateNameID, mProductTypeID = db.SQLGetId(r, 0), mProductID = db.SQLGetId(r, 1), mMonth = pMonth, mYear = pYear
+            }, "@IsActive", true);
         }
     }
 }

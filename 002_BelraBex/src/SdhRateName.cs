@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelraBex
 {
@@ -27,6 +28,16 @@ namespace BelraBex
                     IsMonthRate = db.SQLGetBoolean(r, 4),
                     PackageDetails = db.SQLGetString(r, 5)
                 });
+        }
+
+        /// <summary>
+        /// A new rate: not stored yet (-1) and active.
+        /// </summary>
+        public SdhRateName()
+        {
+            RateNameID = -1;
+            IsActive = true;
+            Name = "";
         }
     }
 }

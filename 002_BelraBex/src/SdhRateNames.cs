@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Collections.Generic;
 
 namespace BelraBex
 {
@@ -65,6 +66,62 @@ namespace BelraBex
         public static bool IsValidChannelPackage(int pRateNameID, bool pOwnWebsiteChannel)
         {
             return pOwnWebsiteChannel || IsPackageInclusive(pRateNameID);
+        }
+
+        private const string listSql = "SELECT RateNameID,Name,Description,IsActive,IsPackage,IsMonthRate,Linked_RuleID FROM SdlRateNames WHERE IsProductRate=@IsProductRate";
+
+        private static List<Structs.RoomRatesListItemStruct> loadList(bool pProductRates, bool pViewDeleted)
+        {
+            return SdlCache.LoadList(listSql + (pViewDeleted ? "" : " AND IsActive=@IsActive") + " ORDER BY Name",
+                (db, r) => new Structs.RoomRatesListItemStruct
+                {
+                    RateNameID = db.SQLGetId(r, 0),
+                    Name = db.SQLGetString(r, 1),
+                    Description = db.SQLGetString(r, 2),
+                    IsActive = db.SQLGetBoolean(r, 3),
+                    IsPackage = db.SQLGetBoolean(r, 4),
+                    IsMonthRate = db.SQLGetBoolean(r, 5),
+                    LinkedRuleID = db.SQLGetId(r, 6),
+                    LinkedRule = new LinkedRateRule(db.SQLGetId(r, 6)).GetRuleDisplayString()
+                }, "@IsProductRate", pProductRates, "@IsActive", true);
+        }
+
+        /// <summary>
+        /// The room rates, the inactive (deleted) ones too when pViewDeleted.
+        /// </summary>
+        public static List<Structs.RoomRatesListItemStruct> LoadRoomRatesList(bool pViewDeleted)
+        {
+            return loadList(false, pViewDeleted);
+        }
+
+        public static List<Structs.ProductsRatesListItemStruct> LoadProductsRatesList(bool pViewDeleted)
+        {
+            return loadList(true, pViewDeleted).Select(r => new Structs.ProductsRatesListItemStruct
+            {
+                RateNameID = r.RateNameID, Name = r.Name, Description = r.Description, IsActive = r.IsActive, LinkedRuleID = r.LinkedRuleID, LinkedRule = r.LinkedRule
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The rate name, or a new one when it is not stored.
+        /// </summary>
+        public static SdhRateName LoadRateName(int pRateNameID)
+        {
+            return SdhRateName.LoadAll().FirstOrDefault(r => r.RateNameID == pRateNameID) ?? new SdhRateName();
+        }
+
+        /// <summary>
+        /// Takes the link to another rate off the rate, which then keeps its own values.
+        /// </summary>
+        public static bool UnLinkRate(int pRateNameID)
+        {
+            return SdlCache.Execute("UPDATE SdlRateNames SET Linked_RuleID=NULL WHERE RateNameID=@RateNameID", "@RateNameID", pRateNameID) == 1;
+        }
+
+        public static Structs.ResponseStruct SetIsActive(int pRateNameID, bool pIsActive)
+        {
+            bool lResult = SdlCache.SetIsActive((int)Structs.ActivateDataTableItem.ItemTypes.RateNames, new List<int> { pRateNameID }, pIsActive);
+            return new Structs.ResponseStruct { ID = pRateNameID, Result = lResult, MessageText = lResult ? "" : "The rate was not found." };
         }
     }
 }

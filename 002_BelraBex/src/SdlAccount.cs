@@ -3,6 +3,7 @@ using System.Data;
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using SBase;
+using System.Collections.Generic;
 
 namespace BelraBex
 {
@@ -44,6 +45,34 @@ namespace BelraBex
                 Utils.WriteLog(ex, Utils.LogType.DataAccess);
                 throw new Exception("Could not read " + pTable + "." + pColumn + " of " + pIDColumn + "=" + pID.ToString(), ex);
             }
+        }
+
+        /// <summary>
+        /// Whether the account's specials show by themselves when it is picked.
+        /// </summary>
+        public static bool GetSpecialAutoDisplay(int pAccountID)
+        {
+            return Convert.ToBoolean(SdlCache.Scalar("SELECT SpecialAutoDisplay FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountID=@ID", "@ID", pAccountID) ?? false);
+        }
+
+        /// <summary>
+        /// The names of the accounts on the transactions of day-end pReconID (pIsDayEnd) or of
+        /// accounting export pReconID that have no account number in the accounting system.
+        /// </summary>
+        public static List<string> GetInValidPastelAccounts(int pReconID, bool pIsDayEnd)
+        {
+            return withoutAccountNumber("T." + (pIsDayEnd ? "SalesReconID" : "Pastel_ExportID") + "=@ID", pReconID);
+        }
+
+        /// <summary>
+        /// The names of the accounts on the transactions pWhere selects (alias T, its value @ID)
+        /// whose AccountNumber is empty.
+        /// </summary>
+        internal static List<string> withoutAccountNumber(string pWhere, int pID)
+        {
+            string lTable = SdlCache.GetSharedTableName("SdAccounts");
+            return SdlCache.LoadList("SELECT A.Name FROM " + lTable + " A WHERE (A.AccountNumber IS NULL OR LTRIM(A.AccountNumber)='')" +
+                " AND A.AccountID IN (SELECT T.AccountID FROM SdTransactions T WHERE " + pWhere + ") ORDER BY A.Name", (db, r) => db.SQLGetString(r, 0), "@ID", pID);
         }
     }
 

@@ -5,6 +5,8 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.Serialization;
 using BelraBex.Views;
+using System.Linq;
+using CurrencyCodes;
 
 namespace BelraBex
 {
@@ -128,6 +130,20 @@ namespace BelraBex
                     IsGalleryImage = db.SQLGetBoolean(r, 3),
                     Image = r.IsDBNull(4) ? null : ImageExtensions.FromBytes((byte[])r.GetValue(4))
                 }, pParams);
+        }
+
+        /// <summary>
+        /// The picture as BMP bytes (GetVenueLogo hands them on as image/bmp); null for no picture.
+        /// </summary>
+        public static byte[] ConvertToByteArray(System.Drawing.Image pImage)
+        {
+            if (pImage == null)
+                return null;
+            using (System.IO.MemoryStream lStream = new System.IO.MemoryStream())
+            {
+                pImage.Save(lStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                return lStream.ToArray();
+            }
         }
     }
 }

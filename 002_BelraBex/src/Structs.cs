@@ -362,4 +362,429 @@ namespace BelraBex.Structs
     }
 
     #endregion
+
+    /// <summary>
+    /// The list items (Type) whose IDs are set active or inactive together.
+    /// </summary>
+    public struct ActivateDataTableItem
+    {
+        public enum ItemTypes
+        {
+            PaymentTypes,
+            ExpenseTypes,
+            ProductTypes,
+            Products,
+            RateNames,
+            Users,
+            ReservationStatuses,
+            Levies,
+            HousekeepingLocations,
+            POSRevenueCentres
+        }
+
+        public ItemTypes Type;
+        public List<int> IDs;
+        public bool IsActive;
+    }
+
+    /// <summary>
+    /// A sales category as a POS terminal's printer list shows it: Selected when the terminal sells it.
+    /// </summary>
+    public struct CategoryStoragePrinter
+    {
+        public int CategoryID;
+        public string Name;
+        public bool Selected;
+    }
+
+    /// <summary>
+    /// The question put before a cash-up: what the users to cash up took.
+    /// </summary>
+    public struct CashUpResponseStruct
+    {
+        public bool Result;
+        public bool SingleUser;
+        public decimal Total;
+        public string CaptionText;
+        public string MessageText;
+    }
+
+    /// <summary>
+    /// One line of an invoice's transaction view: a transaction of the invoice or a payment
+    /// allocated to it (IsAllocation).
+    /// </summary>
+    public struct AllocInvoiceTransDetail
+    {
+        public int InvoiceID;
+        public int TransactionID;
+        public DateTime DateEffective;
+        public string Description;
+        public decimal Amount;
+        public bool IsAllocation;
+    }
+
+    public struct UpdateInvoiceTransactionDate
+    {
+        public int InvoiceID;
+        public int TransactionID;
+        public DateTime NewDate;
+    }
+
+    /// <summary>
+    /// The outcome of cancelling a reservation's transactions: those cancelled and those left.
+    /// </summary>
+    public struct ReservationTransCanceledStruct
+    {
+        public bool Result;
+        public List<int> Cancelled;
+        public List<int> NotCancelled;
+        public string MessageText;
+    }
+
+    /// <summary>
+    /// A reservation of a group and the guest it holds after the contact move.
+    /// </summary>
+    public struct ReservationMoveDetail
+    {
+        public int ReservationID;
+        public int ContactID;
+        public string GuestName;
+        public bool Moved;
+    }
+
+    /// <summary>
+    /// The stay a reservation is copied onto, and the room type to offer rooms of (-1: all).
+    /// </summary>
+    public struct ReservationCopyloadParams
+    {
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+        public int ProductTypeID;
+    }
+
+    public struct LoadRoomsDataTable
+    {
+        public int ProductID;
+        public int ProductTypeID;
+        public string Name;
+        public string Description;
+        public string ProductTypeName;
+    }
+
+    /// <summary>
+    /// Which online reservations to list: arriving (or, without ByArrivalDate, made) from DateFrom
+    /// to DateTo, of a channel (-1: all), cancelled ones only with ShowCancelled.
+    /// </summary>
+    public struct ReservationManagementFilterStruct
+    {
+        public DateTime DateFrom;
+        public DateTime DateTo;
+        public bool ByArrivalDate;
+        public int ChannelID;
+        public bool ShowCancelled;
+    }
+
+    public struct ReservationManagementStruct
+    {
+        public int ReservationID;
+        public string WebResNumber;
+        public int ChannelID;
+        public string ChannelName;
+        public string GuestName;
+        public DateTime DateArrival;
+        public DateTime DateDepart;
+        public DateTime DateCreated;
+        public int ReservationStatusID;
+    }
+
+    /// <summary>
+    /// A room taken out of use from DateFrom to DateTo (a reservation of the room, BlockedRoomID its number).
+    /// </summary>
+    public struct BlockedReservation
+    {
+        public int BlockedRoomID;
+        public int ProductID;
+        public DateTime DateFrom;
+        public DateTime DateTo;
+        public string Reason;
+    }
+
+    /// <summary>
+    /// Transactions (TransactionIDs) of the reservation ReservationID to move to To_ReservationID.
+    /// </summary>
+    public struct SplitTransData
+    {
+        public int ReservationID;
+        public int To_ReservationID;
+        public List<int> TransactionIDs;
+    }
+
+    /// <summary>
+    /// Transactions (TransactionIDs) to move to the reservation ReservationID.
+    /// </summary>
+    public struct ReAllocateTransData
+    {
+        public int ReservationID;
+        public List<int> TransactionIDs;
+    }
+
+    /// <summary>
+    /// A transaction carrying a tip, with the user who took it.
+    /// </summary>
+    public struct TipInfo
+    {
+        public int TransactionID;
+        public int ReservationID;
+        public int UserID;
+        public string UserName;
+        public DateTime DateEffective;
+        public decimal TipAmount;
+        public bool TipPaid;
+    }
+
+    /// <summary>
+    /// A line of the room rates or product rates list: a rate name and the rule linking it to another rate.
+    /// </summary>
+    public struct RoomRatesListItemStruct
+    {
+        public int RateNameID;
+        public string Name;
+        public string Description;
+        public bool IsActive;
+        public bool IsPackage;
+        public bool IsMonthRate;
+        public int LinkedRuleID;
+        public string LinkedRule;
+    }
+
+    public struct ProductsRatesListItemStruct
+    {
+        public int RateNameID;
+        public string Name;
+        public string Description;
+        public bool IsActive;
+        public int LinkedRuleID;
+        public string LinkedRule;
+    }
+
+    /// <summary>
+    /// A group reservation with the number of rooms booked under it.
+    /// </summary>
+    public struct ManageGroupRow
+    {
+        public int ReservationID;
+        public string GroupName;
+        public string GuestName;
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+        public int Rooms;
+    }
+
+    public struct SurveyAnswer
+    {
+        public string Question;
+        public int Score;
+    }
+
+    /// <summary>
+    /// A guest survey or review with its answers.
+    /// </summary>
+    public struct Survey
+    {
+        public int SurveyID;
+        public string BDCReviewID;
+        public int ReservationID;
+        public int ContactID;
+        public string GuestName;
+        public DateTime DateCreated;
+        public decimal Score;
+        public string Comments;
+        public List<SurveyAnswer> Answers;
+    }
+
+    /// <summary>
+    /// A tax and whether it applies (to the product type, or to the reservation where it has its own selection).
+    /// </summary>
+    public struct TaxInfo
+    {
+        public int TaxID;
+        public string Name;
+        public bool IsDefault;
+        public bool Selected;
+    }
+
+    public struct ProductTypeInfo
+    {
+        public int ProductTypeID;
+        public string Name;
+        public int ProductTypeType;
+        public bool IsActive;
+        public int Products;
+    }
+
+    /// <summary>
+    /// A line of an invoices view: the invoice and the total of its transactions.
+    /// </summary>
+    public struct InvoiceViewStruct
+    {
+        public int InvoiceID;
+        public DateTime IssueDate;
+        public int AccountID;
+        public int ReservationID;
+        public bool IsCancelled;
+        public bool IsProforma;
+        public decimal Amount;
+        public string Comments;
+    }
+
+    /// <summary>
+    /// A conference reservation that has not ended.
+    /// </summary>
+    public struct ConfListStruct
+    {
+        public int ReservationID;
+        public string Name;
+        public string ProductName;
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+    }
+
+    /// <summary>
+    /// A deleted (inactive) product, product type (category) or sub-category; Type names which.
+    /// </summary>
+    public struct DeletedProductsList
+    {
+        public int ID;
+        public string Name;
+        public string Type;
+    }
+
+    /// <summary>
+    /// A product as the back office lists it, with its category (product type) and sub-category.
+    /// </summary>
+    public struct ProductsList
+    {
+        public int ProductID;
+        public string Name;
+        public string Description;
+        public int CategoryID;
+        public string CategoryName;
+        public int SubCategoryID;
+        public decimal Price;
+        public bool StockItem;
+        public bool IsSmallerUnit;
+        public bool IsActive;
+    }
+
+    /// <summary>
+    /// An accounting export (GarletorAccountingExports) with its balances and dates.
+    /// </summary>
+    public struct AccountingExportData
+    {
+        public int AccountingExportID;
+        public DateTime DateCreated;
+        public DateTime DateClosed;
+        public DateTime DateExported;
+        public decimal OpenBalance;
+        public decimal CloseBalance;
+    }
+
+    /// <summary>
+    /// A reservation whose guest paid more than was charged, or was refunded.
+    /// </summary>
+    public struct RefundReservations
+    {
+        public int ReservationID;
+        public string GuestName;
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+        public decimal Balance;
+        public bool Processed;
+    }
+
+    public struct RefundTransactions
+    {
+        public int TransactionID;
+        public DateTime DateEffective;
+        public string Comments;
+        public decimal Amount;
+    }
+
+    public struct BirthdaysStruct
+    {
+        public int ContactID;
+        public string Name;
+        public DateTime Birthday;
+    }
+
+    public struct AnniversariesStruct
+    {
+        public int ContactID;
+        public string Name;
+        public DateTime Anniversary;
+    }
+
+    public struct CancelledReservations
+    {
+        public int ReservationID;
+        public string GuestName;
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+        public DateTime CancelDate;
+        public string CancelReason;
+        public int RestoredID;
+    }
+
+    public struct NoShowReservations
+    {
+        public int ReservationID;
+        public string GuestName;
+        public string ProductName;
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+        public decimal Balance;
+    }
+
+    public struct ReadyForCheckInReservations
+    {
+        public int ReservationID;
+        public string GuestName;
+        public string ProductName;
+        public DateTime DateArrival;
+        public DateTime DateDeparture;
+        public int ReservationStatusID;
+        public int Guests;
+    }
+
+    public struct ReadyForCheckOutReservations
+    {
+        public int ReservationID;
+        public string GuestName;
+        public string ProductName;
+        public DateTime DateDeparture;
+        public decimal Balance;
+    }
+
+    /// <summary>
+    /// A charge (revenue transaction) with its product, quantity, price and tax.
+    /// </summary>
+    public struct RevenueDetails
+    {
+        public int TransactionID;
+        public int ProductID;
+        public string ProductName;
+        public int Quantity;
+        public decimal UnitPrice;
+        public decimal Amount;
+        public decimal Tax;
+        public DateTime DateEffective;
+    }
+
+    public struct ProductDisplaySequence
+    {
+        public int ProductID;
+        public int ProductTypeID;
+        public string Name;
+        public int DisplaySequence;
+    }
 }

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using BelraBex;
 using SPMS2CRS;
+using System;
+using BelraBex.Structs;
 
 namespace ChannelManagement
 {
@@ -57,6 +59,27 @@ namespace ChannelManagement
         public static bool GetVenueChannelsIsCurrencyInUse(int pVenueID, int pCurrencyNumber)
         {
             return GetVenueChannels(pVenueID).Any(C => C.mVenueChannel.CurrencyNumber == pCurrencyNumber);
+        }
+
+        /// <summary>
+        /// Keeps the venue's contract with the channel (SdChannelContracts), replacing the one
+        /// kept before. Only an accepted agreement on a channel of SdlChannels is kept.
+        /// </summary>
+        public static ResponseStruct SaveContractAgreement(ChannelContracts.ContractDetailsStruct pContractDetails, int pActiveUserID)
+        {
+            ResponseStruct lResponse = new ResponseStruct { ID = pContractDetails.ChannelID, CaptionText = "Contract agreement" };
+            if (!pContractDetails.Accepted || SdlCache.Scalar("SELECT ChannelID FROM SdlChannels WHERE ChannelID=@ID", "@ID", pContractDetails.ChannelID) == null)
+            {
+                lResponse.MessageText = pContractDetails.Accepted ? "The channel does not exist." : "The agreement was not accepted.";
+                return lResponse;
+            }
+            object[] lParams = { "@Venue", pContractDetails.VenueID, "@Channel", pContractDetails.ChannelID, "@Start", pContractDetails.ContractStartDate, "@Commission", pContractDetails.CommissionPercentage,
+                "@By", pContractDetails.AgreedBy, "@Yes", true, "@User", pActiveUserID, "@Now", DateTime.Now };
+            SdlCache.Execute("DELETE FROM SdChannelContracts WHERE VenueID=@Venue AND ChannelID=@Channel", lParams);
+            lResponse.Result = SdlCache.Execute("INSERT INTO SdChannelContracts (VenueID,ChannelID,ContractStartDate,CommissionPercentage,AgreedBy,Accepted,UserID,DateSaved)" +
+                " VALUES (@Venue,@Channel,@Start,@Commission,@By,@Yes,@User,@Now)", lParams) == 1;
+            lResponse.MessageText = lResponse.Result ? "The contract agreement was saved." : "The contract agreement could not be saved.";
+            return lResponse;
         }
     }
 }

@@ -34,5 +34,23 @@ namespace BelraBex
                 (db, r) => new Structs.ProductTypeInfo { ProductTypeID = db.SQLGetId(r, 0), Name = db.SQLGetString(r, 1), ProductTypeType = db.SQLGetZeroId(r, 2), IsActive = db.SQLGetBoolean(r, 3), Products = db.SQLGetZeroId(r, 4) },
                 "@Room", (int)Enums.ProductTypeType.Room);
         }
+
+        /// <summary>
+        /// The product types of SdlCache, only the active ones with pActiveOnly and only rooms
+        /// (accommodation) with pAccommodationOnly.
+        /// </summary>
+        public static List<SdhProductType> GetProductTypes(bool pActiveOnly, bool pAccommodationOnly)
+        {
+            return SdlCache.ProductTypes.FindAll(t => (!pActiveOnly || t.IsActive) && (!pAccommodationOnly || t.IsAccommodation));
+        }
+
+        /// <summary>
+        /// Reads the product types again from the database.
+        /// </summary>
+        public static bool Reload()
+        {
+            SdlCache.ReloadProductTypes();
+            return SdlCache.ProductTypes != null;
+        }
     }
 }
