@@ -30,7 +30,7 @@ namespace Tests
         [Fact]
         public void SendEmailDeliversToTheMailServer()
         {
-            string lSubject = "Issue12 " + Guid.NewGuid();
+            string lSubject = "BackOffice " + Guid.NewGuid();
             Assert.Equal("true", mHost.Post("SendEmail", "{\"To\":\"guest12200@example.com\",\"Subject\":\"" + lSubject + "\",\"Body\":\"Your stay\"}"));
             string lMail = null;
             for (int i = 0; i < 40 && lMail == null; i++, System.Threading.Thread.Sleep(250))
@@ -168,6 +168,18 @@ namespace Tests
             Assert.True((bool)JObject.Parse(mHost.Post("SaveContractAgreement?pActiveUserID=-1", "{\"VenueID\":12200,\"ChannelID\":84,\"ContractStartDate\":\"2032-01-01\",\"CommissionPercentage\":15,\"Accepted\":true}"))["Result"]);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdChannelContracts WHERE VenueID = 12200 AND ChannelID = 84 AND CommissionPercentage = 15"));
             Assert.False((bool)JObject.Parse(mHost.Post("SaveContractAgreement?pActiveUserID=-1", "{\"VenueID\":12200,\"ChannelID\":12299,\"Accepted\":true}"))["Result"]);
+        }
+
+        // J27: a user's security copied to another user replaces that user's; the user's display name.
+        [Fact]
+        public void UsersSecurityCopiedToAnotherUser()
+        {
+            RatesTests.SetUpRows();
+            Rows.Insert("SdUsers", "UserID, Username, Firstname, Lastname, IsActive", Rows.V(13000, "a", "Ada", "Admin", true), Rows.V(13001, "b", "Ben", "Bell", true));
+            Rows.Insert("SxUserPermissions", "UserID, PermissionID", Rows.V(13000, 5), Rows.V(13000, 7), Rows.V(13001, 9));
+            Assert.Equal("true", mHost.Get("CopyUsersSecurity?pFromUserID=13000&pToUserID=13001"));
+            Assert.Equal("[5,7]", mHost.Get("GetUsersSecurityIDValues?pUserID=13001"));
+            Assert.Equal("\"Ben Bell\"", mHost.Get("GetUserDisplayName?pUserID=13001"));
         }
     }
 }

@@ -64,8 +64,8 @@ namespace Tests
             Assert.Equal("true", mHost.Get("DayEndhasProvisionalConfirmed?pIncludeAccom=true&pDate=2001-01-10"));
             Seed.Sql("UPDATE SdReservations SET ReservationStatusID = 2 WHERE ReservationID = 11200");
             Assert.Equal("false", mHost.Get("DayEndhasProvisionalConfirmed?pIncludeAccom=true&pDate=2001-01-10"));
-            int lNext = int.Parse(mHost.Get("GetnextValueSequence?pSequenceName=Issue11Test"));
-            Assert.Equal(lNext + 1, int.Parse(mHost.Get("GetnextValueSequence?pSequenceName=Issue11Test")));
+            int lNext = int.Parse(mHost.Get("GetnextValueSequence?pSequenceName=ClosingTest"));
+            Assert.Equal(lNext + 1, int.Parse(mHost.Get("GetnextValueSequence?pSequenceName=ClosingTest")));
 
             DayEnd(11201, Jan(10), false);
             Assert.Equal(new[] { "30.00", "100.00", "-50.00", "80.00", "Stock" },
@@ -192,6 +192,67 @@ namespace Tests
             JArray lDuplicates = JArray.Parse(mHost.Get("GetDuplicateAccNumbers"));
             Assert.Contains("ACC11200", lDuplicates.Select(d => (string)d));
             Assert.DoesNotContain("ACC11202", lDuplicates.Select(d => (string)d));
+        }
+
+        // J11, J12: the budget list, the GL codes, the open mappings following them, and the last accounting close.
+        [Fact]
+        public void BudgetsGLCodesAndMapping()
+        {
+            RatesTests.SetUpRows();
+            Rows.Insert("SdBudgets", "BudgetID, Name, BudgetYear, BudgetMonth, GLAccount, Amount", Rows.V(13000, "Rooms13000", 2033, 1, "1000", 50000m));
+            Rows.Insert("SdlGLCodes", "ProductID, GLAccount, GLAccountDescription", Rows.V(13000, "4000/13", "Suites"));
+            Rows.Insert("SdlPastelMappings", "Pastel_InternalID, ProductID, GLAccount, CloseID", Rows.V(13000, 13000, "old", null), Rows.V(13001, 13000, "closed", 1));
+            Assert.Equal(50000m, (decimal)JArray.Parse(mHost.Get("LoadAllBudgets")).Single(b => (int)b["BudgetID"] == 13000)["Amount"]);
+            Assert.Contains("4000/13", JArray.Parse(mHost.Get("LoadGLCodes")).Select(g => (string)g["GLAccount"]));
+            Assert.Equal("true", mHost.Get("UpdateGLMapping?pActiveUserID=1"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdlPastelMappings WHERE Pastel_InternalID = 13000 AND GLAccount = '4000/13'"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdlPastelMappings WHERE Pastel_InternalID = 13001 AND GLAccount = 'closed'"));
+        }
+
+        // J11: an export is created for the day's payments, refused while a GL code or an account number is missing,
+        // closed and posted; a receipt naming an unknown cash-sale customer is refused, and once the customer exists the
+        // accounting API keeps the account's customer and both receipts.
+        [Fact]
+        public void AccountingExportValidatedAndPosted()
+        {
+            SupportToolsTests.SetUpRows();
+            // A company the accounting API keeps nothing for yet.
+            int lCompany = 14000000 + new Random().Next(900000);
+            while (JArray.Parse(WebHostProcess.Http.GetStringAsync("http://127.0.0.1:19102/api/Documents?companyid=" + lCompany).Result).Count > 0)
+                lCompany++;
+            Seed.Sql("UPDATE SdVenues SET WebService = 'http://127.0.0.1:19102/api', PastelCompanyID = @p0, AccountingSystemType = 1, PastelCashSaleID = 999999, PostSummary = 0 WHERE VenueID = 1", lCompany);
+            // Everything the other tests left before 2034 goes into an export that is skipped.
+            Assert.Equal("true", mHost.Get("CreateAccountingExport?pCreateDate=2033-12-31&pActiveUserID=14000"));
+            Assert.Equal("true", mHost.Get("SkipAccountingExport"));
+            Rows.Insert("SdAccounts", "AccountID, Name", Rows.V(14000, "Company14000"));
+            Rows.Insert("SdlPaymentTypes", "PaymentTypeID, Name, IsActive", Rows.V(14000, "EFT14000", true));
+            SupportToolsTests.Trans(14000, 14000, null, 14000, 14000, -120m, SupportToolsTests.Day(1, 10));
+            SupportToolsTests.Trans(14001, 14000, null, 14000, null, -30m, SupportToolsTests.Day(1, 10));
+
+            Assert.Equal("true", mHost.Get("CreateAccountingExport?pCreateDate=2034-01-10&pActiveUserID=14000"));
+            int lExport = (int)JArray.Parse(mHost.Get("loadAccountsExported?pFrom=-1"))[0]["AccountingExportID"];
+            JObject lCheck = JObject.Parse(mHost.Get("ValidateGLCodes?pExportID=" + lExport));
+            Assert.False((bool)lCheck["Result"]);
+            Assert.Contains("EFT14000", (string)lCheck["MessageText"]);
+            Rows.Insert("SdlGLCodes", "PaymentTypeID, GLAccount, GLAccountDescription", Rows.V(14000, "8400", "Bank"));
+            Assert.True((bool)JObject.Parse(mHost.Get("ValidateGLCodes?pExportID=" + lExport))["Result"]);
+            Assert.Contains("Company14000", (string)JObject.Parse(mHost.Get("ValidateAccountData"))["MessageText"]);
+            Seed.Sql("UPDATE SdAccounts SET AccountNumber = 'C14000' WHERE AccountID = 14000");
+            Assert.True((bool)JObject.Parse(mHost.Get("ValidateAccountData"))["Result"]);
+
+            Assert.False((bool)JObject.Parse(mHost.Get("CanExport?pReportAccountingType=CloseAndPost&pExportID=" + lExport))["Result"]);
+            Assert.Equal("true", mHost.Get("SaveAccountingExport?pExportDate=2034-01-10T23:00:00&pActiveUserID=14000"));
+            Assert.True((bool)JObject.Parse(mHost.Get("CanExport?pReportAccountingType=CloseAndPost&pExportID=" + lExport))["Result"]);
+            Assert.Equal("false", mHost.Get("PostToPastel?pAccountingExportID=" + lExport));
+            int lCashSale = (int)SupportToolsTests.PostToAccountingAPI("Customer", lCompany, "{\"Name\":\"Cash Sales\"}")["ID"];
+            Seed.Sql("UPDATE SdVenues SET PastelCashSaleID = @p0 WHERE VenueID = 1", lCashSale);
+            Assert.Equal("true", mHost.Get("PostToPastel?pAccountingExportID=" + lExport));
+            Assert.Equal("true", mHost.Get("LastCloseHasExportDate"));
+
+            JArray lKept = JArray.Parse(WebHostProcess.Http.GetStringAsync("http://127.0.0.1:19102/api/Documents?companyid=" + lCompany).Result);
+            JToken lCustomer = lKept.Single(d => (string)d["Kind"] == "Customer" && (string)d["Document"]["AccountNumber"] == "C14000");
+            Assert.Equal(new[] { "-120|" + lCustomer["ID"], "-30|" + lCashSale },
+                lKept.Where(d => (string)d["Kind"] == "CustomerReceipt").Select(d => (decimal)d["Document"]["Total"] + "|" + (int)d["Document"]["CustomerId"]).OrderBy(s => s));
         }
     }
 }

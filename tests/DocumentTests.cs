@@ -8,7 +8,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The issue-6 actions of WEBHOST.cs over HTTP, one test a job (J42-J48), on rows seeded in the
+    /// The soft-lock, document, bookmark, guest registration, online ordering area and ESD actions of
+    /// WEBHOST.cs over HTTP, one test a job (J42-J48), on rows seeded in the
     /// 6000-6999 range of venue 1, which points at the ESD and guest API stand-ins
     /// (bash stubs/start-devices.sh); and the ESD frame's checksum.
     /// </summary>

@@ -124,5 +124,58 @@ namespace Tests
                 Assert.False(Seed.Exists("SELECT COUNT(*) - 1 FROM SdTransactions WHERE ProductID = 12040"), lMove);
             }
         }
+
+        // J15: a reservation's invoices view, counts and credit note rules; an invoice date before the last day-end is not valid.
+        [Fact]
+        public void InvoicesViewAndCreditNotes()
+        {
+            RatesTests.SetUpRows();
+            RatesTests.Reservation(13200, 13000, new DateTime(2033, 8, 1), new DateTime(2033, 8, 2));
+            Rows.Insert("SdInvoices", "InvoiceID, ReservationID, AccountID, IssueDate, IsCancelled", Rows.V(13200, 13200, null, new DateTime(2033, 8, 2), false), Rows.V(13201, 13200, 13000, new DateTime(2033, 8, 2), true));
+            Rows.Insert("SdTransactions", "TransactionID, ReservationID, ProductID, Amount, DateEffective", Rows.V(13200, 13200, 13000, 100m, new DateTime(2033, 8, 1)));
+            Rows.Insert("SxInvoiceTransaction", "InvoiceID, TransactionID, IsAllocated", Rows.V(13200, 13200, false));
+            JToken lInvoice = JArray.Parse(mHost.Get("LoadInvoicesView?pID=13200&pIsAccount=false&pIsGroup=false&pShowCancel=false")).Single();
+            Assert.Equal(new object[] { 13200, 100m }, new object[] { (int)lInvoice["InvoiceID"], (decimal)lInvoice["Amount"] });
+            Assert.Equal(2, JArray.Parse(mHost.Get("LoadInvoicesView?pID=13200&pIsAccount=false&pIsGroup=false&pShowCancel=true")).Count);
+            Assert.Equal(new[] { "1", "0" }, new[] { mHost.Get("CountGuestInvoicesOnReservation?pResID=13200"), mHost.Get("CountAccountInvoicesOnReservation?pResID=13200") });
+            Assert.Equal("true", mHost.Get("IsAccommodationChargeInvoiced?pResID=13200"));
+            Assert.Equal(13200, (int)JObject.Parse(mHost.Get("LoadInvoice1?pInvID=13200"))["Transactions"].Single()["TransactionID"]);
+
+            Assert.Equal(new[] { "true", "false" }, new[] { mHost.Get("MayCreditNoteInvoice?pInvoiceID=13200&pActiveUserID=1"), mHost.Get("MayCreditNoteInvoice?pInvoiceID=13201&pActiveUserID=1") });
+            Rows.Insert("SdTransactions", "TransactionID, ReservationID, Amount, DateEffective, CreditNote_InvoiceID", Rows.V(13201, 13200, -100m, new DateTime(2033, 8, 3), 13200));
+            Assert.Equal("true", mHost.Get("CreditNoteExistsOnInvoice?pInvoiceID=13200"));
+            Assert.Equal("false", mHost.Get("MayCreditNoteInvoice?pInvoiceID=13200&pActiveUserID=1"));
+
+            Rows.Insert("SdSalesRecon", "SalesReconID, SalesReconDate", Rows.V(13999, new DateTime(2033, 8, 10)));
+            try
+            {
+                Assert.Equal(new[] { "false", "true" }, new[] { mHost.Get("IsValidInvoiceDate?pDateTime=" + RatesTests.D(8, 9)), mHost.Get("IsValidInvoiceDate?pDateTime=" + RatesTests.D(8, 10)) });
+            }
+            finally
+            {
+                Seed.Sql("DELETE FROM SdSalesRecon WHERE SalesReconID = 13999");
+            }
+        }
+
+        // J16: tips not yet paid within the dates, and the room charges that are not invoiced moving with the reservation's room.
+        [Fact]
+        public void TipsAndAccommodationAllocation()
+        {
+            RatesTests.SetUpRows();
+            Rows.Insert("SdUsers", "UserID, Username, Firstname, Lastname, IsActive", Rows.V(13000, "w", "Wes", "Waiter", true));
+            Rows.Insert("SdTransactions", "TransactionID, Amount, TipAmount, TipPaid, UserID, DateEffective", Rows.V(13300, 40m, 5m, false, 13000, new DateTime(2033, 9, 1)),
+                Rows.V(13301, 40m, 6m, true, 13000, new DateTime(2033, 9, 1)), Rows.V(13302, 40m, 7m, false, 13000, new DateTime(2033, 10, 1)));
+            JToken lTip = JArray.Parse(mHost.Get("GetTipTransactions?pTipPaid=false&pAddDates=true&pStartDate=" + RatesTests.D(9, 1) + "&pEndDate=" + RatesTests.D(9, 30))).Single();
+            Assert.Equal(new object[] { 13300, 5m, "Wes Waiter" }, new object[] { (int)lTip["TransactionID"], (decimal)lTip["TipAmount"], (string)lTip["UserName"] });
+
+            RatesTests.Reservation(13300, 13000, new DateTime(2033, 9, 1), new DateTime(2033, 9, 3));
+            Rows.Insert("SdTransactions", "TransactionID, ReservationID, ProductID, Amount, DateEffective", Rows.V(13303, 13300, 13000, 900m, new DateTime(2033, 9, 1)), Rows.V(13304, 13300, 13000, 900m, new DateTime(2033, 9, 2)));
+            Rows.Insert("SdInvoices", "InvoiceID, ReservationID, IssueDate", Rows.V(13300, 13300, new DateTime(2033, 9, 2)));
+            Rows.Insert("SxInvoiceTransaction", "InvoiceID, TransactionID, IsAllocated", Rows.V(13300, 13303, false));
+            Assert.Equal("true", mHost.Get("AllocateAccommodation?pResID=13300&pProductID=13001&pActiveUserID=1"));
+            Assert.Equal("13001", mHost.Get("GetReservationProductID?pResID=13300"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 13303 AND ProductID = 13000"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransactionID = 13304 AND ProductID = 13001"));
+        }
     }
 }

@@ -132,5 +132,29 @@ namespace Tests
         {
             Assert.Equal("\"Ivy Ink\"", mHost.Get("getFirstandLastNameFromCache?pUserID=11000"));
         }
+
+        // J21: a group added to a conference; the master room stays in its group until another room is made master.
+        [Fact]
+        public void ConferenceWithAGroupAddedAndMasterRoom()
+        {
+            RatesTests.SetUpRows();
+            RatesTests.Reservation(13100, 13002, new DateTime(2033, 7, 1), new DateTime(2033, 7, 3), null, true);
+            RatesTests.Reservation(13101, 13000, new DateTime(2033, 7, 1), new DateTime(2033, 7, 3));
+            RatesTests.Reservation(13102, 13001, new DateTime(2033, 7, 1), new DateTime(2033, 7, 3), 13101);
+            Rows.Insert("SdInvoices", "InvoiceID, ReservationID, IssueDate, IsCancelled", Rows.V(13100, 13101, new DateTime(2033, 7, 1), false));
+            Assert.Equal("false", mHost.Get("IsDisableSplitRooms?pConfResID=13100"));
+            Assert.Equal("true", mHost.Get("AddGroupToConference?pConfResID=13100&pGroupResID=13101&pActiveUserID=1"));
+            Assert.Equal("true", mHost.Get("IsDisableSplitRooms?pConfResID=13100"));
+            Assert.Contains(13100, JArray.Parse(mHost.Get("GetActiveConferences")).Select(c => (int)c["ReservationID"]));
+            Assert.Equal(new[] { "13101 1" }, JArray.Parse(mHost.Get("GetManageGroups?pDateArrival=" + RatesTests.D(7, 1))).Where(g => (int)g["ReservationID"] >= 13000).Select(g => g["ReservationID"] + " " + g["Rooms"]));
+            Assert.Equal(new[] { "13101", "13101" }, new[] { mHost.Get("IsGroupBooking?pResID=13102"), mHost.Get("IsGroupBooking?pResID=13101") });
+
+            Assert.False((bool)JObject.Parse(mHost.Get("RemoveFromGroup?pReservationID=13101&pActiveUserID=1"))["Result"]);
+            Assert.True((bool)JObject.Parse(mHost.Get("MakeMasterRoom?pReservationID=13102&pCancelInvoices=true&pCancelReason=moved&pActiveUserID=1"))["Result"]);
+            Assert.Equal("13102", mHost.Get("IsGroupBooking?pResID=13101"));
+            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdInvoices WHERE InvoiceID = 13100 AND IsCancelled = 1 AND CancelReason = 'moved'"));
+            Assert.True((bool)JObject.Parse(mHost.Get("RemoveFromGroup?pReservationID=13101&pActiveUserID=1"))["Result"]);
+            Assert.Equal("-1", mHost.Get("IsGroupBooking?pResID=13102"));
+        }
     }
 }

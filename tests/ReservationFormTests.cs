@@ -150,5 +150,91 @@ namespace Tests
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdReservations WHERE ReservationID = 12130 AND ContactID = 12151"));
             Assert.Equal("false", mHost.Post("RemoveContactFromReservation?pContactID=12150&pActiveUserID=-1", "{\"ReservationID\":12130,\"ContactID\":12151}"));
         }
+
+        // J18: the reservation form's lookups hold the active rows only, with the room's status and the user's name.
+        [Fact]
+        public void ReservationFormDataListsActiveLookupsOnly()
+        {
+            RatesTests.SetUpRows();
+            Rows.Insert("SdlMarketCategories", "MarketCategoryID, Name, IsActive", Rows.V(13000, "Leisure13000", true), Rows.V(13001, "Old13001", false));
+            Rows.Insert("SdlReservationReasons", "ReservationReasonID, Description, IsActive", Rows.V(13000, "Wedding13000", true), Rows.V(13001, "Gone13001", false));
+            Rows.Insert("SdlReservationText3s", "ReservationText3ID, Name, IsActive", Rows.V(13000, "Text13000", true), Rows.V(13001, "Text13001", false));
+            Rows.Insert("SdlReferals", "ReferalID, Name", Rows.V(13000, "Friend13000"));
+            Rows.Insert("SdlTitles", "TitleID, Name", Rows.V(13000, "Dr13000"));
+            Rows.Insert("GarletorContactText1s", "ContactText1ID, Name", Rows.V(13000, "VIP13000"));
+            Rows.Insert("GarletorContactText2s", "ContactText2ID, Name", Rows.V(13000, "Vegan13000"));
+            Rows.Insert("SdlProductStatuses", "ProductStatusID, Name, BackColor, ForeColor", Rows.V(13000, "Dirty13000", 0, 0));
+            Seed.Sql("UPDATE SdlProducts SET ProductStatusID = 13000 WHERE ProductID = 13000");
+            Rows.Insert("SdUsers", "UserID, Username, Firstname, Lastname, IsActive", Rows.V(13000, "fd", "Fran", "Desk", true));
+
+            JObject lData = JObject.Parse(mHost.Get("LoadResFormData?pProductID=13000&pResUserID=13000"));
+            Func<string, int[]> lIDs = k => lData[k].Select(i => (int)i["ID"]).Where(i => i >= 13000).ToArray();
+            Assert.Equal(new[] { 13000 }, lIDs("MarketCategories"));
+            Assert.Equal(new[] { 13000 }, lIDs("Reasons"));
+            Assert.Equal(new[] { 13000 }, lIDs("Text3s"));
+            Assert.Equal(new[] { "Friend13000", "Dr13000", "VIP13000", "Vegan13000" }, new[] { "Referals", "LookupTitles", "Text1s", "Text2s" }.Select(k => (string)lData[k].Single(i => (int)i["ID"] == 13000)["Text"]));
+            Assert.Equal(13000, (int)lData["RoomStatus"]["ProductStatusID"]);
+            Assert.Equal("Fran Desk", (string)lData["ServerName"]);
+            Assert.Equal(new[] { 13000, 13001 }, JArray.Parse(mHost.Get("GetAllMarketCategories?pActiveOnly=false")).Select(i => (int)i["ID"]).Where(i => i >= 13000));
+        }
+
+        // J18, J24: guest names of a reservation and a quote, the reservation's room, and the rooms a stay may be split over.
+        [Fact]
+        public void GuestNamesRoomsAndSplitRooms()
+        {
+            RatesTests.SetUpRows();
+            RatesTests.Reservation(13000, 13000, new DateTime(2033, 6, 1), new DateTime(2033, 6, 4));
+            RatesTests.Reservation(13001, 13001, new DateTime(2033, 6, 3), new DateTime(2033, 6, 5));
+            Rows.Insert("SdAccounts", "AccountID, Name, SpecialAutoDisplay", Rows.V(13000, "Acme13000", true));
+            Rows.Insert("SdQuotes", "QuoteID, ContactID, OtherAccID", Rows.V(13000, 13000, null), Rows.V(13001, null, 13000));
+            Assert.Equal("\"Gina Guest\"", mHost.Get("GetGuestName?pResID=13000"));
+            Assert.Equal("\"Gina Guest\"", mHost.Get("GetContactNameSurname?pContactID=13000"));
+            Assert.Equal(new[] { "\"Gina Guest\"", "\"Acme13000\"" }, new[] { mHost.Get("GetGuestDisplayName?pQuoteID=13000"), mHost.Get("GetGuestDisplayName?pQuoteID=13001") });
+            Assert.Equal("true", mHost.Get("GetSpecialAutoDisplay?pAccountID=13000"));
+            Assert.Equal("13001", mHost.Get("GetReservationProductID?pResID=13001"));
+            Assert.Equal("-1", mHost.Get("GetReservationProductID?pResID=13999"));
+            Assert.Equal(new[] { "Suite A True", "Suite B False" },
+                JArray.Parse(mHost.Get("GetSplitRoomsList?pProductID=13000&pDateArrival=" + RatesTests.D(6, 4) + "&pDateDeparture=" + RatesTests.D(6, 6))).Select(r => (string)r["Name"] + " " + (bool)r["IsAvailable"]));
+        }
+
+        // J18: a room that only a no-show or a reservation in temporary storage holds is free to split onto, as the copy's room list has it.
+        [Fact]
+        public void SplitRoomsFreeUnderANoShowOrTempStorage()
+        {
+            RatesTests.SetUpRows();
+            RatesTests.Reservation(13002, 13000, new DateTime(2033, 6, 10), new DateTime(2033, 6, 12));
+            RatesTests.Reservation(13003, 13001, new DateTime(2033, 6, 10), new DateTime(2033, 6, 12));
+            Assert.True((bool)JObject.Parse(mHost.Post("NoShowGroupResult?pActiveUserID=-1", "{\"ReservationID\":13002}"))["Result"]);
+            Assert.True((bool)JObject.Parse(mHost.Post("MoveReservationToTempStorage?pActiveUserID=-1", "[13003]"))["Result"]);
+            Assert.Equal(new[] { "Suite A True", "Suite B True" },
+                JArray.Parse(mHost.Get("GetSplitRoomsList?pProductID=13000&pDateArrival=" + RatesTests.D(6, 10) + "&pDateDeparture=" + RatesTests.D(6, 12))).Select(r => (string)r["Name"] + " " + (bool)r["IsAvailable"]));
+        }
+
+        // J19, J20: cancelled and restored reservations, arrivals ready for check-in, departures and no-shows.
+        [Fact]
+        public void ReservationLists()
+        {
+            SupportToolsTests.SetUpRows();
+            Rows.Insert("SdReservations", "ReservationID, ReservationStatusID, DateArrival, DateDepart, Adults", Rows.V(14030, 5, SupportToolsTests.Day(4, 1), SupportToolsTests.Day(4, 3), 1),
+                Rows.V(14031, 1, SupportToolsTests.Day(4, 1), SupportToolsTests.Day(4, 3), 1), Rows.V(14032, 2, SupportToolsTests.Day(3, 30), SupportToolsTests.Day(4, 1), 1));
+            SupportToolsTests.Trans(14030, 14032, null, null, null, 40m, SupportToolsTests.Day(3, 30));
+            Assert.Equal("true", mHost.Get("UpdateRestoredID?pResID=14030&pRestoredID=14031"));
+            Assert.Equal(14031, (int)JArray.Parse(mHost.Get("GetCancelledReservationStruct?pFutureChecked=false")).Single(r => (int)r["ReservationID"] == 14030)["RestoredID"]);
+            Assert.Equal(new[] { 14031 }, JArray.Parse(mHost.Get("loadReadyForCheckInReservations?pArrivalDate=2034-04-01&pCheckAllGuests=false")).Select(r => (int)r["ReservationID"]));
+            Assert.Empty(JArray.Parse(mHost.Get("loadReadyForCheckInReservations?pArrivalDate=2034-04-01&pCheckAllGuests=true")));
+            Assert.Equal(40m, (decimal)JArray.Parse(mHost.Get("loadReadyForCheckOutReservations?pDepartureDate=2034-04-01")).Single()["Balance"]);
+            Assert.Equal(new[] { 14031 }, JArray.Parse(mHost.Get("LoadNoShowReservations?pByArrivalDate=true&pByBalance=false&pArrivalDate=2034-04-01")).Select(r => (int)r["ReservationID"]));
+        }
+
+        // J24: birthdays and anniversaries in a range over the year's end, whatever the year of the date kept.
+        [Fact]
+        public void BirthdaysAndAnniversariesInTheRange()
+        {
+            SupportToolsTests.SetUpRows();
+            Rows.Insert("SdContacts", "ContactID, FirstName, LastName, Birthday, Anniversary", Rows.V(14080, "Ann", "Jan14080", new DateTime(1980, 1, 2), new DateTime(2001, 6, 1)),
+                Rows.V(14081, "Bob", "Dec14081", new DateTime(1975, 12, 30), null), Rows.V(14082, "Cy", "Mar14082", new DateTime(1990, 3, 1), new DateTime(2010, 12, 31)));
+            Assert.Equal(new[] { "Bob Dec14081", "Ann Jan14080" }, JArray.Parse(mHost.Get("GetBirthdays?pStartDate=2034-12-20&pEndDate=2035-01-10")).Select(c => (string)c["Name"]).Where(n => n.Contains("140")));
+            Assert.Equal(new[] { "Cy Mar14082" }, JArray.Parse(mHost.Get("GetAnniversaries?pStartDate=2034-12-20&pEndDate=2035-01-10")).Select(c => (string)c["Name"]).Where(n => n.Contains("140")));
+        }
     }
 }
