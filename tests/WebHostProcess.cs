@@ -3,6 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 
+// The web host's tests and the forms' share one database and some count rows across it: one collection runs at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>
