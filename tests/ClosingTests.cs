@@ -21,7 +21,7 @@ namespace Tests
             mHost = pFixture.Host;
             Rows.Clear(11200, 11399, "SdTransactions.TransactionID", "SdSalesRecon.SalesReconID", "SdClosingStock.DayEndID", "SdlMonthEnds.MonthEndID", "SdPosTabs.UserID",
                 "SdlProductTypes.ProductTypeID", "SdlProducts.ProductID", "SdlPaymentTypes.PaymentTypeID", "SdlGLCodes.GLPastelID", "SdReservations.ReservationID",
-                "GarletorAccountingExports.AccountingExportID", "SdAccounts.AccountID", "SxInvoiceTransaction.TransactionID", "SdlRateNames.RateNameID", "SdlMonthRates.MonthRateID");
+                "GarletorAccountingExports.AccountingExportID", "SdAccounts.AccountID", "SxInvoiceTransaction.TransactionID", "SdlRateNames.RateNameID", "SdlMonthRates.MonthRateID", "SdOverrideRates.ReservationID");
             Rows.Insert("SdlProductTypes", "ProductTypeID, ProductTypeType, Name, IsActive", Rows.V(11200, 1, "Bar11200", true), Rows.V(11201, 0, "Rooms11201", true));
             Rows.Insert("SdlProducts", "ProductID, ProductTypeID, Name, IsActive", Rows.V(11200, 11200, "Beer11200", true), Rows.V(11201, 11201, "Room11201", true));
             Rows.Insert("SdlPaymentTypes", "PaymentTypeID, Name, IsActive", Rows.V(11200, "Cash11200", true));
@@ -95,20 +95,25 @@ namespace Tests
                 "TBOpeningBalance", "Revenue", "NonRevenue", "DepositActivity", "TBClosingBalance"));
         }
 
-        // J08: generating the transactions charges the in-house stay its night at the month's rate,
-        // under a transaction number that no transaction holds yet.
+        // J08: generating the transactions charges each in-house stay its next night, under a transaction number that no
+        // transaction holds yet, at the month's rate priced by its type (per unit: the unit's value; per person: a value an
+        // adult and a child of each kind), or at the amount put in the rate's place for the night.
         [Fact]
         public void GenerateTransactionsChargesTheNight()
         {
-            Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive", Rows.V(11200, "Rack11200", true));
-            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(11200, 11200, 11201, 1, 2001));
-            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult2", Rows.V(11200, 10, 120m));
+            Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive", Rows.V(11200, "Unit11200", true), Rows.V(11201, "Person11201", true));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, RateType", Rows.V(11200, 11200, 11201, 1, 2001, 1), Rows.V(11201, 11201, 11201, 1, 2001, 0));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult2, Child1, Unit, Adultpp, Child1pp",
+                Rows.V(11200, 10, 120m, 30m, 900m, 50m, 20m), Rows.V(11200, 11, 120m, 30m, 900m, 50m, 20m), Rows.V(11201, 10, 120m, 30m, 800m, 500m, 200m));
             Rows.Insert("SdReservations", "ReservationID, IsActive, ReservationStatusID, NoShow, ProductID, RateNameID, Adults, Child1, Child2, Child3, IsConfRoom, ChargeMaster, TempStorage, DateArrival, DateDepart",
-                Rows.V(11200, true, 2, false, 11201, 11200, 2, 0, 0, 0, false, false, false, Jan(10), Jan(11)));
+                Rows.V(11200, true, 2, false, 11201, 11200, 2, 0, 0, 0, false, false, false, Jan(10), Jan(12)), Rows.V(11201, true, 2, false, 11201, 11201, 2, 1, 0, 0, false, false, false, Jan(10), Jan(11)));
+            Rows.Insert("SdOverrideRates", "ReservationID, RateDate, Amount", Rows.V(11200, Jan(11), 700m));
             Seed.Sql("DELETE FROM SdlSequences WHERE SequenceName = 'SdTransactions'");
             Seed.Sql("INSERT INTO SdlSequences (SequenceName, SequenceValue) VALUES ('SdTransactions', 11200)");
             Assert.Equal("true", mHost.Get("DayEndGenTransButton?pActiveUserID=11200"));
-            Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransferedFrom_ReservationID = 11200 AND ReservationID = 11200 AND Amount = 120"));
+            Assert.Equal("true", mHost.Get("DayEndGenTransButton?pActiveUserID=11200"));
+            foreach (string lCharge in new[] { "11200 AND Amount = 900 AND DateEffective = '2001-01-10'", "11200 AND Amount = 700 AND DateEffective = '2001-01-11'", "11201 AND Amount = 1200" })
+                Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdTransactions WHERE TransferedFrom_ReservationID = ReservationID AND ReservationID = " + lCharge), lCharge);
         }
 
         // J09: the trial balance and the guest ledger of a day-end come to what its transactions imply.

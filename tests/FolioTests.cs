@@ -111,7 +111,7 @@ namespace Tests
             Rows.Insert("SdlProducts", "ProductID, ProductTypeID, Name, IsActive", Rows.V(12040, 12040, "Room12040", true));
             Rows.Insert("SdlRateNames", "RateNameID, Name, IsActive", Rows.V(12040, "Rack12040", true));
             Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(12040, 12040, 12040, lDay.Month, lDay.Year));
-            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult1", Rows.V(12040, lDay.Day, 100m));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adultpp", Rows.V(12040, lDay.Day, 100m));
             Rows.Insert("SdReservations", "ReservationID, IsActive, ReservationStatusID, NoShow, ProductID, RateNameID, Adults, Child1, Child2, Child3, IsConfRoom, ChargeMaster, TempStorage, DateArrival, DateDepart, Group_ReservationID",
                 Rows.V(12041, true, 2, false, 12040, 12040, 1, 0, 0, 0, false, false, false, lDay, DateTime.Today, 12020));
             Rows.Insert("SdTransactions", "TransactionID, ReservationID, TransferedFrom_ReservationID, ProductID, Amount, DateEffective", Rows.V(12040, 12041, 12041, 12040, 100m, lDay));

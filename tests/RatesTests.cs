@@ -84,7 +84,8 @@ namespace Tests
             Assert.Equal(-1, (int)JArray.Parse(mHost.Get("LoadRoomRatesList?pViewDeleted=false")).Single(r => (int)r["RateNameID"] == 13001)["LinkedRuleID"]);
         }
 
-        // J29: the accounts a rate is given to, and a stay's nightly rates with the amount put in place of one night's.
+        // J29: the accounts a rate is given to, and a stay's nightly rates (a sliding rate: the value for the adults
+        // and a value a child) with the amount put in place of one night's.
         [Fact]
         public void AccountAndOverrideRates()
         {
@@ -94,11 +95,12 @@ namespace Tests
             Assert.Equal("false", mHost.Get("RateOnAccount?pAccID=13000&pRateNameID=13001"));
             Assert.Equal("Acme13000", (string)JArray.Parse(mHost.Get("GetAccountRatesList?pRateNameID=13000")).Single()["AccountName"]);
 
-            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(13000, 13000, 13000, 5, 2033));
-            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult2", Rows.V(13000, 10, 800m), Rows.V(13000, 11, 800m), Rows.V(13000, 12, 800m));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, RateType", Rows.V(13000, 13000, 13000, 5, 2033, 2));
+            Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult2, Child1, Adultpp", Rows.V(13000, 10, 800m, 100m, 1m), Rows.V(13000, 11, 800m, 100m, 1m), Rows.V(13000, 12, 800m, 100m, 1m));
             Reservation(13000, 13000, new DateTime(2033, 5, 10), new DateTime(2033, 5, 13));
+            Seed.Sql("UPDATE SdReservations SET Child1 = 1 WHERE ReservationID = 13000");
             Rows.Insert("SdOverrideRates", "ReservationID, RateDate, Amount", Rows.V(13000, new DateTime(2033, 5, 11), 600m));
-            Assert.Equal(new[] { "800 False", "600 True", "800 False" },
+            Assert.Equal(new[] { "900 False", "600 True", "900 False" },
                 JArray.Parse(mHost.Get("GetOverrideRatesList?pRateNameID=13000&pDateArrival=" + D(5, 10) + "&pProductID=13000&pAdults=2&pResID=13000")).Select(i => (decimal)i["Amount"] + " " + (bool)i["IsOverride"]));
         }
 
@@ -130,11 +132,11 @@ namespace Tests
             Assert.All(Enumerable.Range(1, 31), d => Assert.Equal(new DateTime(2033, 7, d).DayOfWeek, new DateTime(2033, 5, lPattern[d - 1]).DayOfWeek));
         }
 
-        // J29: a stay's nightly rates are each night's value for the number of adults.
+        // J29: a stay's nightly rates at a sliding rate are each night's value for the number of adults.
         [Fact]
         public void OverrideRatesTakeEachNightsValueForTheAdults()
         {
-            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear", Rows.V(13030, 13030, 13000, 7, 2033), Rows.V(13031, 13030, 13000, 8, 2033));
+            Rows.Insert("SdlMonthRates", "MonthRateID, RateNameID, ProductTypeID, RateMonth, RateYear, RateType", Rows.V(13030, 13030, 13000, 7, 2033, 2), Rows.V(13031, 13030, 13000, 8, 2033, 2));
             Rows.Insert("SdlMonthRateDays", "MonthRateID, RateDay, Adult1, Adult2", Rows.V(13030, 30, 130m, 230m), Rows.V(13030, 31, 131m, 231m), Rows.V(13031, 1, 101m, 201m));
             Reservation(13030, 13000, new DateTime(2033, 7, 30), new DateTime(2033, 8, 2));
             Func<int, decimal[]> lNights = a => JArray.Parse(mHost.Get("GetOverrideRatesList?pRateNameID=13030&pDateArrival=" + D(7, 30) + "&pProductID=13000&pAdults=" + a + "&pResID=13030")).Select(i => (decimal)i["Amount"]).ToArray();

@@ -171,6 +171,20 @@ namespace Tests
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdActivityLog WHERE UserID = 15000 AND ActivityCategoryID = 100 AND Description LIKE '%Cid Cook'"));
         }
 
+        // The total shown after a clock-in is changed runs to the row's clock-out, though its clock-out picker was never opened.
+        [Fact]
+        public void ChangingAClockInShowsTheTotalToTheRowsClockOut()
+        {
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                DataGridView lGrid = Find<DataGridView>(lForm, "dataGridView");
+                ClickCell(lGrid, 2, 0);
+                ClickCell(lGrid, 4, 0);
+                lGrid.Controls.OfType<DateTimePicker>().ElementAt(0).Value = Day.AddHours(8.5);
+                Assert.Equal("8 H, 0 M", Rows(lForm)[0][6]);
+            }
+        }
+
         [Fact]
         public void ClockOutIsRefusedWhileAPOSTabIsOpen()
         {

@@ -580,7 +580,7 @@ namespace SulUtils
                     dtp1.Value = mClockin;
                     dataGridView.CurrentRow.Cells[5].Value = dtp1.Value;
                 }
-                DateTime dtpval = this.dtp1.Value;
+                DateTime dtpval = Convert.ToDateTime(dataGridView.CurrentRow.Cells[5].Value);
                 string months = "";
                 dataGridView.CurrentCell.Value = this.dtp.Value;
                 TimeSpan ts;

@@ -39,11 +39,27 @@ namespace BelraBex
         internal const string dayColumns = "Adult1,Adult2,Adult3,Adult4,Adult5,Adult6,Adult7,Adult8,Adult9p,Child1,Child2,Child3,Unit,Adultpp,Child1pp,Child2pp,Child3pp";
 
         /// <summary>
-        /// The SdlMonthRateDays column of the value for pAdults adults.
+        /// The price of a night of the rate for the product type and the guests, by the month rate's
+        /// type: per unit the Unit value; per person Adultpp an adult plus Child1pp..Child3pp a child
+        /// of that kind; sliding the value for the adults (Adult1..Adult9p) plus Child1..Child3 a
+        /// child of that kind. 0 when the rate has no value for the night.
         /// </summary>
-        internal static string adultsColumn(int pAdults)
+        internal static decimal nightRate(int pRateNameID, int pProductTypeID, DateTime pNight, int pAdults, int pChild1, int pChild2, int pChild3)
         {
-            return pAdults >= 9 ? "Adult9p" : "Adult" + Math.Max(1, pAdults);
+            return SdlCache.LoadList("SELECT M.RateType," + dayColumns + " FROM SdlMonthRates M INNER JOIN SdlMonthRateDays D ON D.MonthRateID=M.MonthRateID WHERE M.RateNameID=@RateNameID AND M.ProductTypeID=@ProductTypeID AND M.RateMonth=@Month AND M.RateYear=@Year AND D.RateDay=@Day ORDER BY M.MonthRateID",
+                (db, r) =>
+                {
+                    Func<int, decimal> lValue = i => db.SQLGetDecimal(r, 1 + i);
+                    switch (db.SQLGetId(r, 0))
+                    {
+                        case (int)SPMS2CRS.SdlDB.RateTypeID.PerUnit:
+                            return lValue(12);
+                        case (int)SPMS2CRS.SdlDB.RateTypeID.Sliding:
+                            return lValue(Math.Min(9, Math.Max(1, pAdults)) - 1) + lValue(9) * pChild1 + lValue(10) * pChild2 + lValue(11) * pChild3;
+                        default:
+                            return lValue(13) * pAdults + lValue(14) * pChild1 + lValue(15) * pChild2 + lValue(16) * pChild3;
+                    }
+                }, "@RateNameID", pRateNameID, "@ProductTypeID", pProductTypeID, "@Month", pNight.Month, "@Year", pNight.Year, "@Day", pNight.Day).FirstOrDefault();
         }
 
         /// <summary>

@@ -9,8 +9,9 @@ namespace BelraBex
     /// Posts the room charges of reservations night by night (the day-end "generate transactions").
     /// A room charge is a transaction of the reservation's product with TransferedFrom_ReservationID
     /// set to the reservation it was generated for; its price is the rate of the reservation's rate
-    /// name for the product's type on the night, the day's value for the reservation's adults
-    /// (SdlMonthRateDays).
+    /// name for the product's type on the night, priced for the reservation's guests by the month
+    /// rate's type (SdhMonthRates.nightRate), or the amount put in its place for the reservation
+    /// (SdOverrideRates).
     /// </summary>
     public class SdhTransactionGenerate
     {
@@ -46,14 +47,9 @@ namespace BelraBex
                         return 0;
 
                     int lProductTypeID = SdlCache.GetProductTypeID(pInfo.ProductID);
-                    lDB.CreateCommand("SELECT D." + SdhMonthRates.adultsColumn(pInfo.Adults) + " FROM SdlMonthRates M INNER JOIN SdlMonthRateDays D ON D.MonthRateID=M.MonthRateID WHERE M.RateNameID=@RateNameID AND M.ProductTypeID=@ProductTypeID AND M.RateMonth=@Month AND M.RateYear=@Year AND D.RateDay=@Day ORDER BY M.MonthRateID");
-                    lDB.AddParameter("@RateNameID", DbType.Int32, pInfo.RateNameID);
-                    lDB.AddParameter("@ProductTypeID", DbType.Int32, lProductTypeID);
-                    lDB.AddParameter("@Month", DbType.Int32, lNight.Month);
-                    lDB.AddParameter("@Year", DbType.Int32, lNight.Year);
-                    lDB.AddParameter("@Day", DbType.Int32, lNight.Day);
-                    object lRate = lDB.ExecuteScalar();
-                    decimal lAmount = lRate == null || lRate == DBNull.Value ? 0 : Convert.ToDecimal(lRate);
+                    object lOverride = SdlCache.Scalar("SELECT Amount FROM SdOverrideRates WHERE ReservationID=@ResID AND RateDate=@Night", "@ResID", pInfo.Original_ReservationID, "@Night", lNight);
+                    decimal lAmount = lOverride != null ? Convert.ToDecimal(lOverride)
+                        : SdhMonthRates.nightRate(pInfo.RateNameID, lProductTypeID, lNight, pInfo.Adults, pInfo.Child1, pInfo.Child2, pInfo.Child3);
                     if (lAmount == 0 && mSkipZeroCharges)
                         return 0;
                     if (!pDoSave || !pInfo.DoSave || pIsQuote || pInfo.IsQuote)
