@@ -142,7 +142,9 @@ namespace Tests
             {
                 ["ReservationID"] = 6000,
                 ["DebtorInvoices"] = new JArray(new JObject { ["mInvoiceID"] = 6000, ["mDate"] = "2031-03-02", ["mDescription"] = "Stay 6000", ["mTotal"] = 1000m, ["balance"] = 600m }),
-                ["PaymentAllocations"] = new JArray(new JObject { ["mTransactionID"] = 6001, ["mInvoiceID"] = 6000, ["mDate"] = "2031-03-03", ["mDescription"] = "EFT 6001", ["mAmount"] = -400m })
+                ["PaymentAllocations"] = new JArray(new JObject { ["mTransactionID"] = 6001, ["mInvoiceID"] = 6000, ["mDate"] = "2031-03-03", ["mDescription"] = "EFT 6001", ["mAmount"] = -400m }),
+                ["DebtorPayments"] = new JArray(new JObject { ["mTransactionID"] = 6001, ["mDate"] = "2031-03-03", ["mDescription"] = "EFT 6001", ["mAmount"] = -500m },
+                    new JObject { ["mTransactionID"] = 6002, ["mDate"] = "2031-03-04", ["mDescription"] = "EFT 6002", ["mAmount"] = -100m })
             };
             lHtml = (string)JToken.Parse(Post("DoStatementBookmarks", new JArray("<div>[Transactions]</div>PayAccount", (int)BelraBex.Enums.HTMLDocType.TaxInvoice, lRes,
                 new JArray(), 0, 0, lDebtor, "2031-03-01", "2031-03-31", (int)BelraBex.SdhHTMLDoc.StatementType.Custom).ToString()));
@@ -152,7 +154,10 @@ namespace Tests
             Assert.Contains(">EFT 6001<", lHtml);
             Assert.Contains(">1000.00<", lHtml);
             Assert.Contains(">600.00<", lHtml);
-            Assert.Contains("&resid=6000&accid=0&cntid=6000&amount=250.50&download=false&venueid=1'", lHtml);
+            // The unallocated -100 of EFT 6001 and then EFT 6002 bring the running balance to 400.
+            string lRow = lHtml.Substring(lHtml.IndexOf("EFT 6002"));
+            Assert.Contains(">400.00<", lRow.Substring(0, lRow.IndexOf("</tr>")));
+            Assert.Contains("&resid=6000&accid=0&cntid=6000&download=false&venueid=1'", lHtml);
         }
 
         // J45: an account statement shows each invoice net of its allocations, which are negative.

@@ -180,21 +180,21 @@ namespace BelraBex {
             pText = pText.Replace("[Transactions]", getStatementTransactions(pHTMLDocType, pTrans, pBalance, pUnAllocated, pDebtor, pStartDate, pEndDate, pStatementType));
 
             try {
-                // Unlike DoBookmarks, the account link here always carries the deposit amount and
-                // takes its account from the debtor. A debtor with an account sends cntid -1;
-                // otherwise the reservation contact is used.
-                string tempUrl = SdlCache.GetBankingGETUrl() + "?description=" + getReference("Payment", pRes.ReservationID) + "&resid=" + pRes.ReservationID.ToString() + "&accid=" + pDebtor.AccountID.ToString() + "&cntid=" + (pDebtor.AccountID > 0 ? -1 : pRes.ContactID).ToString() + "&amount=" + pRes.DepositAmount.ToString("0.00") + "&download=false&venueid=" + SdlCache.ActiveVenue.VenueID.ToString();
+                // Unlike DoBookmarks, the account link here takes its account from the debtor.
+                // A debtor with an account sends cntid -1; otherwise the reservation contact is
+                // used.
+                string tempUrl = SdlCache.GetBankingGETUrl() + "?description=" + getReference("Payment", pRes.ReservationID) + "&resid=" + pRes.ReservationID.ToString() + "&accid=" + pDebtor.AccountID.ToString() + "&cntid=" + (pDebtor.AccountID > 0 ? -1 : pRes.ContactID).ToString() + "&download=false&venueid=" + SdlCache.ActiveVenue.VenueID.ToString();
                 tempUrl = tempUrl.ToString().Replace(" ", "%20");
                 pText = pText.Replace("PayAccount", "<span>Click <a href='" + tempUrl + "'><u>Here</u></a></span>");
 
-                // A missing deposit removes the deposit link. The deposit link here carries no
-                // amount, unlike the one in DoBookmarks.
+                // A missing deposit removes the deposit link. The deposit link here carries the
+                // amount, as the one in DoBookmarks does.
                 if (pRes.DepositAmount <= 0) {
                     pText = pText.Replace("PayDeposit", "");
                 } else {
                     tempUrl = SdlCache.GetBankingGETUrl() + "?description=" + getReference("Deposit", pRes.ReservationID) + "&resid=" + pRes.ReservationID.ToString() + "&accid=" + pRes.AgentID.ToString() + "&cntid=" + (pRes.AgentID > 0 ? -1 : pRes.ContactID).ToString() + "&download=false&venueid=" + SdlCache.ActiveVenue.VenueID.ToString();
                     tempUrl = tempUrl.ToString().Replace(" ", "%20");
-                    pText = pText.Replace("PayDeposit", "<span>Click <a href='" + tempUrl + "'><u>Here</u></a></span>");
+                    pText = pText.Replace("PayDeposit", "<span>Click <a href='" + tempUrl + "&amount=" + pRes.DepositAmount.ToString("0.00") + "'><u>Here</u></a></span>");
                 }
             } catch (Exception E) {
                 Utils.WriteLog(E, Utils.LogType.DBError);
@@ -367,17 +367,16 @@ namespace BelraBex {
                             result += "</tr>";
                         }
 
-                        // The full payment amount is added to aBalance, but the displayed balance
-                        // subtracts this payment's allocation. Later rows therefore still include
-                        // the allocated part. For example, payment -500 with -200 allocated shows
-                        // -300 and a balance of aBalance+(-500)-(-200).
-                        aBalance += D.mAmount;
+                        // Only the unallocated part of the payment is added to aBalance, because
+                        // the allocated part was already counted under its invoice. For example,
+                        // payment -500 with -200 allocated shows -300 and adds -300 to the balance.
+                        aBalance += D.mAmount - allocAmnt;
                         result += "<tr>";
                         result += getTableData(D.mDate != SqlDateTime.MinValue.Value ? D.mDate.ToString("dd MMMM yy") : "", true, "left", 1);
                         result += getTableData("", true, "center", 1);
                         result += getTableData(htmlText(D.mDescription), true, "left", 1);
                         result += getTableData((D.mAmount - allocAmnt).ToString("0.00"), true, "right", 1);
-                        result += getTableData((aBalance - allocAmnt).ToString("0.00"), true, "right", 1);
+                        result += getTableData(aBalance.ToString("0.00"), true, "right", 1);
 
                         result += "</tr>";
 
@@ -430,13 +429,13 @@ namespace BelraBex {
                             result += "</tr>";
                         }
 
-                        aBalance += D.mAmount;
+                        aBalance += D.mAmount - allocAmnt;
                         result += "<tr>";
                         result += getTableData(D.mDate != SqlDateTime.MinValue.Value ? D.mDate.ToString("dd MMMM yy") : "", true, "left", 1);
                         result += getTableData("", true, "center", 1);
                         result += getTableData(htmlText(D.mDescription), true, "left", 1);
                         result += getTableData((D.mAmount - allocAmnt).ToString("0.00"), true, "right", 1);
-                        result += getTableData((aBalance - allocAmnt).ToString("0.00"), true, "right", 1);
+                        result += getTableData(aBalance.ToString("0.00"), true, "right", 1);
 
                         result += "</tr>";
 
