@@ -129,8 +129,11 @@ namespace Tests
             Assert.Equal(new[] { "100.00", "-50.00", "50.00" }, new[] { Row(lGuest, "Header", "Sales", "CR")[0], Row(lGuest, "Header", "Cash11200", "DR")[0], Row(lGuest, "Header", "Closing Balance", "CR")[0] });
             Assert.Equal(2, JObject.Parse(mHost.Get("GetAcountingSummaryData?pType=DayEnd&pReconID=11201"))["Transactions"].Count());
 
+            // A payment of the 10th put in after that day-end is logged in the next one, and stays out of the 10th's ledger.
+            Trans(11205, null, 11200, -40m, 0m, 0.0, Jan(10));
             DayEnd(11202, Jan(11), true);
             Assert.Equal(new[] { "50.00" }, Row(JObject.Parse(mHost.Get("GuestLedgerPrintReport?pReconID=11202"))["Rows"], "Header", "Opening Balance", "CR"));
+            Assert.Equal(new[] { "-50.00" }, Row(JObject.Parse(mHost.Get("GuestLedgerPrintReport?pReconID=11201"))["Rows"], "Header", "Cash11200", "DR"));
         }
 
         // J10: the month-end pre-check refuses until the day-end covers the month, and the run closes it with its balances.

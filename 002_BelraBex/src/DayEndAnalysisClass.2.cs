@@ -308,9 +308,8 @@ namespace BelraBex
                                         lDepositDRBalance = 0M;
                                         lDepositCRBalance = 0M;
                                         // Works out the whole day's balance for this payment type
-                                        // in one pass. Its filter differs from CheckPayment, so
-                                        // the amounts can include transactions that CheckPayment
-                                        // alone would not select.
+                                        // in one pass, using the same day-end rules as
+                                        // CheckPayment for payments.
                                         getPaymentTypeBalance(pReportData, pReconID, pReportData.Transactions[i].PaymentTypeID, out lCrAmount, out lDrAmount);
 
                                         // Non-negative amounts of this type appear as "<type>
@@ -557,7 +556,7 @@ namespace BelraBex
         public static List<GuestLedgerRow> GuestLedgerPrintReportSubItems(GuestLedgerRow pItem, int pReconID)
         {
             // Loads this day-end's data again. The debtor filtering done in GuestLedgerPrintReport
-            // is not applied to this copy.
+            // is applied to this copy as well before the rows are built.
             Structs.AccountingReconStruct lReportData = GarletorMonthEnds.GetGuestLedgerReportData(pReconID);
             var lRows = new List<GuestLedgerRow>();
             GuestLedgerRow lGuestLedgerRow;
@@ -567,6 +566,8 @@ namespace BelraBex
             {
                 if (lReportData.Transactions != null && lReportData.Transactions.Count > 0)
                 {
+                    lReportData.Transactions.RemoveAll(
+                        T => (TransIsDebtor(T, true, pReconID) || IsFromDepositsLedger(T, pReconID)) && !TransIsDebtor(T, false, pReconID));
                     for (int i = 0; i < lReportData.Transactions.Count; i++)
                     {
                         // The selection rules here must match the summary loops in
@@ -1052,11 +1053,11 @@ namespace BelraBex
             {
                 for (int i = 0; i < pReportData.Transactions.Count; i++)
                 {
-                    // Any logged day-end at or after this one is accepted here, unlike
-                    // CheckPayment, which requires an exact match. Transactions moved to debtors
+                    // Only transactions logged in this day-end are accepted here, as in
+                    // CheckPayment. Transactions moved to debtors
                     // in this day-end and those dated after the recon date are left out.
                     if (pReportData.Transactions[i].PaymentTypeID == pPaymentTypeID
-                        && pReportData.Transactions[i].ReconID >= pReconID
+                        && pReportData.Transactions[i].ReconID == pReconID
                         && pReportData.Transactions[i].DebtorsDayEnd != pReconID
                         && pReportData.Transactions[i].EffectiveDate <= pReportData.ReconDate)
                     {
