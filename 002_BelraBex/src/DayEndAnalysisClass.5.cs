@@ -504,7 +504,7 @@ namespace BelraBex
                 {
                     for (int i = 0; i < reportData.Transactions.Count; i++)
                     {
-                        if (!pIsPayment || (pIsDeposit && reportData.Balances.CloseDate < reportData.Transactions[i].EffectiveDate || !pIsDeposit && reportData.Balances.CloseDate >= reportData.Transactions[i].EffectiveDate))
+                        if (!pIsPayment || (pIsDeposit && reportData.Balances.CloseDate < reportData.Transactions[i].EffectiveDate.Date || !pIsDeposit && reportData.Balances.CloseDate >= reportData.Transactions[i].EffectiveDate.Date))
                         {
 
                             if (pSelectedGLCode == reportData.Transactions[i].GLCode && pInvoiceID == reportData.Transactions[i].InvoiceID && pTaxPerc == reportData.Transactions[i].TaxPercentage)
@@ -525,7 +525,7 @@ namespace BelraBex
         /// <summary>
         /// Totals one invoice for the invoice rows. It applies the same scope rule as the caller:
         /// other summary types count only this reconciliation and reversals. Payment tags count
-        /// only transactions on their side of the close date, compared by full timestamp.
+        /// only transactions on their side of the close date, compared by the date part of the effective date.
         /// </summary>
         private static void getBalances(string pSelectedGLCode, int pInvoiceID, TagStruct pTag, double pTaxPerc, Structs.AccountingExportStruct ReportData, Enums.ReportAccountingType AccountingType, int pReconID, out decimal balance, out decimal taxBalance)
         {
@@ -543,7 +543,7 @@ namespace BelraBex
                             {
                                 if (pTag.IsPayment)
                                 {
-                                    if ((pTag.IsDeposit && ReportData.Balances.CloseDate < ReportData.Transactions[i].EffectiveDate || !pTag.IsDeposit && ReportData.Balances.CloseDate >= ReportData.Transactions[i].EffectiveDate))
+                                    if ((pTag.IsDeposit && ReportData.Balances.CloseDate < ReportData.Transactions[i].EffectiveDate.Date || !pTag.IsDeposit && ReportData.Balances.CloseDate >= ReportData.Transactions[i].EffectiveDate.Date))
                                     {
                                     }
                                     else
