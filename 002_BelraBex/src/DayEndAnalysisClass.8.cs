@@ -48,7 +48,6 @@ namespace BelraBex
                     {
                         // Supplier GL rows are built from goods-received invoices in the else
                         // branch further down, not from transactions.
-                        if (TagStr.GLCode != mSuppliersGLCode)// Ignore Suppliers as this is processed seperately
                         {
                             // If its a Pastel Export then by virtue of the fact the GL Code is already processed just ignore
                             if ((AccountingType == Enums.ReportAccountingType.CloseAndPost) && !((TagStr.ExcludeOthers && (Tstruct = pItem.Tag).ExcludeOthers) || (!TagStr.ExcludeOthers && !Tstruct.ExcludeOthers))) return tList;
