@@ -371,10 +371,9 @@ namespace BelraBex
 
                         tmpData.InvoiceID = jObject["InvoiceID"] != null ? Convert.ToInt32(jObject["InvoiceID"]) : -1;
                         tmpData.InvoiceDate = jObject["DueDate"] != null ? Convert.ToDateTime(jObject["DueDate"]) : DateTime.MinValue;
-                        // The presence check is on "Effective" but the value is read from "Date".
-                        // A line that has Effective but no Date converts null, which
-                        // Convert.ToDateTime turns into DateTime.MinValue rather than throwing.
-                        tmpData.EffectiveDate = tok["Effective"] != null ? Convert.ToDateTime(tok["Date"]) : DateTime.MinValue;
+                        // The effective date is read from the line's "Effective" value, falling
+                        // back to DateTime.MinValue when it is absent.
+                        tmpData.EffectiveDate = tok["Effective"] != null ? Convert.ToDateTime(tok["Effective"]) : DateTime.MinValue;
                         tmpData.Description = jObject["Debtor"] != null ? jObject["Debtor"].ToString() : string.Empty;
                         // The " (Credit Note)" suffix is added to both the code and the
                         // description. Anything downstream that matches GL codes exactly will see
