@@ -372,6 +372,9 @@ namespace BelraBex
                     }
                 }
 
+                if (statusJson == null)
+                    return false;
+
                 // The message is reset here and then built as one missing rate per line, so an
                 // empty message at the end means nothing is missing.
                 pMessage = string.Empty;
