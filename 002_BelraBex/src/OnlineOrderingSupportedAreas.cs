@@ -73,19 +73,13 @@ namespace BelraBex
 
             try
             {
-                // Delete existing records.
-                using (IDatabase lDatabase = DatabaseHandler.GetDatabaseHandler(""))
-                {
-                    // The delete runs on its own connection before the insert, so if the insert
-                    // then fails the table is left empty.
-                    lDatabase.CreateCommand("DELETE FROM OnlineOrderingSupportedAreas");
-                    lDatabase.ExecuteNonQuery();
-                }
-
-                string lSQL = "INSERT INTO OnlineOrderingSupportedAreas " +
+                // Delete existing records. The delete runs in one batch and one transaction with
+                // the insert, so if the insert fails the delete is rolled back.
+                string lSQL = "SET XACT_ABORT ON; BEGIN TRANSACTION; DELETE FROM OnlineOrderingSupportedAreas; " +
+                         "INSERT INTO OnlineOrderingSupportedAreas " +
                          "( Countries, Provinces, Cities, Suburbs) " +
                       "VALUES " +
-                         "( @Countries, @Provinces, @Cities, @Suburbs)";
+                         "( @Countries, @Provinces, @Cities, @Suburbs); COMMIT TRANSACTION";
 
                 object lCountries = Utils.SQLStringPar(joinList(this.Countries), true);
                 object lProvinces = Utils.SQLStringPar(joinList(this.Provinces), true);
@@ -101,7 +95,7 @@ namespace BelraBex
                     lDatabase.AddParameter("@Suburbs", System.Data.DbType.String, lSuburbs, System.Data.ParameterDirection.Input);
                     int liResult = lDatabase.ExecuteNonQuery();
 
-                    // True when the insert reported at least one affected row.
+                    // True when the batch reported at least one affected row.
                     lReturn = liResult > 0;
                 }
             }
