@@ -87,7 +87,7 @@ namespace BelraBex {
             EatWhiteSpace();
 
             // Parse the attributes
-            while (GetCurrentChar() != '>') {
+            while (!Eof() && GetCurrentChar() != '>') {
                 ParseName = "";
                 ParseValue = "";
                 ParseDelim = '\0';
