@@ -206,19 +206,19 @@ namespace BelraBex
                                         List<SdhTransaction> _tempList = null;
                                         if (_trans[t].ProductID > 0)
                                         {
-                                            // Only transactions for the same product at the same
-                                            // rate are summed. Other products mapped to the same
-                                            // GL account were skipped above and are not added
-                                            // here.
-                                            _tempList = _trans.Where(tr => tr.ProductID > 0 && tr.ProductID == _trans[t].ProductID && tr.Tax1Perc == _lineItems[i].TaxPerc).ToList();
+                                            // All transactions at the same rate that map to the
+                                            // same GL account are summed, including other
+                                            // products, levies or expense types that were skipped
+                                            // above.
+                                            _tempList = _trans.Where(tr => tr.Tax1Perc == _lineItems[i].TaxPerc && mapsToGLAccount(tr, pMappings, _tmp[0].GLAccount)).ToList();
                                         }
                                         else if (_trans[t].LevyID > 0)
                                         {
-                                            _tempList = _trans.Where(tr => tr.LevyID > 0 && tr.LevyID == _trans[t].LevyID && tr.Tax1Perc == _lineItems[i].TaxPerc).ToList();
+                                            _tempList = _trans.Where(tr => tr.Tax1Perc == _lineItems[i].TaxPerc && mapsToGLAccount(tr, pMappings, _tmp[0].GLAccount)).ToList();
                                         }
                                         else if (_trans[t].ExpenseTypeID > 0)
                                         {
-                                            _tempList = _trans.Where(tr => tr.ExpenseTypeID > 0 && tr.ExpenseTypeID == _trans[t].ExpenseTypeID && tr.Tax1Perc == _lineItems[i].TaxPerc).ToList();
+                                            _tempList = _trans.Where(tr => tr.Tax1Perc == _lineItems[i].TaxPerc && mapsToGLAccount(tr, pMappings, _tmp[0].GLAccount)).ToList();
                                         }
                                         if (!SdlCache.ListIsNullOrEmpty(_tempList))
                                         {
@@ -359,6 +359,24 @@ namespace BelraBex
                 return false;
             }
             return true;
+        }
+
+        private static bool mapsToGLAccount(SdhTransaction pTrans, List<PastelMapping> pMappings, string pGLAccount)
+        {
+            List<PastelMapping> _map = null;
+            if (pTrans.ProductID > 0)
+            {
+                _map = pMappings.Where(m => m.InternalGuid == pTrans.ProductGuid).ToList();
+            }
+            else if (pTrans.LevyID > 0)
+            {
+                _map = pMappings.Where(m => m.InternalGuid == pTrans.LevyGuid).ToList();
+            }
+            else if (pTrans.ExpenseTypeID > 0)
+            {
+                _map = pMappings.Where(m => m.ExpenseTypeID == pTrans.ExpenseTypeID).ToList();
+            }
+            return !SdlCache.ListIsNullOrEmpty(_map) && _map[0].GLAccount == pGLAccount;
         }
 
 
