@@ -184,9 +184,9 @@ namespace BelraBex
                         // quantity. For example, amounts of 100 and 50 over a quantity of 3 give a
                         // unit price of 50. A group whose quantities sum to zero has no defined
                         // unit price.
-                        _sql += ",(sum(T.Amount)/sum(T.Quantity))" +
+                        _sql += ",(sum(T.Amount)/NULLIF(sum(T.Quantity),0))" +
                             ",sum(T.Amount)" +
-                            ",((sum(T.Amount)-sum(Tax1))/sum(T.Quantity))" +
+                            ",((sum(T.Amount)-sum(Tax1))/NULLIF(sum(T.Quantity),0))" +
                                 ",(sum(T.Amount)-sum(T.Tax1))" +
                                 ",sum(T.Tax1)";
                     }
@@ -349,6 +349,7 @@ namespace BelraBex
                                     _debtor = "Cash Sales";
                                 }
                                 _child["CustomerId"] = _cid;
+                                _child["CustomerGuid"] = _cg;
 
                                 int _ex = _db.SQLGetId(_dr, 5);
                                 _child["ID"] = (_ex > 0 ? _ex : 0);
