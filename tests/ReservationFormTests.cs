@@ -81,6 +81,12 @@ namespace Tests
             Assert.True((bool)JObject.Parse(mHost.Post("CopyReservation?pArrivalDate=2032-05-01&pDepartureDate=2032-05-04&pProdID=12101&pAddResToGroup=false&pActiveUserID=-1", "{\"ReservationID\":12130}"))["Result"]);
             Assert.Equal("true", mHost.Post("SaveBlockedRooms?pCurrentApp=0&pActiveUserID=-1", "[{\"ProductID\":12102,\"DateFrom\":\"2032-05-02\",\"DateTo\":\"2032-05-02\"}]"));
             Assert.Equal(lBefore + 2, lCount());
+
+            // A day stay from 08:00 to 10:00 is counted in a window of times that it overlaps, not in one after it.
+            Rows.Insert("SdReservations", "ReservationID, ProductID, DateArrival, DateDepart, StartTime, EndTime, Is24Hours, VenueID, IsActive, NoShow",
+                Rows.V(12134, 12101, new DateTime(2032, 5, 20), new DateTime(2032, 5, 20), "08:00", "10:00", false, 1, true, false));
+            Func<string, int> lDay = pTimes => JArray.Parse(mHost.Get("CountReservationsOnAllProducts?pDateArrival=2032-05-20&pDateDeparture=2032-05-20" + pTimes + "&pIgnoreResID=-1")).Sum(c => (int)c);
+            Assert.Equal(lDay("&pStartTime=11:00&pEndTime=12:00") + 1, lDay("&pStartTime=09:00&pEndTime=09:30"));
         }
 
         // J20: the Booking.com no-show report goes to the channel service only for a Booking.com

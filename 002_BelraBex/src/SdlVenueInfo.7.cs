@@ -384,15 +384,6 @@ namespace BelraBex
                 }
             }
 
-            // check times
-            if (string.IsNullOrEmpty(startTime))
-            {
-                startTime = SdlCache.ActiveVenue.TimeArrive;
-            }
-            if (string.IsNullOrEmpty(endTime))
-            {
-                endTime = SdlCache.ActiveVenue.TimeDepart;
-            }
             try
             {
                 availTypes = this.getReservationsOnAllProducts(arrive, depart, startTime, endTime, ignoreResID, pWhereStr);
@@ -450,15 +441,6 @@ namespace BelraBex
                 }
             }
 
-            // check times
-            if (string.IsNullOrEmpty(startTime))
-            {
-                startTime = SdlCache.ActiveVenue.TimeArrive;
-            }
-            if (string.IsNullOrEmpty(endTime))
-            {
-                endTime = SdlCache.ActiveVenue.TimeDepart;
-            }
             try
             {
                 availTypes = this.getReservationsOnAllProducts(arrive, depart, startTime, endTime, ignoreResID, pWhereStr);
@@ -523,7 +505,7 @@ namespace BelraBex
                 }
             }
 
-            hasDate = (string.IsNullOrEmpty(startTime) || string.IsNullOrEmpty(endTime));
+            hasDate = !(string.IsNullOrEmpty(startTime) || string.IsNullOrEmpty(endTime));
 
             // check times
             if (string.IsNullOrEmpty(startTime))
