@@ -84,6 +84,9 @@ namespace Tests
                 Assert.Equal(new[] { "Gamma Safaris", "Alpha Tours", "Beta Travel" }, Column(lRevenue, 1, 7, 9));
                 Assert.Equal(new[] { "2000", "900", "500" }, Column(lRevenue, 5, 7, 9));
                 Assert.Equal(3400, lRevenue.Cell(10, 5).GetDouble());
+                // The average rate per person is the total revenue over the total pax.
+                Assert.Equal("Average Rate p/p", lRevenue.Cell(12, 5).GetString());
+                Assert.Equal(3400 / lRevenue.Cell(10, 2).GetDouble(), lRevenue.Cell(12, 6).GetDouble(), 6);
             }
         }
 

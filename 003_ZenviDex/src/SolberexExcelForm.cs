@@ -96,10 +96,9 @@ namespace ZenviDex
                     revenue += SdlDB.SQLGetDecimal(row[3]);
                     rooms++;
                 }
-                // The last company is pushed only when both its bed nights and its revenue are
-                // nonzero. This is unlike the companies pushed inside the loop, which are always
-                // added.
-                if (beds != 0 && revenue != decimal.Zero)
+                // The last company is pushed after the loop, like the companies pushed inside the
+                // loop, whatever its bed nights or revenue.
+                if (rooms != 0)
                 {
                     list.Add(new TopTourOperatorStruct()
                     {
@@ -258,10 +257,10 @@ namespace ZenviDex
                     mExcelView.setRowFontSize(mRow, 12);
                     mExcelView.setCellFontBold(mRow, x);
                     mExcelView.setCellValue(mRow, x, "Average Rate p/p");
-                    // x + 1 is the Yield column. So the average row sums every company's yield and
-                    // divides by total Pax. For example, yields of 100 and 50 with 10 pax give 15.
-                    String cellName1 = mExcelView.getCellName(startRow, x + 1);
-                    String cellName2 = mExcelView.getCellName(endRow, x + 1);
+                    // x is the Revenue column. So the average row sums every company's revenue and
+                    // divides by total Pax. For example, revenues of 100 and 50 with 10 pax give 15.
+                    String cellName1 = mExcelView.getCellName(startRow, x);
+                    String cellName2 = mExcelView.getCellName(endRow, x);
                     mExcelView.setCellFormula1(mRow, x + 1, "=SUM(" + cellName1 + ":" + cellName2 + ")/" + containCellName);
                     mExcelView.setBordersThin(mRow, x, mRow, x + 1, Color.Black, ClosedXML.BorderSide.All);
                     mExcelView.setBorderOutside(mRow, x, mRow, x + 1, Color.Black);
