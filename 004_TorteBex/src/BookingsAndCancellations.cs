@@ -147,11 +147,11 @@ namespace TorteBex
                 // ORDER BY below follows the same choice, so the two conditions must stay paired.
                 if (pFilter)
                 {
-                    mQuery += "SdReservations.DateArrival>=@StartDate AND SdReservations.DateArrival<=@EndDate";
+                    mQuery += "SdReservations.DateArrival>=@StartDate AND SdReservations.DateArrival<@EndDate";
                 }
                 else
                 {
-                    mQuery += "SdReservations.DateCreated>=@StartDate AND SdReservations.DateCreated<=@EndDate"; 
+                    mQuery += "SdReservations.DateCreated>=@StartDate AND SdReservations.DateCreated<@EndDate"; 
                 }
                 // No-shows, conference-room rows and tentative reservations are excluded. Inactive
                 // reservations are still included, so a booking cancelled later appears here as
@@ -170,10 +170,10 @@ namespace TorteBex
                 try
                 {
                     List<Structs.DBParam> mSqlParams = new List<Structs.DBParam>();
-                    // Both bounds are passed as the date part only, at midnight, with the
-                    // comparison inclusive on each side.
+                    // The start bound is the start date at midnight, inclusive. The end bound is
+                    // midnight after the end date, exclusive, so the whole end date is covered.
                     mSqlParams.Add(new Structs.DBParam { Name = "@StartDate", DBType = System.Data.DbType.DateTime, Value = pStartdate.Date });
-                    mSqlParams.Add(new Structs.DBParam { Name = "@EndDate", DBType = System.Data.DbType.DateTime, Value = pEndDate.Date });
+                    mSqlParams.Add(new Structs.DBParam { Name = "@EndDate", DBType = System.Data.DbType.DateTime, Value = pEndDate.Date.AddDays(1) });
 
                     // Any failure from here on is caught below and logged. The rows built so far
                     // are returned, which at minimum is the caption row.
@@ -308,11 +308,11 @@ namespace TorteBex
                 // is never used as a filter here, although it is still shown.
                 if (pFilter)
                 {
-                    mQuery += "SdReservations.DateArrival>=@Start AND SdReservations.DateArrival<=@End";
+                    mQuery += "SdReservations.DateArrival>=@Start AND SdReservations.DateArrival<@End";
                 }
                 else
                 {
-                    mQuery += "SdReservations.CancelDate>=@Start AND SdReservations.CancelDate<=@End";
+                    mQuery += "SdReservations.CancelDate>=@Start AND SdReservations.CancelDate<@End";
                 }
                 // The IsActive = false condition is what makes this section cancellations only.
                 // The other three exclusions mirror the bookings query.
@@ -334,7 +334,7 @@ namespace TorteBex
                     // The parameter names differ from the bookings query (@Start/@End), so each
                     // query must use its own names.
                     mSqlParams.Add(new Structs.DBParam { Name = "@Start", DBType = System.Data.DbType.DateTime, Value = pStartdate.Date });
-                    mSqlParams.Add(new Structs.DBParam { Name = "@End", DBType = System.Data.DbType.DateTime, Value = pEndDate.Date });
+                    mSqlParams.Add(new Structs.DBParam { Name = "@End", DBType = System.Data.DbType.DateTime, Value = pEndDate.Date.AddDays(1) });
 
                     DataTable mDt = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(mQuery, mSqlParams));
 

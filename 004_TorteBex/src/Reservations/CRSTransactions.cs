@@ -91,8 +91,8 @@ namespace TorteBex.Reservations
       "WHERE SdTransactions.Cancel_TransactionID IS NULL " +
             "AND SdReservations.ChannelID is not null " +
             
-      "AND ((SdTransactions.PaymentTypeID is not null and SdTransactions.BankDate>=@StartDate and SdTransactions.BankDate<=@EndDate) " +
-      "or (SdTransactions.PaymentTypeID is null and SdTransactions.DateEffective>=@StartDate and SdTransactions.DateEffective<=@EndDate))";
+      "AND ((SdTransactions.PaymentTypeID is not null and SdTransactions.BankDate>=@StartDate and SdTransactions.BankDate<@EndDate) " +
+      "or (SdTransactions.PaymentTypeID is null and SdTransactions.DateEffective>=@StartDate and SdTransactions.DateEffective<@EndDate))";
 
             // The opening bracket here is closed after the optional clauses, so accommodation
             // charges are always included and payments and extras are ORed in only when asked for.
@@ -123,13 +123,13 @@ namespace TorteBex.Reservations
                 Report.Row mRow;
 
                 Structs.DBParam mParam = new Structs.DBParam();
-                // Only the date part is sent, so entries with a time after midnight on the end
-                // date are not matched.
+                // Only the date part is sent, and the end bound is the midnight after the end date,
+                // so entries at any time on the end date are matched.
                 mParam.Name = "@StartDate"; mParam.DBType = DbType.DateTime; mParam.Value = pStartdate.Date;
                 paramList.Add(mParam);
 
                 mParam = new Structs.DBParam();
-                mParam.Name = "@EndDate"; mParam.DBType = DbType.DateTime; mParam.Value = pEndDate.Date;
+                mParam.Name = "@EndDate"; mParam.DBType = DbType.DateTime; mParam.Value = pEndDate.Date.AddDays(1);
                 paramList.Add(mParam);
 
                 DataTable table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(query, paramList));
