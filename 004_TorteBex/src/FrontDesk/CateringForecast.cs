@@ -127,7 +127,7 @@ namespace TorteBex.FrontDesk
 							"FROM SdTransactions " +
 							"INNER JOIN GarletorProducts (NOLOCK) ON (SdTransactions.ProductID = GarletorProducts.ProductID) " +
 							"WHERE " +
-							"SdTransactions.DateEffective>=@Date1 AND SdTransactions.DateEffective<=@Date1 AND " +
+							"SdTransactions.DateEffective>=@Date1 AND SdTransactions.DateEffective<DATEADD(DAY,1,@Date1) AND " +
 							"SdTransactions.ProductID IS NOT NULL AND SdTransactions.Cancel_TransactionID IS NULL AND " +
 							"GarletorProducts.MealCategoryID IS NOT NULL AND GarletorProducts.MealCategoryID = " + cat.MealCategoryID.ToString() + " " +
 						"),";
