@@ -53,7 +53,7 @@ namespace TorteBex.FrontDesk
 							" G.ReservationID, " +
 							" (SELECT P.Name + ' - ' + P.Description FROM GarletorProducts AS P (NOLOCK) WHERE Res.ProductID=P.ProductID) AS Room, G.Comments " +
 							" FROM GuestOnlineComments AS G WITH (NOLOCK) INNER JOIN SdReservations AS Res WITH (NOLOCK) ON G.ReservationID=Res.ReservationID " +
-							" WHERE G.DateCreated>=@StartDate AND G.DateCreated<=@EndDate " +
+							" WHERE G.DateCreated>=@StartDate AND G.DateCreated<@EndDate " +
 							" ORDER BY G.DateCreated DESC, G.ReservationID DESC";
 
 			try
@@ -72,7 +72,7 @@ namespace TorteBex.FrontDesk
 				{
 					Name = "@EndDate",
 					DBType = DbType.DateTime,
-					Value = pEndDate.Date
+					Value = pEndDate.Date.AddDays(1)
 				});
 				// A null table or an empty one gives no rows. Unlike the other reports, this one
 				// adds no totals row.
