@@ -119,7 +119,7 @@ namespace TorteBex.FrontDesk
                             FROM SdTransactions (nolock)
                             INNER JOIN SdlProducts (nolock) ON (SdTransactions.ProductID = SdlProducts.ProductID)
                             INNER JOIN SdReservations (nolock) ON SdReservations.ReservationID = SdTransactions.ReservationID
-                            WHERE SdTransactions.DateEffective >= @DateArrival AND SdTransactions.DateEffective <= @DateDepart
+                            WHERE SdTransactions.DateEffective >= @DateArrival AND SdTransactions.DateEffective < @DateDepart
                             AND SdTransactions.ProductID IS NOT NULL AND SdTransactions.Cancel_TransactionID IS NULL 
                             AND SdlProducts.MealCategoryID > 0
                             GROUP BY SdTransactions.DateEffective,SdReservations.ProductID, SdTransactions.ProductID,SdTransactions.ReservationID
@@ -136,7 +136,7 @@ namespace TorteBex.FrontDesk
                                    SUM(SdTransactions.Quantity)
                             FROM SdTransactions (nolock)
                             INNER JOIN SdlProducts (nolock) ON (SdTransactions.ProductID = SdlProducts.ProductID)
-                            WHERE SdTransactions.DateEffective >= @DateArrival AND SdTransactions.DateEffective <= @DateDepart
+                            WHERE SdTransactions.DateEffective >= @DateArrival AND SdTransactions.DateEffective < @DateDepart
                             AND SdTransactions.ProductID IS NOT NULL AND SdTransactions.Cancel_TransactionID IS NULL
                             AND SdTransactions.ReservationID IS NOT NULL
                             AND SdlProducts.MealCategoryID > 0
@@ -164,14 +164,14 @@ namespace TorteBex.FrontDesk
                 Structs.DBParam param = new Structs.DBParam();
                 param.Name = "@DateArrival";
                 param.DBType = System.Data.DbType.DateTime;
-                // Only the date part is passed, so the end bound is midnight at the start of the
-                // end day; a transaction later that day with a time part is not counted.
+                // Only the date part is passed; the end bound is midnight after the end day and
+                // is compared exclusively, so the whole end day is counted.
                 param.Value = pStartdate.Date;
                 pParameters.Add(param);
                 param = new Structs.DBParam();
                 param.Name = "@DateDepart";
                 param.DBType = System.Data.DbType.DateTime;
-                param.Value = pEndDate.Date;
+                param.Value = pEndDate.Date.AddDays(1);
                 pParameters.Add(param);
                 // Runs the chosen query with both date parameters; the table is walked in the
                 // order the query sorts it.
