@@ -70,7 +70,7 @@ namespace TorteBex.FrontDesk
             // parts default to empty so a missing name never turns the whole Guest value into
             // null.
             string distinctQuery = @"select isnull(firstname, '') + ' ' + ISNULL(lastname, '') as Guest,EmailAddress from " + SdlCache.GetSharedTableName("SdContacts") + @" (NOLOCK)
-                                     where (isnull(EmailAddress, '') <> '') and ContactID in (select ContactID from SdQuotes (NOLOCK) where DateCreated>=@Date1 AND DateCreated<=@Date2) order by Guest";
+                                     where (isnull(EmailAddress, '') <> '') and ContactID in (select ContactID from SdQuotes (NOLOCK) where DateCreated>=@Date1 AND DateCreated<@Date2) order by Guest";
              
              try
              {
@@ -79,14 +79,14 @@ namespace TorteBex.FrontDesk
                  Structs.DBParam param = new Structs.DBParam();
                  param.Name = "@Date1";
                  param.DBType = System.Data.DbType.DateTime;
-                 // Only the date part is passed, so quotes created later on the end day with a
-                 // time part fall outside the period.
+                 // Only the date part is passed; the end bound is the start of the day after the
+                 // end date, so quotes created at any time on the end day fall inside the period.
                  param.Value = pStartdate.Date;
                  pParameters.Add(param);
                  param = new Structs.DBParam();
                  param.Name = "@Date2";
                  param.DBType = System.Data.DbType.DateTime;
-                 param.Value = pEndDate.Date;
+                 param.Value = pEndDate.Date.AddDays(1);
                  pParameters.Add(param);
                  DataTable data = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(distinctQuery, pParameters));
                  // A null table is skipped, leaving the list empty.
