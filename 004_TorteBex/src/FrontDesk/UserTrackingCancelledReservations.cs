@@ -92,7 +92,7 @@ namespace TorteBex.FrontDesk
             }
             // Quote is the only status left out here. Every other reservation status still
             // appears, as long as it is inactive and cancelled in range.
-            command = command + " AND SdReservations.CancelDate >= @Date1 AND SdReservations.CancelDate <= @Date2  AND SdReservations.ReservationStatusID<>" + ((int)BelraBex.SdlGlobals.ReservationStatusTypes.Quote).ToString() + " ";
+            command = command + " AND SdReservations.CancelDate >= @Date1 AND SdReservations.CancelDate < @Date2  AND SdReservations.ReservationStatusID<>" + ((int)BelraBex.SdlGlobals.ReservationStatusTypes.Quote).ToString() + " ";
             // Rows are sorted by arrival date first. Within the same arrival date, they follow the
             // product display sequence.
             command = command + " Order By SdReservations.DateArrival,SdlProducts.DispSequence";
@@ -103,14 +103,14 @@ namespace TorteBex.FrontDesk
                 BelraBex.Structs.DBParam lNewItem = new BelraBex.Structs.DBParam();
                 lNewItem.Name = "@Date1";
                 lNewItem.DBType = System.Data.DbType.DateTime;
-                // Both bounds are truncated to midnight. For example, a period of 1 to 3 March
-                // sends 00:00 on 1 March and 00:00 on 3 March.
+                // Both bounds are truncated to midnight, and the end bound is the day after the end
+                // date. For example, a period of 1 to 3 March sends 00:00 on 1 March and 00:00 on 4 March.
                 lNewItem.Value = pStartdate.Date;
                 lSqlParams.Add(lNewItem);
                 lNewItem = new BelraBex.Structs.DBParam();
                 lNewItem.Name = "@Date2";
                 lNewItem.DBType = System.Data.DbType.DateTime;
-                lNewItem.Value = pEndDate.Date;
+                lNewItem.Value = pEndDate.Date.AddDays(1);
                 lSqlParams.Add(lNewItem);
                 // A null table adds no rows. Any exception stops processing and is logged, and the
                 // rows built before it are still returned.
