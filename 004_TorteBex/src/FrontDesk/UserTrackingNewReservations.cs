@@ -86,7 +86,7 @@ namespace TorteBex.FrontDesk
             {
                 command = command + " AND SdReservations.UserID = " + pEmployeeID.ToString();
             }
-            command = command + " AND SdReservations.DateCreated >= @Date1 AND SdReservations.DateCreated <= @Date2  AND SdReservations.ReservationStatusID<>" + ((int)BelraBex.SdlGlobals.ReservationStatusTypes.Quote).ToString() + " ";
+            command = command + " AND SdReservations.DateCreated >= @Date1 AND SdReservations.DateCreated < @Date2  AND SdReservations.ReservationStatusID<>" + ((int)BelraBex.SdlGlobals.ReservationStatusTypes.Quote).ToString() + " ";
             // Rows are sorted by arrival date first. Within the same arrival date, they follow the
             // product display sequence.
             command = command + " Order By SdReservations.DateArrival,SdlProducts.DispSequence";
@@ -97,14 +97,14 @@ namespace TorteBex.FrontDesk
                 BelraBex.Structs.DBParam lNewItem = new BelraBex.Structs.DBParam();
                 lNewItem.Name = "@Date1";
                 lNewItem.DBType = System.Data.DbType.DateTime;
-                // Both bounds are truncated to midnight. For example, a period of 1 to 3 March
-                // sends 00:00 on 1 March and 00:00 on 3 March.
+                // Both bounds are midnight, the end one being the excluded midnight after the end
+                // date. For example, a period of 1 to 3 March sends 00:00 on 1 March and 00:00 on 4 March.
                 lNewItem.Value = pStartdate.Date;
                 lSqlParams.Add(lNewItem);
                 lNewItem = new BelraBex.Structs.DBParam();
                 lNewItem.Name = "@Date2";
                 lNewItem.DBType = System.Data.DbType.DateTime;
-                lNewItem.Value = pEndDate.Date;
+                lNewItem.Value = pEndDate.Date.AddDays(1);
                 lSqlParams.Add(lNewItem);
                 // A null table adds no rows. Any exception stops processing and is logged, and the
                 // rows built before it are still returned.
