@@ -176,7 +176,7 @@ namespace TorteBex
                     mSqlParams.Add(new Structs.DBParam { Name = "@EndDate", DBType = System.Data.DbType.DateTime, Value = pEndDate.Date.AddDays(1) });
 
                     // Any failure from here on is caught below and logged. The rows built so far
-                    // are returned, which at minimum is the caption row.
+                    // are returned.
                     DataTable mDt = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(mQuery, mSqlParams));
 
                     Report.Row mRow;
@@ -417,8 +417,7 @@ namespace TorteBex
                 }
                 catch (Exception ex)
                 {
-                    // Errors are only logged, and the partial list is still returned. The report
-                    // therefore shows a cancellations section with just the caption row, and no
+                    // Errors are only logged, and the partial list is still returned, so no
                     // error is raised to the caller.
                     Utils.WriteLog(ex, Utils.LogType.Error);
                 }

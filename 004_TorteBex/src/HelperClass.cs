@@ -30,8 +30,8 @@ namespace TorteBex
         }
 
         /// <summary>
-        /// Any failure while connecting, adding parameters or filling is swallowed and an empty
-        /// DataSet is returned, so callers cannot tell an error from a query with no rows.
+        /// Any failure while connecting, adding parameters or filling is passed on to the caller,
+        /// so callers can tell an error from a query with no rows.
         /// </summary>
         public static DataSet GetDataSet2(string pSQLstr, List<DBParam> pParameters)
         {
@@ -57,6 +57,7 @@ namespace TorteBex
             }
             catch (Exception)
             {
+                throw;
             }
             return ds;
         }
