@@ -123,8 +123,8 @@ namespace TorteBex.Reservations
 				"INNER JOIN SdInvoices (NOLOCK) ON SxInvoiceTransaction.InvoiceID = SdInvoices.InvoiceID " +
 				"INNER JOIN SdTransactions (NOLOCK) ON SxInvoiceTransaction.TransactionID = SdTransactions.TransactionID " +
 				"WHERE (SdInvoices.AccountID IS NOT NULL) " +
-				"AND (SdInvoices.ReservationID IS NOT NULL) " +
-				"AND (SdInvoices.ReservationID = SdReservations.ReservationID) " +
+				"AND ((SdInvoices.Conf_ReservationID IS NULL AND SdInvoices.ReservationID = SdReservations.ReservationID) " +
+				"OR (SdInvoices.Conf_ReservationID IS NOT NULL AND SdInvoices.Conf_ReservationID = SdReservations.ReservationID)) " +
 				"AND (SdInvoices.IsCancelled="+DatabaseHandler.SQLBoolean(false)+") " +
 				"AND (SxInvoiceTransaction.IsCancelled="+DatabaseHandler.SQLBoolean(false)+") " +
 				"AND (SxInvoiceTransaction.IsPayment="+DatabaseHandler.SQLBoolean(true)+") " +
