@@ -94,7 +94,7 @@ namespace TorteBex.Reservations
 
             query = query + ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.Cancel_UserID) AS username," +
                 "GarletorReferals.Name,CancelDate,CancelReason FROM SdReservations (NOLOCK) INNER JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID " +
-                "WHERE SdReservations.CancelDate>=@DateDepart AND SdReservations.CancelDate<=@DateArrival AND SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(false) +
+                "WHERE SdReservations.CancelDate>=@DateDepart AND SdReservations.CancelDate<@DateArrival AND SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(false) +
                 " AND SdReservations.CancelDate IS NOT NULL";
             
             // Reservations still in the not-confirmed channel status are left out even when they
@@ -109,13 +109,13 @@ namespace TorteBex.Reservations
                 Report.Row mRow;
 
                 Structs.DBParam mParam = new Structs.DBParam();
-                // Only the date part is passed, so a cancellation later than midnight on the end
-                // date falls outside the range unless CancelDate is stored without a time.
+                // The end bound is midnight after the end date, so a cancellation at any time on the
+                // end date falls inside the range.
                 mParam.Name = "@DateDepart"; mParam.DBType = DbType.DateTime; mParam.Value = pStartdate.Date;
                 paramList.Add(mParam);
 
                 mParam = new Structs.DBParam();
-                mParam.Name = "@DateArrival"; mParam.DBType = DbType.DateTime; mParam.Value = pEndDate.Date;
+                mParam.Name = "@DateArrival"; mParam.DBType = DbType.DateTime; mParam.Value = pEndDate.Date.AddDays(1);
                 paramList.Add(mParam);
 
                 DataTable table = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(query, paramList));
