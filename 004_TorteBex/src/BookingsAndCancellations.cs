@@ -140,9 +140,9 @@ namespace TorteBex
                 // r[22] is cancelled extras value. Unlike r[17], there is no reason match here:
                 // any cancelled extras transaction counts.
                 mQuery += "(SELECT SUM(T.Amount) FROM SdTransactions T WHERE Cancel_TransactionID IS NOT NULL AND T.ReservationID = SdReservations.ReservationID AND (((SELECT SdlProducts.ProductTypeID FROM SdlProducts(NOLOCK) WHERE SdlProducts.ProductID = T.ProductID) IN (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes(NOLOCK) WHERE SdlProductTypes.ProductTypeType = " + (Int32)BelraBex.Core.eProductTypeType.ptExtras + ")))) " ;
-                // The inner join to SdlReferals drops any reservation whose ReferalID has no
+                // The left join to SdlReferals keeps any reservation whose ReferalID has no
                 // matching referral row.
-                mQuery += "FROM SdReservations (NOLOCK) INNER JOIN SdlReferals (NOLOCK) ON SdlReferals.ReferalID=SdReservations.ReferalID WHERE ";
+                mQuery += "FROM SdReservations (NOLOCK) LEFT JOIN SdlReferals (NOLOCK) ON SdlReferals.ReferalID=SdReservations.ReferalID WHERE ";
                 // The date range is applied to arrival or creation date depending on pFilter. The
                 // ORDER BY below follows the same choice, so the two conditions must stay paired.
                 if (pFilter)
@@ -303,7 +303,7 @@ namespace TorteBex
                 // r[20] is cancelled extras tagged "Conference Cancelled" or with the auto-cancel
                 // pair. It is the preferred extras source below when nonzero.
                 mQuery += "(SELECT SUM(T.Amount) FROM SdTransactions T WHERE Cancel_TransactionID IS NOT NULL AND T.ReservationID = SdReservations.ReservationID AND ((T.ChangeReason = 'Conference Cancelled') OR (T.ChangeReason = 'Reservation was Auto-canceled by system, based on auto cancel settings.' AND SdReservations.CancelReason = 'Auto-canceled by system, based on auto cancel settings.')) AND (((SELECT SdlProducts.ProductTypeID FROM SdlProducts(NOLOCK) WHERE SdlProducts.ProductID = T.ProductID) IN (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes(NOLOCK) WHERE SdlProductTypes.ProductTypeType =" + (Int32)BelraBex.Core.eProductTypeType.ptExtras + ")))) ";
-                mQuery += "FROM SdReservations (NOLOCK) INNER JOIN SdlReferals (NOLOCK) ON SdlReferals.ReferalID=SdReservations.ReferalID WHERE ";
+                mQuery += "FROM SdReservations (NOLOCK) LEFT JOIN SdlReferals (NOLOCK) ON SdlReferals.ReferalID=SdReservations.ReferalID WHERE ";
                 // Either the arrival date or the cancellation date is filtered. The creation date
                 // is never used as a filter here, although it is still shown.
                 if (pFilter)

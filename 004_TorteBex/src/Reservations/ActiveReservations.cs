@@ -66,9 +66,9 @@ namespace TorteBex.Reservations
             // Two result columns are both aliased "guest", so the rows below read values by
             // position, not by name; reordering the SELECT list shifts every cell.
             strsql = "SELECT SdReservations.ReservationID,SdReservations.DateArrival,SdReservations.DateDepart,(SELECT ISNULL(" + t_Contacts + ".Lastname,'') FROM " + t_Contacts + " (NOLOCK) WHERE " + t_Contacts + ".Contactid=SdReservations.ContactID) AS guest,SdReservations.Adults,(SdReservations.Child1 + SdReservations.Child2 + SdReservations.Child3) AS children,(SELECT " + SdlCache.GetSharedTableName("SdAccounts") + ".Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " (NOLOCK) WHERE " + SdlCache.GetSharedTableName("SdAccounts") + ".AccountID=SdReservations.Other_AccountID) AS account,(SELECT SUM(SdTransactions.Amount) FROM SdTransactions (NOLOCK) WHERE SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NULL) AS guest,(SELECT SUM(SdTransactions.Amount) FROM SdTransactions (NOLOCK) WHERE SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NOT NULL) AS comp,SdReservations.DateCreated";
-            // The inner join drops reservations whose ReferalID has no SdlReferals row, so they
-            // never appear in the report.
-            strsql = strsql + ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.UserID) AS username,SdlReferals.Name FROM SdReservations (NOLOCK) INNER JOIN SdlReferals (NOLOCK) ON SdlReferals.ReferalID=SdReservations.ReferalID";
+            // The left join keeps reservations whose ReferalID has no SdlReferals row, so they
+            // still appear in the report.
+            strsql = strsql + ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.UserID) AS username,SdlReferals.Name FROM SdReservations (NOLOCK) LEFT JOIN SdlReferals (NOLOCK) ON SdlReferals.ReferalID=SdReservations.ReferalID";
             // Overlap test: a stay is included when it departs after the start date and arrives on
             // or before the end date. For a range of 1 to 5 March, a stay from 28 February to 1
             // March is excluded, one from 5 to 8 March is included.

@@ -93,7 +93,7 @@ namespace TorteBex.Reservations
                   "AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NOT NULL) AS comp,SdReservations.DateCreated";
 
             query = query + ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.Cancel_UserID) AS username," +
-                "GarletorReferals.Name,CancelDate,CancelReason FROM SdReservations (NOLOCK) INNER JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID " +
+                "GarletorReferals.Name,CancelDate,CancelReason FROM SdReservations (NOLOCK) LEFT JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID " +
                 "WHERE SdReservations.CancelDate>=@DateDepart AND SdReservations.CancelDate<@DateArrival AND SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(false) +
                 " AND SdReservations.CancelDate IS NOT NULL";
             

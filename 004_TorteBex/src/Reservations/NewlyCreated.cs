@@ -82,9 +82,9 @@ namespace TorteBex.Reservations
 			// out. In SQL, if any child column is NULL, the children total is NULL.
 			String vSQLCommand = @"SELECT SdReservations.ReservationID,SdReservations.DateArrival,SdReservations.DateDepart,(SELECT ISNULL(" + vTableName2 + ".Lastname,'') FROM " + vTableName2 + " (NOLOCK) WHERE " + vTableName2 + ".Contactid=SdReservations.ContactID) AS guest,SdReservations.Adults,(SdReservations.Child1 + SdReservations.Child2 + SdReservations.Child3) AS children,(SELECT " + BelraBex.GarletorCache.GetSharedTableName("SdAccounts") + ".Name FROM " + BelraBex.GarletorCache.GetSharedTableName("SdAccounts") + " (NOLOCK) WHERE " + BelraBex.GarletorCache.GetSharedTableName("SdAccounts") + ".AccountID=SdReservations.Other_AccountID) AS account,(SELECT SUM(SdTransactions.Amount) FROM SdTransactions (NOLOCK) WHERE SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NULL) AS guest,(SELECT SUM(SdTransactions.Amount) FROM SdTransactions (NOLOCK) WHERE SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NOT NULL) AS comp,SdReservations.DateCreated";
 
-			// Because this is an INNER JOIN, a reservation with no matching referral row does not
-			// appear in the report.
-			vSQLCommand += ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.UserID) AS username,GarletorReferals.Name FROM SdReservations (NOLOCK) INNER JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID";
+			// Because this is a LEFT JOIN, a reservation with no matching referral row still
+			// appears in the report, with a blank business source.
+			vSQLCommand += ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.UserID) AS username,GarletorReferals.Name FROM SdReservations (NOLOCK) LEFT JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID";
 
 			// The upper bound is the day after the end date at midnight, so the whole end day is
 			// covered. For example, an end of the 10th becomes 00:00 on the 11th. A record created
