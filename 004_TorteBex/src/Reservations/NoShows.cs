@@ -82,13 +82,12 @@ namespace TorteBex.Reservations
 			// split by whether AccountID is set.
 			String vSQLCommand = @"SELECT SdReservations.ReservationID,SdReservations.DateArrival,SdReservations.DateDepart,(SELECT ISNULL(" + vTableName2 + ".Lastname,'') FROM " + vTableName2 + " (NOLOCK) WHERE " + vTableName2 + ".Contactid=SdReservations.ContactID) AS guest,SdReservations.Adults,(SdReservations.Child1 + SdReservations.Child2 + SdReservations.Child3) AS children,(SELECT " + BelraBex.GarletorCache.GetSharedTableName("SdAccounts") + ".Name FROM " + BelraBex.GarletorCache.GetSharedTableName("SdAccounts") + " (NOLOCK) WHERE " + BelraBex.GarletorCache.GetSharedTableName("SdAccounts") + ".AccountID=SdReservations.Other_AccountID) AS account,(SELECT SUM(SdTransactions.Amount) FROM SdTransactions (NOLOCK) WHERE SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NULL) AS guest,(SELECT SUM(SdTransactions.Amount) FROM SdTransactions (NOLOCK) WHERE SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.AccountID IS NOT NULL) AS comp,SdReservations.DateCreated";
 
-			// Because this is an INNER JOIN, a reservation with no matching referral is left out.
-			vSQLCommand += ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.UserID) AS username,GarletorReferals.Name FROM SdReservations (NOLOCK) INNER JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID";
+			// Because this is a LEFT JOIN, a reservation with no matching referral is still listed.
+			vSQLCommand += ",(SELECT (ISNULL(SdUsers.Lastname,'') + ' ' + ISNULL(SdUsers.Firstname,'')) FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdReservations.UserID) AS username,GarletorReferals.Name FROM SdReservations (NOLOCK) LEFT JOIN GarletorReferals (NOLOCK) ON GarletorReferals.ReferalID=SdReservations.ReferalID";
 
-			// Both bounds compare DateArrival against midnight values, and the upper bound is the
-			// end date itself with no extra day added. A stored arrival later than 00:00 on the
-			// end day does not match.
-			vSQLCommand += " WHERE SdReservations.DateArrival>=@DateDepart AND SdReservations.DateArrival<=@DateArrival AND SdReservations.NoShow=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true);
+			// Both bounds compare DateArrival against midnight values, and the upper bound is
+			// exclusive at midnight of the day after the end date, so the whole end day matches.
+			vSQLCommand += " WHERE SdReservations.DateArrival>=@DateDepart AND SdReservations.DateArrival<@DateArrival AND SdReservations.NoShow=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true);
 			vSQLCommand +=
 				" AND SdReservations.IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true);
 
@@ -109,9 +108,8 @@ namespace TorteBex.Reservations
 				vDBParam = new BelraBex.Structs.DBParam();
 				vDBParam.Name = "@DateArrival";
 				vDBParam.DBType = System.Data.DbType.DateTime;
-				// Unlike the new-reservations report, no day is added here, so this value is the
-				// end date at 00:00.
-				vDBParam.Value = pEndDate.Date;
+				// One day is added here, so this value is midnight of the day after the end date.
+				vDBParam.Value = pEndDate.Date.AddDays(1);
 				vDBParams.Add(vDBParam);
 
 				System.Data.DataSet vResults = HelperClass.GetDataSet2(vSQLCommand, vDBParams);
