@@ -438,7 +438,7 @@ namespace TorteBex.Reservations
             }
             else if (mCaptureDate == true)
             {
-                lSQLStr = lSQLStr + " WHERE SdReservations.DateCreated>=@" + "DateArrival AND SdReservations.DateCreated<=@" + "DateDepart";
+                lSQLStr = lSQLStr + " WHERE SdReservations.DateCreated>=@" + "DateArrival AND SdReservations.DateCreated<DATEADD(day, 1, @" + "DateDepart)";
             }
             // The filter keeps only active reservations for this venue that are not no-shows and
             // not in temporary storage.
@@ -517,8 +517,8 @@ namespace TorteBex.Reservations
             try
             {
                 List<BelraBex.Structs.DBParam> lParam = new List<BelraBex.Structs.DBParam>();
-                // Both bounds are cut to midnight with .Date. DateCreated values later than
-                // midnight on the end day fall outside the <= test in capture-date mode.
+                // Both bounds are cut to midnight with .Date. In capture-date mode the query tests
+                // DateCreated against the next midnight, so the whole end day is included.
                 lParam.Add(new BelraBex.Structs.DBParam() { Name = "@DateArrival", DBType = System.Data.DbType.DateTime, Value = pStartDate.Date });
                 lParam.Add(new BelraBex.Structs.DBParam() { Name = "@DateDepart", DBType = System.Data.DbType.DateTime, Value = pEndDate.Date });
 
@@ -635,8 +635,9 @@ namespace TorteBex.Reservations
                         lReportRow.Cells.Add(mBuilder.NewCell(""));
                     }
                     lReportRow.Cells.Add(mBuilder.NewCell(Utils.SQLObjectGetString(dr[lRow++]).Trim()));//get user
-                    // This skips one selected column that is not shown. The next read must land on
+                    // This skips two selected columns that are not shown. The next read must land on
                     // the first optional value.
+                    lRow++;
                     lRow++;
                     //Conditional values
                     if (pResEmployeeStruct.Nationality == true)
@@ -662,12 +663,12 @@ namespace TorteBex.Reservations
                     }
                     if (pResEmployeeStruct.BookedBy == true)
                     {
-                        lReportRow.Cells.Add(mBuilder.NewCell(Utils.SQLObjectGetString(dr[lRow]) == null ? "Guest" : Utils.SQLObjectGetString(dr[34]).Trim()));//get booked by
+                        lReportRow.Cells.Add(mBuilder.NewCell(Utils.SQLObjectGetString(dr[lRow]) == null ? "Guest" : Utils.SQLObjectGetString(dr[lRow]).Trim()));//get booked by
                         lRow++; 
                     }
                     if (pResEmployeeStruct.PayResp == true)
                     {
-                        lReportRow.Cells.Add(mBuilder.NewCell(Utils.SQLObjectGetString(dr[lRow]) == null ? "Guest" : Utils.SQLObjectGetString(dr[35]).Trim()));//get agent
+                        lReportRow.Cells.Add(mBuilder.NewCell(Utils.SQLObjectGetString(dr[lRow]) == null ? "Guest" : Utils.SQLObjectGetString(dr[lRow]).Trim()));//get agent
                         lRow++; 
                     }           
                     if (pResEmployeeStruct.ResText1 == true)

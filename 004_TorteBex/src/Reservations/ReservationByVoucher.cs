@@ -408,14 +408,14 @@ namespace TorteBex.Reservations
                     if (pResVoucherStruct.BookedBy)
                     {
                         lNewRow.Cells.Add(mBuilder.NewCell(
-                            (Utils.SQLObjectGetString(lRow[i]) == null ? "Guest" : Utils.SQLObjectGetString(lRow[34]).Trim()), -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Default));
+                            (Utils.SQLObjectGetString(lRow[i]) == null ? "Guest" : Utils.SQLObjectGetString(lRow[i]).Trim()), -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Default));
                         i++;
                     }
 
                     if (pResVoucherStruct.PayResp)
                     {
                         lNewRow.Cells.Add(mBuilder.NewCell(
-                            (Utils.SQLObjectGetString(lRow[i]) == null ? "Guest" : Utils.SQLObjectGetString(lRow[35]).Trim()), -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Default));
+                            (Utils.SQLObjectGetString(lRow[i]) == null ? "Guest" : Utils.SQLObjectGetString(lRow[i]).Trim()), -1, Report.EntityTypeEnum.None, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Default));
                         i++;
                     }
 

@@ -298,18 +298,13 @@ public class ReservationByStatus
 
 				if (pResStatusStruct.BookedBy)
 				{
-					// The test reads the column at the current position, but the text shown comes
-					// from fixed column 34. The two match only when exactly the earlier optional
-					// columns are present.
-					row.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lclDataRow[mFieldPosition]) is null ? "Guest" : SBase.Utils.SQLObjectGetString(lclDataRow[34]).Trim(), -1, NoEntityType, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Left));
+					row.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lclDataRow[mFieldPosition]) is null ? "Guest" : SBase.Utils.SQLObjectGetString(lclDataRow[mFieldPosition]).Trim(), -1, NoEntityType, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Left));
 					mFieldPosition++;
 				}
 
 				if (pResStatusStruct.PayResp)
 				{
-					// As with BookedBy, the test uses the current position and the value comes
-					// from fixed column 35, so the two agree only for one set of options.
-					row.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lclDataRow[mFieldPosition]) is null ? "Guest" : SBase.Utils.SQLObjectGetString(lclDataRow[35]).Trim(), -1, NoEntityType, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Left));
+					row.Cells.Add(mBuilder.NewCell(SBase.Utils.SQLObjectGetString(lclDataRow[mFieldPosition]) is null ? "Guest" : SBase.Utils.SQLObjectGetString(lclDataRow[mFieldPosition]).Trim(), -1, NoEntityType, false, false, "", "", 0, ReportBuilder.HorizontalAlignment.Left));
 					mFieldPosition++;
 				}
 
