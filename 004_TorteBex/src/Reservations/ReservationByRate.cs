@@ -368,7 +368,7 @@ namespace TorteBex.Reservations
             }
             else if (mCaptureDate)
             {
-                mWhereString += " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<=@DateDepart";
+                mWhereString += " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<DATEADD(day,1,@DateDepart)";
             }
 
             // This clause and the status clause both start with AND, so they rely on one of the
@@ -450,8 +450,8 @@ namespace TorteBex.Reservations
             {
 
                 var dbParams = new List<BelraBex.Structs.DBParam>();
-                // Both parameters are reduced to midnight, so every bound compares against the
-                // start of the chosen days.
+                // Both parameters are reduced to midnight. The capture-date end bound compares
+                // against the start of the day after the end date.
                 dbParams.Add(new BelraBex.Structs.DBParam { Name = "@DateArrival", DBType = DbType.DateTime, Value = pStartDate.Date });
                 dbParams.Add(new BelraBex.Structs.DBParam { Name = "@DateDepart", DBType = DbType.DateTime, Value = pEndDate.Date });
 
