@@ -424,7 +424,7 @@ namespace TorteBex.Reservations
             }
             else if (mCaptureDate)
             {
-                lStr = lStr + " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<=@DateDepart";
+                lStr = lStr + " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<DATEADD(day, 1, @DateDepart)";
             }
             // This must begin with AND, because it follows the WHERE added by one of the date
             // branches above.

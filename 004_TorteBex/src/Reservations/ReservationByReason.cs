@@ -536,7 +536,7 @@ namespace TorteBex.Reservations
             else if (mCaptureDate)
             {
                 pSQL += " WHERE " + HC.T_SdReservations + "." + HC.A_DateCreated + ">=@" + HC.A_DateArrival + " "
-                        + "AND " + HC.T_SdReservations + "." + HC.A_DateCreated + "<=@" + HC.A_DateDepart + "";
+                        + "AND " + HC.T_SdReservations + "." + HC.A_DateCreated + "<DATEADD(day, 1, @" + HC.A_DateDepart + ")";
             }
             // Every query is limited to active, non-no-show, non-temporary reservations at the
             // given venue.

@@ -691,7 +691,7 @@ namespace TorteBex.Reservations
             else if (pResVoucherStruct.Departure)
                 mSQL = mSQL + " WHERE SdReservations.DateDepart>=@DateArrival AND SdReservations.DateDepart<=@DateDepart";
             else if (pResVoucherStruct.CaptureDate)
-                mSQL = mSQL + " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<=@DateDepart";
+                mSQL = mSQL + " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<DATEADD(day, 1, @DateDepart)";
 
 
             // Only active reservations that are not no-shows, are not in temporary storage and

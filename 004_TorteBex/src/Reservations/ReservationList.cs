@@ -457,7 +457,7 @@ namespace TorteBex.Reservations
             }
             else if (mCaptureDate) //if create date is set
             {
-                vQueryStr += " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<=@DateDepart";
+                vQueryStr += " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<DATEADD(day, 1, @DateDepart)";
             }
             //ensure that archived reservations do not show in this list
             vQueryStr += " AND SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(true) + " AND SdReservations.NoShow=" + DatabaseHandler.SQLBoolean(false) + " AND SdReservations.TempStorage=" + DatabaseHandler.SQLBoolean(false) + " AND SdReservations.VenueID=" + pVenueID.ToString();
@@ -493,8 +493,8 @@ namespace TorteBex.Reservations
                 vTmpDP.Name = "@DateArrival";
                 vTmpDP.DBType = DbType.DateTime;
                 // Only the date part is kept, so the range runs from midnight of the start day to
-                // midnight of the end day. A column that holds a time of day is compared against
-                // midnight of the end day.
+                // midnight of the end day. The capture date, which holds a time of day, is compared
+                // against midnight of the day after the end day.
                 vTmpDP.Value = pStartDate.Date;
                 vpParams.Add(vTmpDP);
 

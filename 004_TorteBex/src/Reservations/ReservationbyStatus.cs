@@ -470,8 +470,8 @@ public class ReservationByStatus
 		// leaves the SQL invalid. Callers must set one mode.
 		if (pResStatusStruct.Arrival)
 		{
-			// Both bounds are inclusive and compared against midnight dates. A DateArrival or
-			// DateCreated later in the day on the end date is therefore left out.
+			// Both bounds are inclusive and compared against midnight dates. A DateArrival
+			// later in the day on the end date is therefore left out.
 			lResult += " WHERE SdReservations.DateArrival>=@DateArrival AND SdReservations.DateArrival<=@DateDepart";
 		}
 		else if (pResStatusStruct.ArrivalAndStayOver)
@@ -486,7 +486,7 @@ public class ReservationByStatus
 		}
 		else if (pResStatusStruct.CaptureDate)
 		{
-			lResult += " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<=@DateDepart";
+			lResult += " WHERE SdReservations.DateCreated>=@DateArrival AND SdReservations.DateCreated<DATEADD(day, 1, @DateDepart)";
 		}
 
 		lResult += " AND SdReservations.IsActive=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(true) + " AND SdReservations.NoShow=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + " AND SdReservations.TempStorage=" + DatabaseHandlers.DatabaseHandler.SQLBoolean(false) + " AND SdReservations.VenueID=" + pVenueID;
