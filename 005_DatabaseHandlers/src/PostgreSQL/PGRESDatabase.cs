@@ -200,9 +200,8 @@ namespace DatabaseHandlers.PostgreSQL
             pString = DatabaseHandler.Replace(pString, "(NOLOCK)", "");
             pString = DatabaseHandler.Replace(pString, "GETDATE()", "NOW()");
             pString = DatabaseHandler.Replace(pString, "ISNULL(", "COALESCE(");
-            // Inserts curly quote characters, which PostgreSQL does not read as a string
-            // delimiter.
-            pString = DatabaseHandler.Replace(pString, "SPACE(", "REPEAT(‘ ’, ");
+            // Inserts a single space in plain single quotes as the text to repeat.
+            pString = DatabaseHandler.Replace(pString, "SPACE(", "REPEAT(' ', ");
             pString = DatabaseHandler.Replace(pString, "DATEPART(", "DATE_PART(");
             // These rules need a space before the name, so forms such as "(DAY(" or a line start
             // are not rewritten. EXTRACT takes the original closing parenthesis, for example "
