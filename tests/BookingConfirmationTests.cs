@@ -21,7 +21,7 @@ namespace Tests
             {
                 db.CreateCommand(pSql);
                 for (int i = 0; i < pValues.Length; i++)
-                    db.AddParameter("@p" + i, System.Data.DbType.Object, pValues[i] ?? DBNull.Value);
+                    db.AddParameter("@p" + i, new System.Data.SqlClient.SqlParameter("@p" + i, pValues[i] ?? DBNull.Value).DbType, pValues[i] ?? DBNull.Value);
                 db.ExecuteNonQuery();
             }
         }

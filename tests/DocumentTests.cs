@@ -48,7 +48,7 @@ namespace Tests
             {
                 lDB.CreateCommand(pSql);
                 for (int i = 0; i < pValues.Length; i++)
-                    lDB.AddParameter("@p" + i, DbType.Object, pValues[i]);
+                    lDB.AddParameter("@p" + i, new System.Data.SqlClient.SqlParameter("@p" + i, pValues[i]).DbType, pValues[i]);
                 using (var lReader = lDB.ExecuteReader())
                     return lReader.Read() ? lReader[0] : null;
             }

@@ -1456,7 +1456,7 @@ namespace BelraBex
                     // The currency symbol is not a stored field. It is looked up from
                     // mCurrencyNumber on every save, so it always follows the currency number that
                     // is saved alongside it.
-                    con.AddParameter("@CurrencySymbol", System.Data.DbType.Int32, GarletorCache.CurrencyCodes.GetSymbol(mCurrencyNumber));
+                    con.AddParameter("@CurrencySymbol", System.Data.DbType.String, GarletorCache.CurrencyCodes.GetSymbol(mCurrencyNumber));
                     con.AddParameter("@ForeignCurrencyID", System.Data.DbType.Int32, mForeignCurrencyID);
                     // The time and text values below are trimmed before binding. A null field
                     // would throw a NullReferenceException here, which the outer catch logs and

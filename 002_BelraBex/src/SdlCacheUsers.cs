@@ -95,7 +95,7 @@ namespace BelraBex
             {
                 object lValue = pParams[i + 1] ?? DBNull.Value;
                 DbType lType = lValue is DateTime ? DbType.DateTime : lValue is bool ? DbType.Boolean : lValue is int ? DbType.Int32
-                    : lValue is decimal ? DbType.Decimal : lValue is byte[] ? DbType.Binary : lValue is string ? DbType.String : DbType.Object;
+                    : lValue is decimal ? DbType.Decimal : lValue is byte[] ? DbType.Binary : lValue is string || lValue is DBNull ? DbType.String : DbType.Object;
                 db.AddParameter((string)pParams[i], lType, lValue);
             }
         }

@@ -106,7 +106,7 @@ namespace DatabaseHandlers.SQLServer
 
         public void AddParameter(string pName, DbType pType, object pValue, ParameterDirection pDirection = ParameterDirection.Input)
         {
-            SqlParameter mParm = new SqlParameter(pName, pType);
+            SqlParameter mParm = new SqlParameter { ParameterName = pName, DbType = pType };
             mParm.Value = pValue;
             mParm.Direction = pDirection;
             this.SQLcmd.Parameters.Add(mParm);
