@@ -242,7 +242,7 @@ namespace ChannelManagement
                     TagFieldName = "ProductTypeID",
                     Tag2ID = pImage.BDCTagID,
                     Tag2FieldName = _imageFieldName,
-                    IsMainFieldName = "IsMain1",
+                    IsMainFieldName = "IsMain" + pImageFieldName.Replace("Image", ""),
                     IsMain = pImage.IsMain
                 };
 
@@ -259,15 +259,39 @@ namespace ChannelManagement
             }
             else 
             {
-                if (_productType.Image1ID > 0)
+                int _imageID = -1;
+                switch (pImageFieldName)
                 {
-                    var _image = new BelraBex.SdlImage(_productType.Image1ID);
-                    _image.Delete();
-                    _productType.Image1ID = -1;
+                    case "Image1":
+                        _imageID = _productType.Image1ID;
+                        if (_imageID > 0)
+                            _productType.Image1ID = -1;
+                        break;
+                    case "Image2":
+                        _imageID = _productType.Image2ID;
+                        if (_imageID > 0)
+                            _productType.Image2ID = -1;
+                        break;
+                    case "Image3":
+                        _imageID = _productType.Image3ID;
+                        if (_imageID > 0)
+                            _productType.Image3ID = -1;
+                        break;
+                    case "Image4":
+                        _imageID = _productType.Image4ID;
+                        if (_imageID > 0)
+                            _productType.Image4ID = -1;
+                        break;
                 }
+                if (_imageID > 0)
+                {
+                    var _image = new BelraBex.SdlImage(_imageID);
+                    _image.Delete();
+                }
+                _productType.Save();
             }
 
-            return BelraBex.SdlCache.PMS2WEB.DeleteImageInfo("SdRoomTypes", "Image1", pVenueID, pProductTypeID, "ProductTypeID");
+            return BelraBex.SdlCache.PMS2WEB.DeleteImageInfo("SdRoomTypes", pImageFieldName, pVenueID, pProductTypeID, "ProductTypeID");
 
         }
 
