@@ -175,6 +175,7 @@ namespace ChannelManagement
                                         if (lCRSCategoryReponse.Result == false)
                                         {
                                             lResult = lCRSCategoryReponse;
+                                            return lResult;
                                         }
 
 
@@ -1114,7 +1115,11 @@ namespace ChannelManagement
             bool lContainsTaxedExtra = false;
             bool lCreateNewProdCategories = false;
            //Creates package cats if it dont exit
-            createCRSPackageCategories(ref lCRSExtrasProductTypeID, ref lCRSExtrasTaxedProductTypeID, pChannelID);
+            ResponseStruct lCategoryResponse = createCRSPackageCategories(ref lCRSExtrasProductTypeID, ref lCRSExtrasTaxedProductTypeID, pChannelID);
+            if (!lCategoryResponse.Result)
+            {
+                return lCategoryResponse;
+            }
 
             SdlProduct[] lCRSProducts = loadProductsFromWeb();
 
