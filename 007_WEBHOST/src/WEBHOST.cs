@@ -1668,7 +1668,7 @@ namespace WEBHOST.Attributes
         {
           KeyValuePair<string, IEnumerable<string>> mHeader = pRequest.Headers.First(delegate(KeyValuePair<string, IEnumerable<string>> header)
           {
-            return header.Key == "x-VenueID";
+            return string.Equals(header.Key, "x-VenueID", StringComparison.OrdinalIgnoreCase);
           });
           if (mHeader.Value.Count() > 0)
           {
