@@ -80,6 +80,7 @@ namespace Tests
         {
             string lGuest = Assert.Single(Confirm(9102, null), m => m.Contains("\nTo: info@lordalia.example"));
             Assert.Contains("Client could not receive this email.", lGuest);
+            Assert.Contains("Deluxe Room @ Test Lodge from 01 March 2031 to 04 March 2031 (2 guests)", lGuest);
         }
     }
 }

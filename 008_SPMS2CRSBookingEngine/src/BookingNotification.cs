@@ -220,7 +220,7 @@ namespace SPMS2CRS.BookingEngine
         }
         /// <summary>
         /// Builds the guest email body. Text is produced only when the booking has rooms and a
-        /// reference number and the first guest has an email. Otherwise the builder comes back
+        /// reference number. Otherwise the builder comes back
         /// empty. Any exception is logged, and the text built up to that point is still returned,
         /// so the caller sends a partial body rather than failing.
         /// </summary>
@@ -250,7 +250,7 @@ namespace SPMS2CRS.BookingEngine
 
                     if (!string.IsNullOrEmpty(pBooking.ReferenceNumber))
                     {
-                        if (!string.IsNullOrEmpty(tempGuest.Email))
+                        if (tempGuest != null)
                         {
                             // An empty currency argument is resolved from the first room's venue.
                             if (string.IsNullOrEmpty(pCurrencyFormat))
@@ -263,13 +263,17 @@ namespace SPMS2CRS.BookingEngine
                             if (Directory.Exists(filePath))
                             {
                                 var directory = new DirectoryInfo(filePath);
-                                // Only the first PDF whose name starts with LO followed by the
-                                // venue id is attached. The part after the first underscore
+                                // Only the first PDF whose name starts with LO followed by exactly
+                                // the venue id is attached. The part after the first underscore
                                 // becomes the display name, e.g. "LO12_Map.pdf" is attached as
                                 // "Map.pdf". Without an underscore past index 1 the name stays
                                 // "More Info.pdf".
                                 foreach (var file in directory.GetFiles("LO" + tempRoom.VenueID + "*.pdf"))
                                 {
+                                    if (char.IsDigit(file.Name, ("LO" + tempRoom.VenueID).Length))
+                                    {
+                                        continue;
+                                    }
                                     filePath = file.FullName;
                                     if (file.Name.IndexOf("_", System.StringComparison.Ordinal) > 1)
                                     {
@@ -476,8 +480,7 @@ namespace SPMS2CRS.BookingEngine
 
         /// <summary>
         /// Builds the venue email body as one section per distinct venue in the booking, all
-        /// appended to one builder. Error handling matches getGuestEmailBody, but here a missing
-        /// guest email does not suppress the text.
+        /// appended to one builder. Error handling matches getGuestEmailBody.
         /// </summary>
         public static StringBuilder getVenueEmailBody(TempBooking pBooking, string pCurrencyFormat, SdlVenue pVenue, ref Attachment pAttachment)
         {
@@ -532,6 +535,10 @@ namespace SPMS2CRS.BookingEngine
                                 DirectoryInfo directory = new DirectoryInfo(filePath);
                                 foreach (FileInfo file in directory.GetFiles("LO" + venueInfo.VenueID + "*.pdf"))
                                 {
+                                    if (char.IsDigit(file.Name, ("LO" + venueInfo.VenueID).Length))
+                                    {
+                                        continue;
+                                    }
                                     filePath = file.FullName;
                                     if (file.Name.IndexOf("_", System.StringComparison.Ordinal) > 1)
                                     {
