@@ -150,7 +150,8 @@ namespace Tests
         [Fact]
         public void ReservationReportsListTheMatchingStays()
         {
-            Res(5000, 5000, Mar(10), 3, ("Child1", 1), ("Voucher", "V5000"), ("FromOwnWebsite", true), ("WebResNumber", "S-5000"));
+            Res(5000, 5000, Mar(10), 3, ("Child1", 1), ("Voucher", "V5000"), ("FromOwnWebsite", true), ("WebResNumber", "S-5000"), ("Remarks", "Sea view"),
+                ("DateCreated", new DateTime(2031, 2, 2, 10, 0, 0)));
             Res(5001, 5001, Mar(10).AddMonths(1), 2, ("Voucher", "V5000"), ("FromOwnWebsite", true), ("WebResNumber", "S-5001"));
             Res(5002, 5002, Mar(20), 2, ("RateNameID", 5001), ("ReservationReasonID", 5001), ("Responsible_UserID", 5001), ("Voucher", "V5002"));
             Trans(5000, 5000, 5000, 1500, Mar(10));
@@ -186,6 +187,11 @@ namespace Tests
                 Assert.Equal("-R 750.00", Cell(lReport, "Folio", "5000", "Payments"));
                 Assert.Equal("rita5000", Cell(lReport, "Folio", "5000", "Username"));
             }
+            // The optional columns are read where they stand, and the capture date takes in the whole end day.
+            lReport = Report("GenerateReservationByEmployeeReport?" + March + "&pEmployee=5000", "{\"Arrival\":true,\"Confirmed\":true,\"Remarks\":true}");
+            Assert.Equal("Sea view", Cell(lReport, "Folio", "5000", "Remarks"));
+            lReport = Report("GenerateReservationListReport?pStartDate=2031-02-02&pEndDate=2031-02-02" + lFlags.Replace("mArrival=true", "mArrival=false").Replace("mCaptureDate=false", "mCaptureDate=true"));
+            Assert.Equal(new[] { "5000" }, Column(lReport, "Folio"));
         }
 
         // J02: the standalone POS loads the active terminals, rates, categories, products, modifiers and users.
@@ -289,6 +295,9 @@ namespace Tests
             Res(5007, 5001, Mar(12), 2, ("NoShow", true));
             Res(5008, 5002, Mar(12).AddMonths(1), 2, ("NoShow", true));
             Res(5009, 5002, Mar(25), 2, ("ReservationStatusID", 2), ("BalanceGuest", 420.5m), ("BalanceCompany", 0m));
+            // Stays with no business source, one made late on 28 February and one cancelled late on 31 March.
+            Res(5010, 5002, Mar(12).AddMonths(1), 2, ("ReferalID", null), ("DateCreated", new DateTime(2031, 2, 28, 14, 0, 0)));
+            Res(5011, 5002, Mar(12).AddMonths(1), 2, Cancelled(new DateTime(2031, 3, 31, 14, 0, 0)).Append(("ReferalID", null)).ToArray());
             Trans(5000, 5000, 5000, 1500, Mar(10));
             Trans(5001, 5000, null, -750, Mar(10));
             Trans(5005, 5006, 5000, 900, Mar(20), ("Comments", "CRS room"));
@@ -297,9 +306,9 @@ namespace Tests
 
             foreach (var (lAction, lJson, lColumn, lRows) in new[] {
                 ("GenerateActiveReservationsReport?" + March, null, "Folio", new[] { "5000", "5006", "5007", "5009" }),
-                ("GenerateCancelledReservationsReport?" + March, null, "Folio", new[] { "5005" }),
+                ("GenerateCancelledReservationsReport?" + March, null, "Folio", new[] { "5005", "5011" }),
                 ("GenerateCRSTransactionsReport?" + March + "&mPayments=true&mExtras=false", null, "Description", new[] { "CRS deposit", "CRS room" }),
-                ("GenerateNewlyCreatedReport?pStartDate=2031-02-01&pEndDate=2031-02-28", null, "Folio", new[] { "5000", "5006", "5007", "5008", "5009" }),
+                ("GenerateNewlyCreatedReport?pStartDate=2031-02-01&pEndDate=2031-02-28", null, "Folio", new[] { "5000", "5006", "5007", "5008", "5009", "5010" }),
                 ("GenerateNoShowsReport?" + March, null, "Folio", new[] { "5007" }),
                 ("GenerateOutstandingBalancesReport?" + March + "&pReservationStatus=1", null, "Folio", new[] { "5000", "5006" }),
                 ("GenerateReservationContactReport?" + March, null, "Folio", new[] { "5000", "5006", "5007", "5009" }),
