@@ -494,7 +494,7 @@ namespace BelraBex
         {
             System.Collections.Generic.List<Structs.AvailableProductType> retval = new System.Collections.Generic.List<Structs.AvailableProductType>();
             Structs.AvailableProductType type;
-            bool hasDate = false ;
+            bool hasTimes = false ;
 
             if (startTime != null && endTime != null)
             {
@@ -505,7 +505,7 @@ namespace BelraBex
                 }
             }
 
-            hasDate = !(string.IsNullOrEmpty(startTime) || string.IsNullOrEmpty(endTime));
+            hasTimes = !(string.IsNullOrEmpty(startTime) || string.IsNullOrEmpty(endTime));
 
             // check times
             if (string.IsNullOrEmpty(startTime))
@@ -556,7 +556,7 @@ namespace BelraBex
                     Db.CreateCommand(sql, null);
                     Db.AddParameter("@pDateArr", System.Data.DbType.DateTime, arrive, System.Data.ParameterDirection.Input);
                     Db.AddParameter("@pDateDep", System.Data.DbType.DateTime, depart, System.Data.ParameterDirection.Input);
-                    Db.AddParameter("@pHasTimes", System.Data.DbType.Boolean, hasDate, System.Data.ParameterDirection.Input);
+                    Db.AddParameter("@pHasTimes", System.Data.DbType.Boolean, hasTimes, System.Data.ParameterDirection.Input);
                     Db.AddParameter("@pTimeArr", System.Data.DbType.String, startTime, System.Data.ParameterDirection.Input);
                     Db.AddParameter("@pTimeDepart", System.Data.DbType.String, endTime, System.Data.ParameterDirection.Input);
 
