@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Day-end, ledgers, month-end and the accounting export data of WEBController.2.cs over HTTP, on rows in
+    /// Day-end, ledgers, month-end and the accounting export data of WEBController.OnlineOrderingAndClosing.cs over HTTP, on rows in
     /// the 11200-11399 range dated January 2001, before anything else the tests seed: a bar sale of 100 (tax 15%),
     /// a room charge of 200 and a cash payment of 50 on 10 Jan, a sale of 7 on 11 Jan, after day-end 11200 of
     /// 9 Jan (closing 30, where the ledgers open).

@@ -31,7 +31,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The online ordering, attachment, group and user actions of WEBController.2.cs over HTTP, on rows in the 11000 range.
+    /// The online ordering, attachment, group and user actions of WEBController.OnlineOrderingAndClosing.cs over HTTP, on rows in the 11000 range.
     /// </summary>
     [Collection("WebHost")]
     public class OnlineOrderingTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Rates setup (J29) of WEBController.3.cs over HTTP, on rows in the 13000 range dated 2033; SetUpRows puts in
+    /// Rates setup (J29) of WEBController.RatesAndLookups.cs over HTTP, on rows in the 13000 range dated 2033; SetUpRows puts in
     /// that range's rows, for the tests in other files that use it too.
     /// </summary>
     [Collection("WebHost")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Support tools and system utilities (J13, J14) of WEBController.4.cs over HTTP, on rows in the 14000-14999 range
+    /// Support tools and system utilities (J13, J14) of WEBController.SupportToolsAndProducts.cs over HTTP, on rows in the 14000-14999 range
     /// dated 2034; SetUpRows clears that range and sets the transaction sequence, for the tests in other files that use it too.
     /// </summary>
     [Collection("WebHost")]

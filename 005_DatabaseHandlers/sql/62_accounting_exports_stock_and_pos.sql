@@ -1,4 +1,4 @@
--- What WEBController.4.cs's accounting export, support tools, refunds, products, stock and POS setup read and write.
+-- What WEBController.SupportToolsAndProducts.cs's accounting export, support tools, refunds, products, stock and POS setup read and write.
 ALTER TABLE dbo.GarletorAccountingExports ADD DateCreated datetime, CreatedUserID int, ClosedUserID int, DateExported datetime
 GO
 ALTER TABLE dbo.SdContacts ADD Birthday datetime, Anniversary datetime
