@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Stand-in for Microsoft SQL Server: starts PostgreSQL 15 and the TDS stand-in on 127.0.0.1, then (re)creates the
-# venue database Lordalia0101b from 005_DatabaseHandlers/sql and the booking engine's database BookingEngine from
-# 008_SPMS2CRSBookingEngine/sql. Runs as root; safe to run again (it restarts the stand-in).
+# venue database Lordalia0101b from DatabaseHandlers/sql and the booking engine's database BookingEngine from
+# SPMS2CRSBookingEngine/sql. Runs as root; safe to run again (it restarts the stand-in).
 # Settings: SQLSTUB_PORT (default 1433), SQLSTUB_LOG (default bin/sqlserver.log beside this script).
 set -euo pipefail
 DIR="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -34,6 +34,6 @@ for _ in $(seq 1 60); do (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null && bre
 (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null || { echo "SQL Server stand-in did not start; see $LOG"; tail -20 "$LOG"; exit 1; }
 
 # the venue database, from the program's schema, and the booking engine's database, from its own
-dotnet "$DIR/bin/Release/net10.0/SqlServer.dll" --create Lordalia0101b "$ROOT/005_DatabaseHandlers/sql"
-dotnet "$DIR/bin/Release/net10.0/SqlServer.dll" --create BookingEngine "$ROOT/008_SPMS2CRSBookingEngine/sql"
+dotnet "$DIR/bin/Release/net10.0/SqlServer.dll" --create Lordalia0101b "$ROOT/DatabaseHandlers/sql"
+dotnet "$DIR/bin/Release/net10.0/SqlServer.dll" --create BookingEngine "$ROOT/SPMS2CRSBookingEngine/sql"
 echo "SQL Server stand-in on 127.0.0.1:$PORT (log: $LOG)"

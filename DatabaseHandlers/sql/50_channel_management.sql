@@ -1,4 +1,4 @@
--- What 006_ChannelManagement and the BelraBex pieces it calls read and write.
+-- What ChannelManagement and the BelraBex pieces it calls read and write.
 ALTER TABLE dbo.SdlProductTypes ADD ChildPolicy nvarchar(max), VideoLink nvarchar(255), InternetDescription nvarchar(max), MaxPax int, DisplayDateTime datetime, AlwaysVisible bit,
 	Image1ID int, Image2ID int, Image3ID int, Image4ID int
 GO
