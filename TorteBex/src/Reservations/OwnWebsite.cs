@@ -495,10 +495,10 @@ namespace TorteBex.Reservations
                 List<BelraBex.Structs.DBParam> lParams = new List<BelraBex.Structs.DBParam>();
                 BelraBex.Structs.DBParam lParam = new BelraBex.Structs.DBParam();
                 // Times are removed, so both bounds are at midnight.
-                lParam.Name = "@DateArrival"; lParam.DBType = System.Data.DbType.DateTime; lParam.Value = (object)pStartDate.Date;
+                lParam.Name = "@DateArrival"; lParam.DBType = System.Data.DbType.DateTime; lParam.Value = pStartDate.Date;
                 lParams.Add(lParam);
 
-                lParam.Name = "@DateDepart"; lParam.DBType = System.Data.DbType.DateTime; lParam.Value = (object)pEndDate.Date;
+                lParam.Name = "@DateDepart"; lParam.DBType = System.Data.DbType.DateTime; lParam.Value = pEndDate.Date;
                 lParams.Add(lParam);
 
                 // The status conditions and the ORDER BY are appended after whereString, so they
