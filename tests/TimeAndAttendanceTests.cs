@@ -145,6 +145,7 @@ namespace Tests
         [Fact]
         public void ARowTickedWithTheMouseIsSaved()
         {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US"); // a month-first machine
             using (SulTimeAndAttendance lForm = Open(15001))
             {
                 DataGridView lGrid = Find<DataGridView>(lForm, "dataGridView");
@@ -155,6 +156,20 @@ namespace Tests
                 Click(lSave, DialogResult.Yes);
             }
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdActivityLog WHERE UserID = 15000 AND ActivityCategoryID = 100 AND Description LIKE '%Cid Cook'"));
+            // the grid's day-first times are saved as they were
+            Assert.Equal(Day.AddHours(16.5), ClockOut(15001, out int lChanger));
+        }
+
+        [Fact]
+        public void AUserWithoutSaveCannotSaveATickedRow()
+        {
+            Seed.Sql("DELETE FROM SxUserPermissions WHERE UserID = 15000 AND PermissionID = 3");
+            TimeAndAttendanceExample.Program.LogIn("boss15000");
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                MouseClickCell(Find<DataGridView>(lForm, "dataGridView"), 2, 0);
+                Assert.False(Find<Button>(lForm, "ClockOutButton").Enabled);
+            }
         }
 
         [Fact]
@@ -169,6 +184,18 @@ namespace Tests
             Assert.Equal(Day.AddHours(17), ClockOut(15001, out int lChanger));
             Assert.Equal(15000, lChanger);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdActivityLog WHERE UserID = 15000 AND ActivityCategoryID = 100 AND Description LIKE '%Cid Cook'"));
+
+            // a second edit, by another manager, records that manager
+            Seed.Sql("INSERT INTO SdUsers (UserID, Username, Firstname, Lastname, IsActive, TimeAndAttendance) VALUES (15003, 'head15003', 'Hal', 'Head', 1, 0)");
+            Seed.Sql("INSERT INTO SxUserPermissions (UserID, PermissionID) VALUES (15003, 1), (15003, 2), (15003, 3)");
+            TimeAndAttendanceExample.Program.LogIn("head15003");
+            using (SulTimeAndAttendance lForm = Open(15001))
+            {
+                EditClockOut(lForm, 0, Day.AddHours(18));
+                Click(Find<Button>(lForm, "ClockOutButton"), DialogResult.Yes);
+            }
+            Assert.Equal(Day.AddHours(18), ClockOut(15001, out lChanger));
+            Assert.Equal(15003, lChanger);
         }
 
         // The total shown after a clock-in is changed runs to the row's clock-out, though its clock-out picker was never opened.

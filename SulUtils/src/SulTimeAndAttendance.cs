@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Data.SqlTypes;
+using System.Globalization;
 using System.Runtime.Serialization;
 using System.IO;
 using SdlBase;
@@ -21,6 +22,9 @@ namespace SulUtils
         DateTimePicker dtp;
         DateTimePicker dtp1;
         List<TimeAndAttendance> mTAAUsers;
+        // The grid's times are written day first ("dd/MM/yyyy HH:mm:ss") and are read back so,
+        // whatever the machine's culture.
+        static readonly IFormatProvider mGridDateFormat = CultureInfo.GetCultureInfo("en-GB");
         SulExcelApplication1 mExcelView;
 
         public SulTimeAndAttendance()
@@ -266,7 +270,7 @@ namespace SulUtils
         /// </summary>
         private static void setPickerValue(DateTimePicker pPicker, object pCellValue)
         {
-            pPicker.Value = pCellValue.ToString() == "" ? DateTime.Now : Convert.ToDateTime(pCellValue);
+            pPicker.Value = pCellValue.ToString() == "" ? DateTime.Now : Convert.ToDateTime(pCellValue, mGridDateFormat);
         }
         #endregion --End of private stuff>>
 
@@ -292,12 +296,12 @@ namespace SulUtils
                     {
                         SdlUser suser = SdlCache.GetUserFromUserID(Convert.ToInt32(dataGridView.Rows[row].Cells[1].Value.ToString()));
                         iDChanged.Add(suser.Firstname + " " + suser.Lastname);
-                        taa.DateTimeClockin = Convert.ToDateTime(dataGridView.Rows[row].Cells[4].Value);
+                        taa.DateTimeClockin = Convert.ToDateTime(dataGridView.Rows[row].Cells[4].Value, mGridDateFormat);
                         // The clock-out time is taken from the grid here only for shifts that are
                         // already closed. Open shifts are handled further down, where the time is
                         // taken as a clock-out.
                         if (dataGridView.Rows[row].Cells[5].Value.ToString() != "" && (SqlDateTime)taa.DateTimeClockout != SqlDateTime.MaxValue)
-                            taa.DateTimeClockout = Convert.ToDateTime(dataGridView.Rows[row].Cells[5].Value);
+                            taa.DateTimeClockout = Convert.ToDateTime(dataGridView.Rows[row].Cells[5].Value, mGridDateFormat);
                         taaUserChanged.Add(taa);
                         break;
                     }
@@ -340,7 +344,7 @@ namespace SulUtils
                                     // and the acting user are stored.
                                     if (dataGridView.Rows[row].Cells[5].Value.ToString() != "" && (SqlDateTime)taa.DateTimeClockout == SqlDateTime.MaxValue)
                                     {
-                                        taa.DateTimeClockout = Convert.ToDateTime(dataGridView.Rows[row].Cells[5].Value);
+                                        taa.DateTimeClockout = Convert.ToDateTime(dataGridView.Rows[row].Cells[5].Value, mGridDateFormat);
                                         taa.OriginalClockOutDate = DateTime.Now;
                                         taa.ClockOutUserID = SdlCache.ActiveUserID;
 
@@ -353,9 +357,10 @@ namespace SulUtils
                                             continue;
                                         }
                                     }
-                                    else if (taa.DateTimeClockout != taaUser.DateTimeClockout && (SqlDateTime)taa.OriginalClockOutDate == SqlDateTime.MaxValue)
+                                    else if (taa.DateTimeClockout != taaUser.DateTimeClockout)
                                     {
-                                        taa.OriginalClockOutDate = taaUser.DateTimeClockout;
+                                        if ((SqlDateTime)taa.OriginalClockOutDate == SqlDateTime.MaxValue)
+                                            taa.OriginalClockOutDate = taaUser.DateTimeClockout;
                                         taa.ChangedClockOutUserID = SdlCache.ActiveUserID;
                                     }
                                     else if (taa.ChangedClockOutUserID != taaUser.ChangedClockOutUserID)
@@ -453,8 +458,8 @@ namespace SulUtils
                         if (v)
                         {
                             dgv.Rows[i].Cells[2].Value = true;
-                            // Without T_AND_A_SAVE the row is ticked but never counted, so the
-                            // Save button stays disabled.
+                            // Without T_AND_A_SAVE the row is ticked but never counted, and the
+                            // Save button stays disabled below.
                             if (!SdlCache.ActiveUserMayExecute((int)Enums.SystemPermissions.T_AND_A_SAVE))
                                 break;
                             totalRows += 1;
@@ -470,7 +475,7 @@ namespace SulUtils
                 }
                 int getTotalRows = dataGridView.Rows.Count * -1;
 
-                if (totalRows > getTotalRows)
+                if (totalRows > getTotalRows && SdlCache.ActiveUserMayExecute((int)Enums.SystemPermissions.T_AND_A_SAVE))
                     ClockOutButton.Enabled = true;
                 else
                     ClockOutButton.Enabled = false;
@@ -541,7 +546,7 @@ namespace SulUtils
             if (mIgnoreEvents) return;
             // If the clock-out is set before the clock-in, the clock-in is pulled back to match so
             // the span never goes negative.
-            DateTime mClockin = Convert.ToDateTime(dataGridView.CurrentRow.Cells[4].Value);
+            DateTime mClockin = Convert.ToDateTime(dataGridView.CurrentRow.Cells[4].Value, mGridDateFormat);
             DateTime mClockOut = this.dtp1.Value;
             if (mClockOut < mClockin)
             {
@@ -553,7 +558,7 @@ namespace SulUtils
             dataGridView.CurrentCell.Value = this.dtp1.Value;
             TimeSpan ts;
             if ((SqlDateTime)dtpval != SqlDateTime.MaxValue)
-                ts = dtpval - Convert.ToDateTime(dataGridView.CurrentRow.Cells[4].Value);
+                ts = dtpval - Convert.ToDateTime(dataGridView.CurrentRow.Cells[4].Value, mGridDateFormat);
             else
                 ts = DateTime.Now - mClockin;
             int days = 0;
@@ -572,7 +577,7 @@ namespace SulUtils
             // for an open shift.
             if (dataGridView.CurrentRow.Cells[5].Value != null && dataGridView.CurrentRow.Cells[5].Value.ToString() != "")
             {
-                DateTime mClockOut = Convert.ToDateTime(dataGridView.CurrentRow.Cells[5].Value);
+                DateTime mClockOut = Convert.ToDateTime(dataGridView.CurrentRow.Cells[5].Value, mGridDateFormat);
                 // If the clock-in is moved past the clock-out, the clock-out is pushed forward to
                 // match.
                 if (mClockin > mClockOut)
@@ -580,7 +585,7 @@ namespace SulUtils
                     dtp1.Value = mClockin;
                     dataGridView.CurrentRow.Cells[5].Value = dtp1.Value;
                 }
-                DateTime dtpval = Convert.ToDateTime(dataGridView.CurrentRow.Cells[5].Value);
+                DateTime dtpval = Convert.ToDateTime(dataGridView.CurrentRow.Cells[5].Value, mGridDateFormat);
                 string months = "";
                 dataGridView.CurrentCell.Value = this.dtp.Value;
                 TimeSpan ts;

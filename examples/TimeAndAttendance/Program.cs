@@ -24,7 +24,7 @@ namespace TimeAndAttendanceExample
 
         /// <summary>
         /// Sets up the session for the user of SdUsers with that login name: the back office's
-        /// regional setting (day first, as the form writes and reads its dates), the data service
+        /// regional setting (day first), the data service
         /// and the logged-in user.
         /// </summary>
         public static void LogIn(string pLoginName)
