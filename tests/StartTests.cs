@@ -31,6 +31,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ARequestWithAnOriginIsTrustedAtATrustedDeploymentOnly()
+        {
+            foreach (string lHost in new[] { "services.reservations.example", "other.example" })
+            {
+                var lRequest = new HttpRequestMessage(HttpMethod.Get, "http://" + lHost + "/LordaliaWEB/SemperServer/WEB/GetPOSTerminals");
+                lRequest.Headers.Add("Origin", "http://shop.example");
+                Assert.Equal(lHost != "other.example", WEBHOST.Attributes.TrustRequestActionFilterEvents.TrustedUserRequest(lRequest));
+            }
+        }
+
+        [Fact]
         public void ConnectionStringComesFromConfigWithVenueCatalog()
         {
             int venue = DatabaseHandler.VenueID;

@@ -1606,7 +1606,7 @@ namespace WEBHOST.Attributes
               SBase.Utils.WriteLog("PATH - " + mLocation, SBase.Utils.LogType.LordaliaWEB);
             }
 
-            String mURL = pRequest.RequestUri.AbsoluteUri;
+            String mURL = pRequest.RequestUri.Authority + pRequest.RequestUri.AbsolutePath;
             if (string.IsNullOrEmpty(mURL))
             {
               return false;
@@ -1631,7 +1631,7 @@ namespace WEBHOST.Attributes
               mTrustedList.Add(mTrustedUrlString.ToLower());
             }
 
-            return mTrustedList.Contains(mURL.ToLower());
+            return mTrustedList.Exists(t => mURL.ToLower().StartsWith(t));
           }
           else
           {
