@@ -248,6 +248,14 @@ namespace Tests
             string lCreditNo = (string)Value("SELECT InvoiceNumber FROM SdESDConfirmations WHERE InvoiceID = @p0 AND IsCreditNote = @p1", 6000, true);
             Assert.Matches("^[0-9]{8}$", lCreditNo);
             Assert.NotEqual((string)lInvoice["ESDInvoiceNumber"], lCreditNo);
+
+            // a device that closes the connection without a reply gives no status, and no hang
+            var lSilentDevice = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            lSilentDevice.Start();
+            lSilentDevice.BeginAcceptSocket(r => lSilentDevice.EndAcceptSocket(r).Close(), null);
+            Seed.Sql("UPDATE SdVenues SET ESDPort = @p0 WHERE VenueID = 1", ((System.Net.IPEndPoint)lSilentDevice.LocalEndpoint).Port);
+            Assert.False((bool)JObject.Parse(mHost.Get("CheckESDStatus"))["Result"]);
+            lSilentDevice.Stop();
         }
 
         // The ESD frame's checksum, as the program computes it (low byte first): CRC-16, polynomial 0x8005, start 0.

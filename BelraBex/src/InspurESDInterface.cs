@@ -519,13 +519,12 @@ namespace BelraBex
                     {
                         socket.Connect(endPoint);
                         socket.Send(dataArr.ToArray());
-                        // This blocks until the device has sent at least one byte. The 500 ms
-                        // pause then lets the rest of the reply arrive, because the reply is read
-                        // in one Receive sized to whatever is available at that moment. Any part
-                        // of the reply that arrives after the pause is not read.
-                        while (socket.Available <= 0)
-                        {
-                        }
+                        // This waits, at most 30 s, until the device has sent at least one byte
+                        // or closed the connection. The 500 ms pause then lets the rest of the
+                        // reply arrive, because the reply is read in one Receive sized to whatever
+                        // is available at that moment. Any part of the reply that arrives after
+                        // the pause is not read.
+                        socket.Poll(30000000, SelectMode.SelectRead);
                         Thread.Sleep(500);
 
                         byte[] data = new byte[socket.Available];
