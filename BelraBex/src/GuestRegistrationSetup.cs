@@ -32,7 +32,7 @@ namespace BelraBex
                 if (GarletorCache.GuestAPI.DownloadGuestRegistrationSetupInfo(mActiveVenue.VenueID, out bytes))
                 {
                     MemoryStream ms = new MemoryStream(bytes);
-                    BinaryFormatter bf = new BinaryFormatter();
+                    BinaryFormatter bf = new BinaryFormatter { Binder = new ChannelTypesBinder() };
                     RegistrationSetupInfo = (SPMS2CRS.GuestRegistrationSetup)bf.Deserialize(ms);
                     ms.Close();
                 }

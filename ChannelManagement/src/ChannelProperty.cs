@@ -25,7 +25,7 @@ namespace ChannelManagement
                     PropertyInfoStruct _propertyInfoStruct = new PropertyInfoStruct();
                     using (var memStream = new MemoryStream(bytes))
                     {
-                        var binForm = new BinaryFormatter();
+                        var binForm = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                         _propertyInfoStruct = (PropertyInfoStruct)binForm.Deserialize(memStream);
                     }
 
@@ -127,7 +127,7 @@ namespace ChannelManagement
                 SdlActivityLog.AddActivity("User successfully uploaded Booking.Com details.", ActivityCategory.UI, -1, pActiveUserID);
                 using (var memStream = new MemoryStream(bytes))
                 {
-                    var binForm = new BinaryFormatter();
+                    var binForm = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                     _inStruct = (BDCUploadStruct)binForm.Deserialize(memStream);
                 }
 
@@ -305,7 +305,7 @@ namespace ChannelManagement
             {
                 using (var memStream = new MemoryStream(bytes))
                 {
-                    var binForm = new BinaryFormatter();
+                    var binForm = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                     _imageStructs = ((SPMS2CRS.SdlImage.ImageStruct[])binForm.Deserialize(memStream)).ToList();
                 }
 

@@ -765,7 +765,7 @@ namespace ChannelManagement
                 if (SdlCache.PMS2WEB.GetVenueChannelRateRules(pVenueID, pChannelID, pPublicRateID, out lBuffer))
                 {
                     System.IO.MemoryStream MemStream = new System.IO.MemoryStream(lBuffer);
-                    BinaryFormatter BinFormatter = new BinaryFormatter();
+                    BinaryFormatter BinFormatter = new BinaryFormatter { Binder = new ChannelTypesBinder() };
                     lRules = (RateRule.Rule[])BinFormatter.Deserialize(MemStream);
                     MemStream.Close();
                 }
@@ -822,7 +822,7 @@ namespace ChannelManagement
                 if (SdlCache.PMS2WEB.GetVenueChannelRateRules(pVenueID, pChannelID, pPublicRateID, out lBuffer))
                 {
                     System.IO.MemoryStream MemStream = new System.IO.MemoryStream(lBuffer);
-                    BinaryFormatter BinFormatter = new BinaryFormatter();
+                    BinaryFormatter BinFormatter = new BinaryFormatter { Binder = new ChannelTypesBinder() };
                     lRules = (RateRule.Rule[])BinFormatter.Deserialize(MemStream);
                     MemStream.Close();
                 }
@@ -1169,7 +1169,7 @@ namespace ChannelManagement
                 {
                     using (MemoryStream MemStream = new System.IO.MemoryStream(lBuffer))
                     {
-                        BinaryFormatter BinFormatter = new BinaryFormatter();
+                        BinaryFormatter BinFormatter = new BinaryFormatter { Binder = new ChannelTypesBinder() };
                         lSdlProducts = (SdlProduct[])BinFormatter.Deserialize(MemStream);
                     }
                 }

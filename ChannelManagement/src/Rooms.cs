@@ -37,7 +37,7 @@ namespace ChannelManagement
                 {
                     using (MemoryStream ms = new MemoryStream(arrRooms))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                         AllRooms = (SPMS2CRS.SdlRoom[])bf.Deserialize(ms);
                     }
                 }
@@ -69,7 +69,7 @@ namespace ChannelManagement
                 {
                     using (MemoryStream ms = new MemoryStream(arrRooms))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                         AllRooms = (SPMS2CRS.SdlRoomType[])bf.Deserialize(ms);
                     }
                 }
@@ -200,7 +200,7 @@ namespace ChannelManagement
                 if (SdlCache.PMS2WEB.GetAllRoomTypeFacilities(out arrRates))
                 {
                     MemoryStream ms = new MemoryStream(arrRates);
-                    BinaryFormatter bf = new BinaryFormatter();
+                    BinaryFormatter bf = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                     Facilities = (List<SPMS2CRS.SdlRoomType.RoomTypeFacility>)bf.Deserialize(ms);
                     ms.Close();
                     if(Facilities!=null && Facilities.Count>0)
@@ -296,7 +296,7 @@ namespace ChannelManagement
                 {
                     using (MemoryStream ms = new MemoryStream(P2Carr))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() };
                         P2C = (List<int>)bf.Deserialize(ms);
                     }
                 }

@@ -81,7 +81,7 @@ namespace ChannelManagement
                 {
                     using (MemoryStream lStream = new MemoryStream(lBytes))
                     {
-                        lWebVenue = (SPMS2CRS.SdlVenue)new BinaryFormatter().Deserialize(lStream);
+                        lWebVenue = (SPMS2CRS.SdlVenue)new BinaryFormatter { Binder = new SPMS2CRS.ChannelTypesBinder() }.Deserialize(lStream);
                     }
                 }
                 lWebVenue.EnforceModeOfTravel = pVenue.EnforceOnlineModeOfTravel;

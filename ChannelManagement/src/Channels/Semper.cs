@@ -126,7 +126,7 @@ namespace ChannelManagement.Channels
         {
           using (var AgentStream = new MemoryStream(AgentBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             AgentList = ((List<SdlAgent>)bin.Deserialize(AgentStream)).OrderBy(A => A.Name).ToList();
           }
         }
@@ -780,7 +780,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(CurrentWebVenueDetails))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             NewWebVenue = (SdlVenue)bin.Deserialize(ms);
           }
         }
@@ -1040,7 +1040,7 @@ namespace ChannelManagement.Channels
           {
             using (var ms = new MemoryStream(ProductBytes))
             {
-              BinaryFormatter bin = new BinaryFormatter();
+              BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
               Products = ((SdlProduct[])bin.Deserialize(ms)).ToList();
             }
           }
@@ -1104,7 +1104,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(SpecialBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             Specials = ((SPMS2CRS.SdlSpecial[])bin.Deserialize(ms)).ToList();
           }
           if (Specials != null && Specials.Count > 0)
@@ -1143,7 +1143,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(SpecialBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             ActiveSpecials = ((SdlChannelVenueSpecial[])bin.Deserialize(ms)).OrderByDescending(S => S.SpecialID).ToList();
           }
         }
@@ -1185,7 +1185,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(FacilityBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             FacilityList = (List<SdlRoomType.RoomTypeFacility>)bin.Deserialize(ms);
           }
         }
@@ -1268,7 +1268,7 @@ namespace ChannelManagement.Channels
           List<SdlRoomType.PolicySetup> PolicySetup = null;
           using (var ms = new MemoryStream(PolicySetupBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             PolicySetup = (List<SdlRoomType.PolicySetup>)bin.Deserialize(ms);
           }
           if (!SdlCache.ListIsNullOrEmpty(PolicySetup))
