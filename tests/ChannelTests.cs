@@ -115,6 +115,12 @@ namespace Tests
             Assert.False(string.IsNullOrEmpty((string)lOwn["Image1"]));
             Assert.Null(JArray.Parse(mHost.Get("GetLordaliaChannelRoomTypes?pVenueID=1")).Single(t => (int)t["ProductTypeID"] == 7101)["Image1"]);
             Assert.True(Seed.Exists("SELECT COUNT(*) FROM SdlProductTypes T INNER JOIN SdImages I ON I.ImageID = T.Image1ID WHERE T.ProductTypeID = 7102 AND I.BDCTagID = 7"));
+
+            // The own channel's room types screen sends a room type that is not on the web yet.
+            Seed.Sql("INSERT INTO SdlProductTypes (ProductTypeID, ProductTypeType, IsActive, Is24Hours, Name, VenueID) VALUES (7103, 0, 1, 1, 'Family', 1)");
+            Seed.Sql("INSERT INTO SdlProducts (ProductID, ProductTypeID, IsActive, IsHidden, Name, Description, VenueID, DispSequence) VALUES (7103, 7103, 1, 0, 'F1', 'Family 1', 1, 3)");
+            Assert.True((bool)JObject.Parse(Post("UploadLordaliaChannelRoomTypes?pVenueID=1&pActiveUserID=7100", "[{\"ProductTypeID\":7103,\"RoomCount\":1,\"Description\":\"Family room\"}]"))["Result"]);
+            Assert.Equal("Family room", (string)JObject.Parse(mHost.Get("GetInternetRoomTypeDetails?pVenueID=1&pProductTypeID=7103"))["Description"]);
         }
 
         // Gallery images sent for a property are loaded back for it, not for another, until deleted.
@@ -203,6 +209,23 @@ namespace Tests
             Func<int, int[]> lOffered = c => JArray.Parse(mHost.Get("GetChannelRateSelection?pVenueID=1&pChannelID=" + c)).Select(r => (int)r["ID"]).Where(id => id >= 7100 && id < 7200).OrderBy(id => id).ToArray();
             Assert.Equal(new[] { 7101, 7102, 7103 }, lOffered(1));
             Assert.Equal(new[] { 7101, 7103 }, lOffered(84));
+        }
+
+        // A package rate with no extras in this month's rates goes up with the own channel's
+        // active-rate special for it, and with an agent at it. The stand-in keeps rate names with no
+        // action that reads them back, so the agents' upload runs here.
+        [Fact]
+        public void PackageRateWithoutExtrasGoesUpWithItsSpecialAndAgent()
+        {
+            JObject lResponse = JObject.Parse(Post("UploadLordaliaChannelSpecials?pVenueID=1&pChannelID=1&pActiveUserID=7100",
+                "[{\"SpecialID\":1,\"Description\":\"Half board 7102\",\"StartDate\":\"2031-01-01\",\"EndDate\":\"2031-12-31\",\"RateNameID\":7102}]"));
+            Assert.True((bool)lResponse["Result"]);
+            Assert.Equal(7102, (int)JArray.Parse(mHost.Get("GetLordaliaChannelActiveSpecials?pVenueID=1")).Single()["RateNameID"]);
+
+            BelraBex.SdlCache.ResetAll();
+            Assert.True(new ChannelManagement.Channels.Lordalia(1, 1).UploadAgents(new List<BelraBex.SdlAgent> { new BelraBex.SdlAgent { AgentID = 7102, Name = "Tours 7102", RateNameID = 7102 } }).Result);
+            var lRateNames = (List<SPMS2CRS.SdhRateName>)BelraBex.SdlCache.PMS2WEB.GetType().GetField("mRateNames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BelraBex.SdlCache.PMS2WEB);
+            Assert.Contains(lRateNames, r => r.VenueID == 1 && r.ChannelID == 1 && r.RateNameID == 7102);
         }
 
         // Rate rules sent for a room type are listed for it and not for another; deactivating one on

@@ -180,10 +180,10 @@ namespace ChannelManagement.Channels
               {
                 RateValidation += ("'" + SpecialToAdd.Description + "' could not be uploaded as '" + ProductValidation + "'\n");
               }
-              else if (ProductsNotInChannel.Count > 0)
+              else
               {
                 // Add not available products to channel, and then add rate
-                if (R.UploadPackageProducts(ProductsNotInChannel, SpecialToAdd.ChannelID, pChannelID).Result && R.UploadRate(SpecialToAdd.RateNameID))
+                if ((ProductsNotInChannel.Count == 0 || R.UploadPackageProducts(ProductsNotInChannel, SpecialToAdd.ChannelID, pChannelID).Result) && R.UploadRate(SpecialToAdd.RateNameID))
                 {
                   SpecialsToUpload.Add(SpecialToAdd);
                 }
@@ -457,7 +457,7 @@ namespace ChannelManagement.Channels
                   break;
                 }
 
-                SdlRoomType RoomTypeToUpload = RoomTypesFromWeb.Find(RT => RT.ProductTypeID == P.ProductTypeID);
+                SdlRoomType RoomTypeToUpload = RoomTypesFromWeb.Find(RT => RT.ProductTypeID == P.ProductTypeID) ?? new SdlRoomType();
                 RoomTypeToUpload.DisplaySequence = 0;
                 RoomTypeToUpload.ProductTypeID = R.ProductTypeID;
                 RoomTypeToUpload.ProductTypeName = SdhProductTypes.getName(R.ProductTypeID);
@@ -854,7 +854,7 @@ namespace ChannelManagement.Channels
                 {
                   string RateValidation = string.Empty;
                   List<int> RatesNotInChannel = R.GetPackageProducts(Agent.RateNameID, out RateValidation);
-                  if (RatesNotInChannel != null && string.IsNullOrEmpty(RateValidation) && RatesNotInChannel.Count > 0 && R.UploadPackageProducts(RatesNotInChannel, mChannelID, mChannelID).Result)
+                  if (RatesNotInChannel != null && string.IsNullOrEmpty(RateValidation) && (RatesNotInChannel.Count == 0 || R.UploadPackageProducts(RatesNotInChannel, mChannelID, mChannelID).Result))
                   {
                     R.UploadRate(Agent.RateNameID);
                   }
