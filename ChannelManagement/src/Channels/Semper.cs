@@ -126,7 +126,7 @@ namespace ChannelManagement.Channels
         {
           using (var AgentStream = new MemoryStream(AgentBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             AgentList = ((List<SdlAgent>)bin.Deserialize(AgentStream)).OrderBy(A => A.Name).ToList();
           }
         }
@@ -180,10 +180,10 @@ namespace ChannelManagement.Channels
               {
                 RateValidation += ("'" + SpecialToAdd.Description + "' could not be uploaded as '" + ProductValidation + "'\n");
               }
-              else if (ProductsNotInChannel.Count > 0)
+              else
               {
                 // Add not available products to channel, and then add rate
-                if (R.UploadPackageProducts(ProductsNotInChannel, SpecialToAdd.ChannelID, pChannelID).Result && R.UploadRate(SpecialToAdd.RateNameID))
+                if ((ProductsNotInChannel.Count == 0 || R.UploadPackageProducts(ProductsNotInChannel, SpecialToAdd.ChannelID, pChannelID).Result) && R.UploadRate(SpecialToAdd.RateNameID))
                 {
                   SpecialsToUpload.Add(SpecialToAdd);
                 }
@@ -457,7 +457,7 @@ namespace ChannelManagement.Channels
                   break;
                 }
 
-                SdlRoomType RoomTypeToUpload = RoomTypesFromWeb.Find(RT => RT.ProductTypeID == P.ProductTypeID);
+                SdlRoomType RoomTypeToUpload = RoomTypesFromWeb.Find(RT => RT.ProductTypeID == P.ProductTypeID) ?? new SdlRoomType();
                 RoomTypeToUpload.DisplaySequence = 0;
                 RoomTypeToUpload.ProductTypeID = R.ProductTypeID;
                 RoomTypeToUpload.ProductTypeName = SdhProductTypes.getName(R.ProductTypeID);
@@ -780,7 +780,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(CurrentWebVenueDetails))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             NewWebVenue = (SdlVenue)bin.Deserialize(ms);
           }
         }
@@ -854,7 +854,7 @@ namespace ChannelManagement.Channels
                 {
                   string RateValidation = string.Empty;
                   List<int> RatesNotInChannel = R.GetPackageProducts(Agent.RateNameID, out RateValidation);
-                  if (RatesNotInChannel != null && string.IsNullOrEmpty(RateValidation) && RatesNotInChannel.Count > 0 && R.UploadPackageProducts(RatesNotInChannel, mChannelID, mChannelID).Result)
+                  if (RatesNotInChannel != null && string.IsNullOrEmpty(RateValidation) && (RatesNotInChannel.Count == 0 || R.UploadPackageProducts(RatesNotInChannel, mChannelID, mChannelID).Result))
                   {
                     R.UploadRate(Agent.RateNameID);
                   }
@@ -1040,7 +1040,7 @@ namespace ChannelManagement.Channels
           {
             using (var ms = new MemoryStream(ProductBytes))
             {
-              BinaryFormatter bin = new BinaryFormatter();
+              BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
               Products = ((SdlProduct[])bin.Deserialize(ms)).ToList();
             }
           }
@@ -1104,7 +1104,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(SpecialBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             Specials = ((SPMS2CRS.SdlSpecial[])bin.Deserialize(ms)).ToList();
           }
           if (Specials != null && Specials.Count > 0)
@@ -1143,7 +1143,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(SpecialBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             ActiveSpecials = ((SdlChannelVenueSpecial[])bin.Deserialize(ms)).OrderByDescending(S => S.SpecialID).ToList();
           }
         }
@@ -1185,7 +1185,7 @@ namespace ChannelManagement.Channels
         {
           using (var ms = new MemoryStream(FacilityBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             FacilityList = (List<SdlRoomType.RoomTypeFacility>)bin.Deserialize(ms);
           }
         }
@@ -1268,7 +1268,7 @@ namespace ChannelManagement.Channels
           List<SdlRoomType.PolicySetup> PolicySetup = null;
           using (var ms = new MemoryStream(PolicySetupBytes))
           {
-            BinaryFormatter bin = new BinaryFormatter();
+            BinaryFormatter bin = new BinaryFormatter { Binder = new ChannelTypesBinder() };
             PolicySetup = (List<SdlRoomType.PolicySetup>)bin.Deserialize(ms);
           }
           if (!SdlCache.ListIsNullOrEmpty(PolicySetup))
