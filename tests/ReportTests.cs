@@ -153,7 +153,8 @@ namespace Tests
             Res(5000, 5000, Mar(10), 3, ("Child1", 1), ("Voucher", "V5000"), ("FromOwnWebsite", true), ("WebResNumber", "S-5000"), ("Remarks", "Sea view"),
                 ("DateCreated", new DateTime(2031, 2, 2, 10, 0, 0)));
             Res(5001, 5001, Mar(10).AddMonths(1), 2, ("Voucher", "V5000"), ("FromOwnWebsite", true), ("WebResNumber", "S-5001"));
-            Res(5002, 5002, Mar(20), 2, ("RateNameID", 5001), ("ReservationReasonID", 5001), ("Responsible_UserID", 5001), ("Voucher", "V5002"));
+            Res(5002, 5002, Mar(20), 2, ("RateNameID", 5001), ("ReservationReasonID", 5001), ("Responsible_UserID", 5001), ("Voucher", "V5002"), ("Other_AccountID", 5000));
+            Insert("SdAccounts", "AccountID, Name, AccountTypeID", V(5000, "Acme5000", 1));
             Trans(5000, 5000, 5000, 1500, Mar(10));
             Trans(5001, 5000, null, -750, Mar(10));
 
@@ -165,6 +166,10 @@ namespace Tests
             Assert.Equal("3", Cell(lReport, "Folio", "5000", "Nights"));
             Assert.Equal("Leisure5000", Cell(lReport, "Folio", "5000", "Reason"));
             Assert.Equal(2, Rows(lReport, 1).Count);
+            // The optional columns have their headings in both sections, and Booked By names the stay's account.
+            lReport = Report("GenerateArrivalsAndDeparturesReport?" + March + "&pArrival=true&pDeparture=true&pCheckResStatus=false", "{\"Folio\":true,\"BookedBy\":true,\"Remarks\":true}");
+            Assert.Equal(new[] { "Guest", "Acme5000", "Sea view" }, new[] { Cell(lReport, "Folio", "5000", "Booked By"), Cell(lReport, "Folio", "5002", "Booked By"), Cell(lReport, "Folio", "5000", "Remarks") });
+            Assert.Equal("Acme5000", Cell(lReport, "Guest", "Cal Cooper", "Booked By", 1));
             lReport = Report("GenerateReservationByPayPercentageReport?" + March + "&mInclConfRes=false");
             Assert.Equal(new[] { "5000", "5002" }, Column(lReport, "Folio"));
             Assert.Equal("50.00%", Cell(lReport, "Folio", "5000", "Payment %"));
