@@ -308,6 +308,11 @@ namespace Tests
             Trans(5005, 5006, 5000, 900, Mar(20), ("Comments", "CRS room"));
             Trans(5006, 5006, null, -900, Mar(21), ("CRS_TransactionID", 1), ("Comments", "CRS deposit"));
             Trans(5007, 5006, 5001, 40, Mar(20), ("CRS_TransactionID", 2), ("Comments", "CRS wine"));
+            // Two stays arriving on 12 April, each paid by a type the other lacks.
+            Insert("SdlPaymentTypes", "PaymentTypeID, Name, IsActive", V(5001, "Cash5001", true));
+            Res(5012, 5000, Mar(12).AddMonths(1), 2, ("DateCreated", Mar(12)));
+            Trans(5008, 5010, null, -200, Mar(12).AddMonths(1));
+            Trans(5009, 5012, null, -100, Mar(12).AddMonths(1), ("PaymentTypeID", 5001));
 
             foreach (var (lAction, lJson, lColumn, lRows) in new[] {
                 ("GenerateActiveReservationsReport?" + March, null, "Folio", new[] { "5000", "5006", "5007", "5009" }),
@@ -330,6 +335,9 @@ namespace Tests
             Assert.Equal("Ann", Cell(Report("GenerateReservationContactReport?" + March), "Folio", "5000", "Guest Name"));
             lReport = Report("GenerateReservationsRevenueReport?" + March + "&pProductTypeID=5000");
             Assert.Equal(new[] { "1500.00", "750.00", "-750.00" }, new[] { "Total", "Total Outstanding", "Card5000" }.Select(c => Cell(lReport, "Guest Name", "Ann Archer", c)));
+            // The end date is inclusive, and a payment type a stay lacks keeps its column blank.
+            lReport = Report("GenerateReservationsRevenueReport?pStartDate=2031-04-01&pEndDate=2031-04-12&pProductTypeID=5000");
+            Assert.Equal(new[] { "-200.00", "", "", "-100.00" }, new[] { ("Cal Cooper", "Card5000"), ("Cal Cooper", "Cash5001"), ("Ann Archer", "Card5000"), ("Ann Archer", "Cash5001") }.Select(c => Cell(lReport, "Guest Name", c.Item1, c.Item2)));
         }
 
         // J41: the active company invoices sheet runs over the invoices of company accounts.

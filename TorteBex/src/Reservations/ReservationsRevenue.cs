@@ -178,7 +178,7 @@ namespace TorteBex.Reservations
                 // also matches T.ReservationID to R.Group_ReservationID.
                 sql = sql + " FROM SdReservations R WITH (NOLOCK) " +
                     " INNER JOIN SdTransactions T on (T.ReservationID = R.ReservationID OR (R.Group_ReservationID IS NOT NULL AND T.ReservationID = R.Group_ReservationID)) " +
-                    "WHERE (R.Group_ReservationID IS NULL OR R.Group_ReservationID = R.ReservationID) AND R.IsActive = 1 AND T.Cancel_TransactionID IS NULL AND R.DateArrival < @EndDate AND R.DateDepart > @StartDate " +
+                    "WHERE (R.Group_ReservationID IS NULL OR R.Group_ReservationID = R.ReservationID) AND R.IsActive = 1 AND T.Cancel_TransactionID IS NULL AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate " +
                     "GROUP BY T.PaymentTypeID,R.Group_ReservationID,R.ReservationID,R.Other_AccountID,R.ContactID,R.DateArrival,R.DateDepart,R.RateNameID,T.BankDate ORDER BY R.ReservationID,T.PaymentTypeID";
 
                 DataTable
@@ -337,7 +337,8 @@ namespace TorteBex.Reservations
                     r1.Cells.Add(mBuilder.NewCell(Row.Total.ToString("0.00")));
                     r1.Cells.Add(mBuilder.NewCell(Row.PaymentDate));
                     r1.Cells.Add(mBuilder.NewCell(Row.TotalOutstanding.ToString("0.00")));
-                    // Payment cells are added in the order of pPaymentTypes, matching the header.
+                    // Payment cells are added in the order of pPaymentTypes, matching the header;
+                    // a type the booking has no payment of gets a blank cell.
                     foreach (int Payment in pPaymentTypes)
                     {
                         for (int i = 0; i < Row.Payments.Count; i++)
@@ -348,6 +349,8 @@ namespace TorteBex.Reservations
                                 break;
                             }
                         }
+                        if (!Row.Payments.Any(P => P.PaymentTypeID == Payment))
+                            r1.Cells.Add(mBuilder.NewCell(""));
                     }
                     trRows.Add(r1);
                 }
