@@ -70,24 +70,7 @@ namespace TorteBex.FrontDesk
                 section.Columns.Add(mBuilder.NewColumn("Children", true));
                 section.Columns.Add(mBuilder.NewColumn("Reason", true));
                 section.Columns.Add(mBuilder.NewColumn("Visits", true));
-                // The optional columns follow, each under the flag and in the order of the cell
-                // that the row loader adds for it.
-                if (pArrivalDepartStruct.Eta) section.Columns.Add(mBuilder.NewColumn("ETA", true));
-                if (pArrivalDepartStruct.Etd) section.Columns.Add(mBuilder.NewColumn("ETD", true));
-                if (pArrivalDepartStruct.RateSelect) section.Columns.Add(mBuilder.NewColumn("Rate", true));
-                if (pArrivalDepartStruct.BookedBy) section.Columns.Add(mBuilder.NewColumn("Booked By", true));
-                if (pArrivalDepartStruct.PayResp) section.Columns.Add(mBuilder.NewColumn("Payment Resp", true));
-                if (pArrivalDepartStruct.GroupName) section.Columns.Add(mBuilder.NewColumn("Group Name", true));
-                if (pArrivalDepartStruct.ResText2) section.Columns.Add(mBuilder.NewColumn("Reservation Text2", true));
-                if (pArrivalDepartStruct.ResText3) section.Columns.Add(mBuilder.NewColumn("Reservation Text3", true));
-                if (pArrivalDepartStruct.ResText4) section.Columns.Add(mBuilder.NewColumn("Reservation Text4", true));
-                if (pArrivalDepartStruct.TelExtension) section.Columns.Add(mBuilder.NewColumn("Tel Extension", true));
-                if (pArrivalDepartStruct.RespEmployee) section.Columns.Add(mBuilder.NewColumn("Resp Employee", true));
-                if (pArrivalDepartStruct.Status) section.Columns.Add(mBuilder.NewColumn("Status", true));
-                if (pArrivalDepartStruct.Remarks) section.Columns.Add(mBuilder.NewColumn("Remarks", true));
-                if (pArrivalDepartStruct.GuestBalance) section.Columns.Add(mBuilder.NewColumn("Guest Balance", true));
-                if (pArrivalDepartStruct.CompanyBalance) section.Columns.Add(mBuilder.NewColumn("Company Balance", true));
-                if (pArrivalDepartStruct.ResText1) section.Columns.Add(mBuilder.NewColumn("Reservation Text1", true));
+                addOptionalColumns(section, pArrivalDepartStruct);
                 // The row loader receives the same flags as the column setup, so the number and
                 // order of cells per row follow the columns chosen here.
                 section.Rows.AddRange(loadArrivals(pStartDate, pEndDate, pArrival, pDeparture, pCheckResStatus, pArrivalDepartStruct));
@@ -113,24 +96,7 @@ namespace TorteBex.FrontDesk
                 section.Columns.Add(mBuilder.NewColumn("Children", true));
                 section.Columns.Add(mBuilder.NewColumn("Reason", true));
                 section.Columns.Add(mBuilder.NewColumn("Visits", true));
-                // The optional columns follow, each under the flag and in the order of the cell
-                // that the row loader adds for it.
-                if (pArrivalDepartStruct.Eta) section.Columns.Add(mBuilder.NewColumn("ETA", true));
-                if (pArrivalDepartStruct.Etd) section.Columns.Add(mBuilder.NewColumn("ETD", true));
-                if (pArrivalDepartStruct.RateSelect) section.Columns.Add(mBuilder.NewColumn("Rate", true));
-                if (pArrivalDepartStruct.BookedBy) section.Columns.Add(mBuilder.NewColumn("Booked By", true));
-                if (pArrivalDepartStruct.PayResp) section.Columns.Add(mBuilder.NewColumn("Payment Resp", true));
-                if (pArrivalDepartStruct.GroupName) section.Columns.Add(mBuilder.NewColumn("Group Name", true));
-                if (pArrivalDepartStruct.ResText2) section.Columns.Add(mBuilder.NewColumn("Reservation Text2", true));
-                if (pArrivalDepartStruct.ResText3) section.Columns.Add(mBuilder.NewColumn("Reservation Text3", true));
-                if (pArrivalDepartStruct.ResText4) section.Columns.Add(mBuilder.NewColumn("Reservation Text4", true));
-                if (pArrivalDepartStruct.TelExtension) section.Columns.Add(mBuilder.NewColumn("Tel Extension", true));
-                if (pArrivalDepartStruct.RespEmployee) section.Columns.Add(mBuilder.NewColumn("Resp Employee", true));
-                if (pArrivalDepartStruct.Status) section.Columns.Add(mBuilder.NewColumn("Status", true));
-                if (pArrivalDepartStruct.Remarks) section.Columns.Add(mBuilder.NewColumn("Remarks", true));
-                if (pArrivalDepartStruct.GuestBalance) section.Columns.Add(mBuilder.NewColumn("Guest Balance", true));
-                if (pArrivalDepartStruct.CompanyBalance) section.Columns.Add(mBuilder.NewColumn("Company Balance", true));
-                if (pArrivalDepartStruct.ResText1) section.Columns.Add(mBuilder.NewColumn("Reservation Text1", true));
+                addOptionalColumns(section, pArrivalDepartStruct);
                 // Departure rows are loaded separately from arrivals, using the same date range
                 // and options.
                 section.Rows.AddRange(loadDepartures(pStartDate, pEndDate, pArrival, pDeparture, pCheckResStatus, pArrivalDepartStruct));
@@ -139,6 +105,30 @@ namespace TorteBex.FrontDesk
             return rpt;
         }
         #endregion
+
+        /// <summary>
+        /// Adds the optional columns, each under its flag and in the order of the cell that the
+        /// row loaders add for it.
+        /// </summary>
+        private void addOptionalColumns(Report.Section section, ArrivalDepartStruct pArrivalDepartStruct)
+        {
+            if (pArrivalDepartStruct.Eta) section.Columns.Add(mBuilder.NewColumn("ETA", true));
+            if (pArrivalDepartStruct.Etd) section.Columns.Add(mBuilder.NewColumn("ETD", true));
+            if (pArrivalDepartStruct.RateSelect) section.Columns.Add(mBuilder.NewColumn("Rate", true));
+            if (pArrivalDepartStruct.BookedBy) section.Columns.Add(mBuilder.NewColumn("Booked By", true));
+            if (pArrivalDepartStruct.PayResp) section.Columns.Add(mBuilder.NewColumn("Payment Resp", true));
+            if (pArrivalDepartStruct.GroupName) section.Columns.Add(mBuilder.NewColumn("Group Name", true));
+            if (pArrivalDepartStruct.ResText2) section.Columns.Add(mBuilder.NewColumn("Reservation Text2", true));
+            if (pArrivalDepartStruct.ResText3) section.Columns.Add(mBuilder.NewColumn("Reservation Text3", true));
+            if (pArrivalDepartStruct.ResText4) section.Columns.Add(mBuilder.NewColumn("Reservation Text4", true));
+            if (pArrivalDepartStruct.TelExtension) section.Columns.Add(mBuilder.NewColumn("Tel Extension", true));
+            if (pArrivalDepartStruct.RespEmployee) section.Columns.Add(mBuilder.NewColumn("Resp Employee", true));
+            if (pArrivalDepartStruct.Status) section.Columns.Add(mBuilder.NewColumn("Status", true));
+            if (pArrivalDepartStruct.Remarks) section.Columns.Add(mBuilder.NewColumn("Remarks", true));
+            if (pArrivalDepartStruct.GuestBalance) section.Columns.Add(mBuilder.NewColumn("Guest Balance", true));
+            if (pArrivalDepartStruct.CompanyBalance) section.Columns.Add(mBuilder.NewColumn("Company Balance", true));
+            if (pArrivalDepartStruct.ResText1) section.Columns.Add(mBuilder.NewColumn("Reservation Text1", true));
+        }
 
         //========
         #region Load Functions
